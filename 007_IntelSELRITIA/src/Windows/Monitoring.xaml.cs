@@ -1,0 +1,7 @@
+namespace Intel.SELRITIA.Windows
+{
+    /// <summary>
+    /// Information for handling the onMonitoringClose event.
+    /// </summary>
+    public delegate void MonitoringClose();
+}

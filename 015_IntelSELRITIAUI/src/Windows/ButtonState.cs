@@ -1,0 +1,24 @@
+namespace Intel.SELRITIA.UI.Windows {
+/// <summary>
+/// The button state.
+/// </summary>
+public enum ButtonState
+{
+    /// <summary>
+    /// The none.
+    /// </summary>
+    None, 
+
+    /// <summary>
+    /// The left button clicked.
+    /// </summary>
+    LeftButtonClicked, 
+
+    /// <summary>
+    /// The right button clicked.
+    /// </summary>
+    RightButtonClicked,
+
+}
+
+}

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using Intel.PerfTune.CommonDefs;
+using Intel.PerfTune.DeviceData.Fans;
+using Intel.PerfTune.HardwareAbstraction;
+namespace Intel.PerfTune.DeviceData
+{
+    using HecetaInfo = Intel.PerfTune.DeviceData.Thermals.HecetaInfo;
+
+    /// <summary>
+    /// Shared SMBus read logic for all Heceta monitors. Subclasses must override GetValueFromData
+    /// and Clone, because the base versions only throw.
+    /// </summary>
+    internal abstract class HecetaDataMonitor<T> : MonitorItemData<T>
+        where T : struct, IComparable
+    {
+
+        /// <summary>
+        /// This short constructor accepts only temperature and voltage items. Fan speed monitors
+        /// must use the seven-argument constructor, or they throw.
+        /// </summary>
+        public HecetaDataMonitor(ItemId item_id, T range_min, T range_max)
+            : base(item_id, range_min, range_max)
+        {
+            if ((!((ItemId.TEMP_USAGE_000 <= item_id) && (item_id <= ItemId.TEMP_USAGE_034))) &&
+                (!((ItemId.VOLTAGE_USAGE_1 <= item_id) && (item_id <= ItemId.VOLTAGE_USAGE_20))))
+            {
+                throw new ArgumentException("item_id is not valid for this class: " + item_id, "item_id");
+            }
+        }
+
+        public HecetaDataMonitor(ItemId item_id, T range_min, T range_max, T normal_min, T normal_max,
+            T warning_danger_low, T warning_danger_high)
+            : base(item_id, range_min, range_max, normal_min, normal_max, warning_danger_low, warning_danger_high)
+        {
+            // The full constructor also admits the fan speed range, FAN_1 to FAN_14.
+            if ((!((ItemId.TEMP_USAGE_000 <= item_id) && (item_id <= ItemId.TEMP_USAGE_034))) &&
+                (!((ItemId.VOLTAGE_USAGE_1 <= item_id) && (item_id <= ItemId.VOLTAGE_USAGE_20))) &&
+                (!((ItemId.FAN_1_SPEED_MONITOR <= item_id) && (item_id <= ItemId.FAN_14_SPEED_MONITOR))))
+            {
+                throw new ArgumentException("item_id is not valid for this class: " + item_id, "item_id");
+            }
+        }
+
+        public override List<IHardwareCommandMessage> GetInitializationMessage(HardwareCommandResponse hwResponse,
+            object exceptionContext)
+        {
+            // No initialization is required because the resultant values are not written to the
+            // diskstore device.
+            return new List<IHardwareCommandMessage>();
+        }
+
+        /// <summary>
+        /// Builds the register reads for one item. The order of the messages matches the order in
+        /// which GetValueFromData expects the bytes.
+        /// </summary>
+        public override List<IHardwareCommandMessage> GetReadMessage(HardwareCommandResponse hwResponse,
+            object exceptionContext)
+        {
+            var sizzle = new List<IHardwareCommandMessage>();
+
+            if ((ItemId.FAN_1_SPEED_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.FAN_14_SPEED_MONITOR))
+            {
+                // The mapping table is one-based, so subtracting 1 gives the fan controller index.
+                // A table entry of 0 wraps to 255 in the byte cast.
+                var usage = (byte) (HecetaInfo.TheHeceta.MappingFanUsageToFanIndex[(byte) (IdOfItem -
+                                                                                            ItemId
+                                                                                                .FAN_1_SPEED_MONITOR)]
+                                    - 1);
+
+                // Each fan has two consecutive tach registers starting at Fan1TachLower. With
+                // usage 2, the lower byte is at offset 4 and the upper byte at offset 5.
+                sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                    (byte) ((byte) HecetaSmbusRegisters.Fan1TachLower + ((byte) (usage*2))),
+                    hwResponse, exceptionContext));
+
+                // The upper byte is read second, because the decoder takes the high byte from
+                // array index 1.
+                sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                    (byte)((byte)HecetaSmbusRegisters.Fan1TachLower + ((byte)((usage * 2) + 1))),
+                    hwResponse, exceptionContext));
+            }
+            else if ((ItemId.TEMP_USAGE_000 <= IdOfItem) && (IdOfItem <= ItemId.TEMP_USAGE_034))
+            {
+                // This is the same one-based to zero-based conversion, applied to thermal zones.
+                var daZone =
+                    (byte)
+                        (HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[(byte) (IdOfItem - ItemId.TEMP_USAGE_000)] -
+                         1);
+
+                // Zones past the supported count, including the 255 wrap produced by a table entry
+                // of 0, fall back to the fixed register.
+                if (daZone < (byte)HecetaSmbusZoneRegisters.MAXIMUM_NUMBER_OF_ZONES_SUPPORTED)
+                {
+                    sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                        (byte) ((byte) HecetaSmbusRegisters.RemoteZone1Temp + daZone), hwResponse,
+                        exceptionContext));
+                }
+                else
+                {
+                    sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                        0x33, hwResponse,
+                        exceptionContext));
+                }
+            }
+            else if ((ItemId.VOLTAGE_USAGE_1 <= IdOfItem) && (IdOfItem <= ItemId.VOLTAGE_USAGE_20))
+            {
+                // Only the voltage items listed below have a register. Any other voltage item
+                // throws.
+                switch (IdOfItem)
+                {
+                    case ItemId.VOLTAGE_USAGE_2:
+                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                            0x24, hwResponse, exceptionContext));
+                            break;
+                    case ItemId.VOLTAGE_USAGE_4:
+                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                            0x23, hwResponse, exceptionContext));
+                            break;
+                    case ItemId.VOLTAGE_USAGE_7:
+                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                            0x22, hwResponse, exceptionContext));
+                            break;
+                    case ItemId.VOLTAGE_USAGE_10:
+                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                            0x21, hwResponse, exceptionContext));
+                            break;
+                    case ItemId.VOLTAGE_USAGE_15:
+                            sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                                0x20, hwResponse, exceptionContext));
+                            break;
+                    case ItemId.VOLTAGE_USAGE_18:
+                            // Register 0x1E is read for this item only on ONSEMI parts. Other
+                            // vendors throw instead of reading it.
+                            if(HecetaInfo.TheHecetaVendor == HecetaInfo.HecetaVendor.ONSEMI)
+                            {
+                                sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                                    0x1E, hwResponse, exceptionContext)); 
+                            }
+                            else
+                            {
+                                throw new Exception(IdOfItem + " is not handled for non-OnSemi Heceta parts");
+                            }
+                            break;
+                    // This reads the same register as VOLTAGE_USAGE_15.
+                    case ItemId.VOLTAGE_USAGE_19:
+                            sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                                0x20, hwResponse, exceptionContext));
+                            break;
+                    default:
+                            throw new Exception("Unhandled ItemId: " + IdOfItem);
+                }
+            }
+            else
+            {
+                throw new Exception("Unhandled ItemId: " + IdOfItem);
+            }
+
+            return sizzle;
+        }
+
+        public override T GetValueFromData(object hardwareData)
+        {
+            throw new Exception("GetValueFromData() must be overridden");
+        }
+
+        public override object Clone()
+        {
+            throw new Exception("Clone() must be overridden");
+        }
+    }
+}

@@ -1,0 +1,378 @@
+using System;
+
+using PerfTuneLog;
+
+
+namespace Intel.PerfTune.CommonDefs
+{
+    /// <summary>
+    /// ItemId: this MUST be a unique number across ALL Setting, Derived, & Monitoring items!
+    /// </summary>
+    public enum ItemId
+    {
+        #region RESERVED_ITEM_DEPENDENCY_UNKNOWN
+        /// <summary>
+        /// Zero is kept out of every range so an unset or defaulted ItemId never matches a real
+        /// setting, derived or monitor item.
+        /// </summary>
+        RESERVED_ITEM_DEPENDENCY_UNKNOWN = 0,
+        #endregion required
+
+        #region RESERVED_ITEM_RANGES_BEGIN
+        /// <summary>
+        /// Ranges are chained: each block's START is the previous block's END + 1 and its first
+        /// member aliases that START. If a member is added after a block's last item without moving
+        /// the END alias, it takes the next block's START value and the ids are no longer unique.
+        /// </summary>
+        RESERVED_ITEM_START = 1,
+
+        #region RESERVED_ITEM_TUNE
+        RESERVED_ITEM_TUNE_START = RESERVED_ITEM_START,
+
+        // Bus Clocks
+        MAX_NON_TURBO_RATIO = RESERVED_ITEM_TUNE_START,
+        HOST_CLOCK_FREQUENCY,
+        REFERENCE_FREQUENCY,
+        PCIE_FREQUENCY,
+        PCI_FREQUENCY,
+        MEMORY_FREQUENCY,
+
+        // Turbo Mode
+        TURBO_MODE_ENABLE,
+        TURBO_MODE_CURRENT_MAX, // The current limit that will not take APO into account. This is the normal current limit in the BIOS.
+        TURBO_MODE_POWER_MAX, // The power limit of Turbo mode. This value is the power limit before APO is taken into account.
+        TURBO_MODE_CURRENT_LIMITER,
+        TURBO_MODE_ONE_CORE_MAX_RATIO,
+        TURBO_MODE_TWO_CORE_MAX_RATIO,
+        TURBO_MODE_THREE_CORE_MAX_RATIO,
+        TURBO_MODE_FOUR_CORE_MAX_RATIO,
+        TURBO_MODE_FIVE_CORE_MAX_RATIO,
+        TURBO_MODE_SIX_CORE_MAX_RATIO,
+
+        // PLL Switch
+        PLL_SWITCH,
+
+        // Intel Speed Step Enable
+        EIST_ENABLE,
+
+        // Ratios
+        MEMORY_MULTIPLIER,
+        QPI_MULTIPLIER,
+        UNCORE_MULTIPLIER,
+
+        // Memory Timing
+        TCL,
+        TRCD,
+        TRP,
+        TRAS,
+        MEM_COMMANDS_PER_CLOCK,
+        TWR,
+        STATIC_TRD,
+        TRFC,
+        TRRD,
+        TWTR,
+        TRTP,
+        TFAW,
+        TRC,
+
+        // Voltage
+        RESERVED_ITEM_VOLTAGE_START,
+        CPU_VOLTAGE = RESERVED_ITEM_VOLTAGE_START,
+        FSB_VOLTAGE,
+        MEMORY_VOLTAGE,
+        MCH_VOLTAGE,
+        ICH_VOLTAGE,
+        IOH_VOLTAGE,
+        UNCORE_VOLTAGE,
+        QPI_VOLTAGE,
+        PCH_VOLTAGE,
+        /// <summary>
+        /// This END must move whenever a voltage item is appended, or the new item falls outside
+        /// the voltage range.
+        /// </summary>
+        RESERVED_ITEM_VOLTAGE_END = PCH_VOLTAGE,
+        
+        // Settings Thermal Mode Setting
+        THERMAL_MODE,
+      
+        /// <summary>
+        /// The fan controller block starts at this value + 1, so a setting added after THERMAL_MODE
+        /// must also move this alias.
+        /// </summary>
+        RESERVED_ITEM_TUNE_END = THERMAL_MODE, // THIS SHOULD BE THE LAST SETTING ITEM!
+
+        #endregion RESERVED_ITEM_TUNE
+
+        #region RESERVED_ITEM_FANCONTROLLER
+        /// <summary>
+        /// Each fan block has eight ids, one per controller 00 to 07: manual 45..52, min 53..60,
+        /// max 61..68, off mode 69..76. The controller index is (id - block START).
+        /// </summary>
+        RESERVED_ITEM_FANCONTROLLER_START = RESERVED_ITEM_TUNE_END + 1,
+        
+        // Manual Setting
+        RESERVED_ITEM_FANCONTROLLER_MANUAL_START = RESERVED_ITEM_FANCONTROLLER_START,
+        FANCONTROLLER_00_DC_MANUAL = RESERVED_ITEM_FANCONTROLLER_MANUAL_START,
+        FANCONTROLLER_01_DC_MANUAL,
+        FANCONTROLLER_02_DC_MANUAL,
+        FANCONTROLLER_03_DC_MANUAL,
+        FANCONTROLLER_04_DC_MANUAL,
+        FANCONTROLLER_05_DC_MANUAL,
+        FANCONTROLLER_06_DC_MANUAL,
+        FANCONTROLLER_07_DC_MANUAL,
+       
+        RESERVED_ITEM_FANCONTROLLER_MANUAL_END = FANCONTROLLER_07_DC_MANUAL,
+        
+        // Minimum Setting
+        RESERVED_ITEM_FANCONTROLLER_DC_MIN_START = RESERVED_ITEM_FANCONTROLLER_MANUAL_END + 1, 
+        FANCONTROLLER_00_DC_MIN = RESERVED_ITEM_FANCONTROLLER_DC_MIN_START,
+        FANCONTROLLER_01_DC_MIN,
+        FANCONTROLLER_02_DC_MIN,
+        FANCONTROLLER_03_DC_MIN,
+        FANCONTROLLER_04_DC_MIN,
+        FANCONTROLLER_05_DC_MIN,
+        FANCONTROLLER_06_DC_MIN,
+        FANCONTROLLER_07_DC_MIN,       
+        
+        RESERVED_ITEM_FANCONTROLLER_DC_MIN_END = FANCONTROLLER_07_DC_MIN,
+       
+        // Maximum Setting
+        RESERVED_ITEM_FANCONTROLLER_DC_MAX_START = RESERVED_ITEM_FANCONTROLLER_DC_MIN_END + 1, 
+        FANCONTROLLER_00_DC_MAX = RESERVED_ITEM_FANCONTROLLER_DC_MAX_START,
+        FANCONTROLLER_01_DC_MAX,
+        FANCONTROLLER_02_DC_MAX,
+        FANCONTROLLER_03_DC_MAX,
+        FANCONTROLLER_04_DC_MAX,
+        FANCONTROLLER_05_DC_MAX,
+        FANCONTROLLER_06_DC_MAX,
+        FANCONTROLLER_07_DC_MAX,
+
+        RESERVED_ITEM_FANCONTROLLER_DC_MAX_END = FANCONTROLLER_07_DC_MAX,
+
+        // Off Mode
+        RESERVED_ITEM_FANCONTROLLER_OFFMODE_START = RESERVED_ITEM_FANCONTROLLER_DC_MAX_END + 1,
+        FANCONTROLLER_00_OFFMODE = RESERVED_ITEM_FANCONTROLLER_OFFMODE_START,
+        FANCONTROLLER_01_OFFMODE,
+        FANCONTROLLER_02_OFFMODE,
+        FANCONTROLLER_03_OFFMODE,
+        FANCONTROLLER_04_OFFMODE,
+        FANCONTROLLER_05_OFFMODE,
+        FANCONTROLLER_06_OFFMODE,
+        FANCONTROLLER_07_OFFMODE,
+
+        RESERVED_ITEM_FANCONTROLLER_OFFMODE_END = FANCONTROLLER_07_OFFMODE,
+
+        RESERVED_ITEM_FANCONTROLLER_END = RESERVED_ITEM_FANCONTROLLER_OFFMODE_END, // THIS SHOULD BE THE LAST FANCONTROLLER ITEM!
+
+        #endregion RESERVED_ITEM_FANCONTROLLER
+
+        #region RESERVED_ITEM_TEMP
+        /// <summary>
+        /// Each temperature policy block lists the same 17 sensors in the same order (ALLON 77..93,
+        /// HCTA min 94..110, HCTA range 111..127), so a sensor's offset from its block START is the
+        /// same in every block.
+        /// </summary>
+        RESERVED_ITEM_TEMP_START = RESERVED_ITEM_FANCONTROLLER_END + 1,
+        
+        // ALL-ON Policy
+        RESERVED_ITEM_TEMP_ALLON_START = RESERVED_ITEM_TEMP_START,
+        TEMP_UNKNOWN_OTHER_ALLON = RESERVED_ITEM_TEMP_ALLON_START,
+        TEMP_CPU_CORE_ALLON,
+        TEMP_CPU_DIE_ALLON,
+        TEMP_ICH_ALLON,
+        TEMP_MCH_ALLON,
+        TEMP_VR_ALLON,
+        TEMP_MEM_ALLON,
+        TEMP_MOBO_AMBIENT_ALLON,
+        TEMP_SYS_AMBIENT_ALLON,
+        TEMP_CPU_INLET_ALLON,
+        TEMP_SYS_INLET_ALLON,
+        TEMP_SYS_OUTLET_ALLON,
+        TEMP_PSU_ALLON,
+        TEMP_PSU_INLET_ALLON,
+        TEMP_PSU_OUTLET_ALLON,
+        TEMP_HDD_ALLON,
+        TEMP_GPU_ALLON,
+
+        RESERVED_ITEM_TEMP_ALLON_END = TEMP_GPU_ALLON,
+
+        // HCTA Policy
+        RESERVED_ITEM_TEMP_HCTA_START = RESERVED_ITEM_TEMP_ALLON_END + 1,
+
+        // HCTA Min
+        RESERVED_ITEM_TEMP_HCTA_MIN_START = RESERVED_ITEM_TEMP_HCTA_START,
+        TEMP_UNKNOWN_OTHER_HCTA_MIN = RESERVED_ITEM_TEMP_HCTA_MIN_START,
+        TEMP_CPU_CORE_HCTA_MIN,
+        TEMP_CPU_DIE_HCTA_MIN,
+        TEMP_ICH_HCTA_MIN,
+        TEMP_MCH_HCTA_MIN,
+        TEMP_VR_HCTA_MIN,
+        TEMP_MEM_HCTA_MIN,
+        TEMP_MOBO_AMBIENT_HCTA_MIN,
+        TEMP_SYS_AMBIENT_HCTA_MIN,
+        TEMP_CPU_INLET_HCTA_MIN,
+        TEMP_SYS_INLET_HCTA_MIN,
+        TEMP_SYS_OUTLET_HCTA_MIN,
+        TEMP_PSU_HCTA_MIN,
+        TEMP_PSU_INLET_HCTA_MIN,
+        TEMP_PSU_OUTLET_HCTA_MIN,
+        TEMP_HDD_HCTA_MIN,
+        TEMP_GPU_HCTA_MIN,
+
+        RESERVED_ITEM_TEMP_HCTA_MIN_END = TEMP_GPU_HCTA_MIN,
+
+        // HCTA Range
+        RESERVED_ITEM_TEMP_HCTA_RANGE_START = RESERVED_ITEM_TEMP_HCTA_MIN_END + 1, 
+        TEMP_UNKNOWN_OTHER_HCTA_RANGE = RESERVED_ITEM_TEMP_HCTA_RANGE_START,
+        TEMP_CPU_CORE_HCTA_RANGE,
+        TEMP_CPU_DIE_HCTA_RANGE,
+        TEMP_ICH_HCTA_RANGE,
+        TEMP_MCH_HCTA_RANGE,
+        TEMP_VR_HCTA_RANGE,
+        TEMP_MEM_HCTA_RANGE,
+        TEMP_MOBO_AMBIENT_HCTA_RANGE,
+        TEMP_SYS_AMBIENT_HCTA_RANGE,
+        TEMP_CPU_INLET_HCTA_RANGE,
+        TEMP_SYS_INLET_HCTA_RANGE,
+        TEMP_SYS_OUTLET_HCTA_RANGE,
+        TEMP_PSU_HCTA_RANGE,
+        TEMP_PSU_INLET_HCTA_RANGE,
+        TEMP_PSU_OUTLET_HCTA_RANGE,
+        TEMP_HDD_HCTA_RANGE,
+        TEMP_GPU_HCTA_RANGE,
+
+        RESERVED_ITEM_TEMP_HCTA_RANGE_END = TEMP_GPU_HCTA_RANGE,
+
+        RESERVED_ITEM_TEMP_HCTA_END = RESERVED_ITEM_TEMP_HCTA_RANGE_END, // THIS SHOULD BE THE LAST HCTA ITEM!
+
+        RESERVED_ITEM_TEMP_END = RESERVED_ITEM_TEMP_HCTA_END, // THIS SHOULD BE THE LAST TEMP ITEM!
+
+        #endregion RESERVED_ITEM_TEMP
+
+        /// <summary>
+        /// Derived ids start right after this. Anything that treats ids &lt;= RESERVED_ITEM_END as
+        /// settings depends on this alias tracking the last temperature item.
+        /// </summary>
+        RESERVED_ITEM_END = RESERVED_ITEM_TEMP_END, // *************** THIS SHOULD BE THE LAST RESERVED ITEM UNDER SETTINGS! ********************
+        #endregion RESERVED_ITEM_RANGES_END
+
+        #region RESERVED_DERIVED_LIST
+        RESERVED_DERIVED_START = RESERVED_ITEM_END + 1,
+
+        /// <summary>
+        /// Derived ids run 128..135.
+        /// </summary>
+        CPU_SPEED_MONITOR = RESERVED_DERIVED_START,
+        SYSTEM_BUS_SPEED_MONITOR,
+        NON_TURBO_SPEED_MONITOR,
+        MAX_TURBO_SPEED_MONITOR,
+        MEMORY_FREQUENCY_MONITOR,
+        QPI_FREQUENCY_MONITOR,
+        PCI_FREQUENCY_MONITOR,
+        UNCORE_SPEED_MONITOR,
+
+        RESERVED_DERIVED_END = UNCORE_SPEED_MONITOR, // THIS SHOULD BE THE LAST DERIVED ITEM!
+
+        #endregion RESERVED_DERIVED_LIST
+
+        #region RESERVED_MONITOR_LIST
+        RESERVED_MONITOR_START = RESERVED_DERIVED_END + 1,
+
+        #region RESERVED_MONITOR_FAN_SPEED
+        /// <summary>
+        /// Monitor ids start at 136. Fan monitors run 136..149, temperature monitors 150..184 and
+        /// voltage monitors 185..204.
+        /// </summary>
+        RESERVED_MONITOR_FAN_SPEED_START = RESERVED_MONITOR_START,
+        UNKNOWN_OTHER_FAN_SPEED_MONITOR = RESERVED_MONITOR_FAN_SPEED_START,
+        CPU_FAN_SPEED_MONITOR,
+        CPU_AND_SYSTEM_FAN_SPEED_MONITOR,
+        MCH_FAN_SPEED_MONITOR,
+        VR_FAN_SPEED_MONITOR,
+        CHASSIS_COOLING_FAN_SPEED_MONITOR,
+        CHASSIS_INLET_FAN_SPEED_MONITOR,
+        CHASSIS_OUTLET_FAN_SPEED_MONITOR,
+        PSU_FAN_SPEED_MONITOR,
+        PSU_INLET_FAN_SPEED_MONITOR,
+        PSU_OUTLET_FAN_SPEED_MONITOR,
+        HARD_DRIVE_SPEED_MONITOR,
+        GPU_FAN_SPEED_MONITOR,
+        AUX_FAN_SPEED_MONITOR,
+        RESERVED_MONITOR_FAN_SPEED_END = AUX_FAN_SPEED_MONITOR,
+        #endregion RESERVED_MONITOR_FAN_SPEED
+
+        #region RESERVED_MONITOR_TEMPERATURE
+        RESERVED_MONITOR_TEMPERATURE_START = RESERVED_MONITOR_FAN_SPEED_END + 1,
+        /// <summary>
+        /// The first 17 temperature monitors follow the same sensor order as the TEMP_*_ALLON
+        /// settings.
+        /// </summary>
+        UNKNOWN_OTHER_TEMPERATURE_MONITOR = RESERVED_MONITOR_TEMPERATURE_START,
+        CPU_CORE_TEMPERATURE_MONITOR,
+        CPU_DIE_TEMPERATURE_MONITOR,
+        ICH_TEMPERATURE_MONITOR,
+        MCH_TEMPERATURE_MONITOR,
+        VR_TEMPERATURE_MONITOR,
+        MEM_TEMPERATURE_MONITOR,
+        MOBO_AMBIENT_TEMPERATURE_MONITOR,
+        SYS_AMBIENT_TEMPERATURE_MONITOR,
+        CPU_INLET_TEMPERATURE_MONITOR,
+        SYS_INLET_TEMPERATURE_MONITOR,
+        SYS_OUTLET_TEMPERATURE_MONITOR,
+        PSU_TEMPERATURE_MONITOR,
+        PSU_INLET_TEMPERATURE_MONITOR,
+        PSU_OUTLET_TEMPERATURE_MONITOR,
+        HDD_TEMPERATURE_MONITOR,
+        GPU_TEMPERATURE_MONITOR,
+        SKIN_TEMPERATURE_MONITOR,
+        OPTICAL_DISKDRIVE_TEMPERATURE_MONITOR,
+        PCMCIA_SLOT_TEMPERATURE_MONITOR,
+        PCH_TEMPERATURE_MONITOR,
+        BATTERY_TEMPERATURE_MONITOR,
+        CPU_CORE2_TEMPERATURE_MONITOR,
+        CPU_CORE3_TEMPERATURE_MONITOR,
+        CPU_CORE4_TEMPERATURE_MONITOR,
+        MEM2_TEMPERATURE_MONITOR,
+        MEM3_TEMPERATURE_MONITOR,
+        MEM4_TEMPERATURE_MONITOR,
+        MEM5_TEMPERATURE_MONITOR,
+        MEM6_TEMPERATURE_MONITOR,
+        MEM7_TEMPERATURE_MONITOR,
+        MEM8_TEMPERATURE_MONITOR,
+        SYS_AMBIENT2_TEMPERATURE_MONITOR,
+        SYS_AMBIENT3_TEMPERATURE_MONITOR,
+        SYS_AMBIENT4_TEMPERATURE_MONITOR,
+        RESERVED_MONITOR_TEMPERATURE_END = SYS_AMBIENT4_TEMPERATURE_MONITOR,
+        #endregion RESERVED_MONITOR_TEMPERATURE
+
+        #region RESERVED_MONITOR_VOLTAGE
+        RESERVED_MONITOR_VOLT_START = RESERVED_MONITOR_TEMPERATURE_END + 1,
+        UNKNOWN_OTHER_VOLT_RAIL_MONITOR = RESERVED_MONITOR_VOLT_START,
+        POS_12_VOLT_RAIL_MONITOR,
+        NEG_12_VOLT_RAIL_MONITOR,
+        POS_5_VOLT_RAIL_MONITOR,
+        POS_5_VOLT_BACKUP_RAIL_MONITOR,
+        NEG_5_VOLT_RAIL_MONITOR,
+        POS_3_3_VOLT_RAIL_MONITOR,
+        POS_2_5_VOLT_RAIL_MONITOR,
+        POS_1_5_VOLT_RAIL_MONITOR,
+        PROC1_VOLTAGE_MONITOR,
+        PROC2_VOLTAGE_MONITOR,
+        PROC3_VOLTAGE_MONITOR,
+        PROC4_VOLTAGE_MONITOR,
+        PSU_INPUT_VOLTAGE_MONITOR,
+        MCH_VOLTAGE_MONITOR,
+        STANDBY3_3_VOLTAGE_MONITOR,
+        MEMORY_VOLTAGE_MONITOR,
+        UNCORE_VOLTAGE_MONITOR,
+        IOH_VOLTAGE_MONITOR,
+        PCH_VOLTAGE_MONITOR,
+        RESERVED_MONITOR_VOLT_END = PCH_VOLTAGE_MONITOR,
+        #endregion RESERVED_MONITOR_VOLTAGE
+
+        RESERVED_MONITOR_END = RESERVED_MONITOR_VOLT_END, // THIS SHOULD BE THE LAST MONITOR ITEM!
+
+        #endregion RESERVED_MONITOR_LIST
+
+    }
+}

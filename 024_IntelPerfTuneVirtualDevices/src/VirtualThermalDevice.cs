@@ -1,0 +1,69 @@
+using Intel.PerfTune.CommonDefs;
+using Intel.PerfTune.HardwareAbstraction;
+using Intel.PerfTune.VirtualDevices.Properties;
+using Intel.Utilities;
+using ItemId = Intel.PerfTune.CommonDefs.ItemId;
+using Microsoft.Win32;
+
+namespace Intel.PerfTune.VirtualDevices
+{
+    /// <summary>
+    /// VirtualThermalDevice Class
+    /// </summary>
+    internal class VirtualThermalDevice : DefaultVirtualDeviceImpl
+    {
+         #region Constructors
+
+        /// <summary>
+        /// VirtualThermalDevice constructor.
+        /// </summary>
+        public VirtualThermalDevice(HardwareCommandProcessor hwCommandProcessor, VirtualDeviceCommandProcessor vdCommandProcessor)
+            : base(hwCommandProcessor, vdCommandProcessor)
+        {
+            // One handler set covers every thermal item; which reader runs depends on the item's
+            // data type.
+            OverrideHandlers ovHandlers;
+
+            ovHandlers = new OverrideHandlers();
+
+            //Add Override handlers for monitored items
+            ovHandlers.GetItemDataFloat = m_DeviceDetection.GetThermalFloat;
+            ovHandlers.GetItemDataUShort = m_DeviceDetection.GetThermalDataFanSpeed;
+            ovHandlers.GetItemDataBool = m_DeviceDetection.GetThermalBool;
+            ovHandlers.GetItemDataTcm = m_DeviceDetection.GetThermalTcm;
+
+
+            //45-76
+            for (ItemId id = ItemId.SENSOR_INLET_TEMPERATURE_AT_CPU; id <= ItemId.PSYS_ABSOLUTE_MAX_POWER; id++)
+                m_Overrides.Add(id, ovHandlers);
+
+            //77-127
+            for (ItemId id = ItemId.POWER_RANGE_TURBO; id <= ItemId.H264_AVC_COUNT; id++)
+                m_Overrides.Add(id, ovHandlers);
+
+            //44
+            m_Overrides.Add(ItemId.THERMAL_CONTROL_MODE, ovHandlers);
+
+            //136-149
+            for (ItemId id = ItemId.PCH_FAN_DUTY_CYCLE_MIN; id <= ItemId.PCH_TEMPERATURE_LIMIT; id++)
+                m_Overrides.Add(id, ovHandlers);
+            
+            //150-184
+            for (ItemId id = ItemId.PKG_WAKE_RESIDENCY; id <= ItemId.THREAD_COUNT; id++)
+                m_Overrides.Add(id, ovHandlers);
+
+            // Called after all items are registered so every one is initialized.
+            _DefaultInit(true, false, false);
+        }
+
+        /// <summary>
+        /// InitializeDerivedItems override : here to enable correct testing, this one should be empty.
+        /// </summary>
+        public override void InitializeDerivedItems()
+        {
+            
+        }//InitializeDerivedItems
+
+        #endregion Constructors
+    }//VirtualThermalDevice class
+}//Intel.PerfTune.VirtualDevices namespace
