@@ -52,7 +52,7 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (InvalidOperationException ex)
             {
-				LoggingManager.Post(AlertType.Warn, "No primary mouse button pressed", ex);
+				LoggingManager.Post(AlertType.Warning, "No primary mouse button pressed", ex);
             }
 
         }

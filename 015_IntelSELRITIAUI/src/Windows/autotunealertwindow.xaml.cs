@@ -24,7 +24,7 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (InvalidOperationException ex)
             {
-                LoggingManager.Post(AlertType.EXCEPTION, "None primary mouse button pressed", ex);
+                LoggingManager.Post(AlertType.Exception, "None primary mouse button pressed", ex);
             }
         }
 

@@ -42,7 +42,7 @@ namespace Intel.SELRITIA.UI.Windows
         /// is no tuning manager, no status, or a status other than SUCCESS or FAILED.
         /// </summary>
         private void AutoTuneSummaryWindow_Loaded(object sender, RoutedEventArgs e) {
-            LoggingManager.Post(AlertType.INFORMATION, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", "Get auto tuning manager.");
+            LoggingManager.Post(AlertType.Information, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", "Get auto tuning manager.");
 
             //Load or retrieve global static TuningManager component
             _AutoTuningManager = TryFindResource("observableTuning") as Tuning.IAutoTuneManager;
@@ -51,7 +51,7 @@ namespace Intel.SELRITIA.UI.Windows
             // window closes.
             if (_AutoTuningManager == null)
             {
-                LoggingManager.Post(AlertType.ERROR, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", "Issue with TuningManager or missing scripts.");
+                LoggingManager.Post(AlertType.Error, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", "Issue with TuningManager or missing scripts.");
                 var objErrorWindow = new ErrorWindow("Auto Tune", "Error connecting to the Auto Tune interface");
                 objErrorWindow.ShowDialog();
                 Close();
@@ -64,7 +64,7 @@ namespace Intel.SELRITIA.UI.Windows
               // FAILED get past this check.
               if (_AutoTuneStatus == null || (_AutoTuneStatus.AutoTuneStatusEnum != AutoTuneStatusEnum.SUCCESS && AutoTuneStatusEnum.FAILED != _AutoTuneStatus.AutoTuneStatusEnum))
               {
-                  LoggingManager.Post(AlertType.INFORMATION,
+                  LoggingManager.Post(AlertType.Information,
                                       "Auto Tune Summary",
                                       "Auto Tune Summary window opened without a valid auto tuning state or auto tune status is not successful. Closing the summary window...");
                   Close();
@@ -92,7 +92,7 @@ namespace Intel.SELRITIA.UI.Windows
                   var autoTuneDictionary = GetAutoTuneSummaryItems();
 
                   if (autoTuneDictionary == null) {
-                      LoggingManager.Post(AlertType.ERROR, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", "Issue with getting knobs from TuningManager.");
+                      LoggingManager.Post(AlertType.Error, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", "Issue with getting knobs from TuningManager.");
                       var objErrorWindow = new ErrorWindow("Auto Tune", "Error connecting to the Auto Tune interface");
                       objErrorWindow.ShowDialog();
                       Close();
@@ -105,7 +105,7 @@ namespace Intel.SELRITIA.UI.Windows
                   {
                       // for each knob category, add a header label, each knob in that category and then an empty label for spacing
 
-                      LoggingManager.Post(AlertType.INFORMATION, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", String.Format("Adding {0} Label", summaryDictionaryItem));
+                      LoggingManager.Post(AlertType.Information, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", String.Format("Adding {0} Label", summaryDictionaryItem));
 
                       var knobGroupLabel = new Label();
                       knobGroupLabel.Content = summaryDictionaryItem.Key;
@@ -118,11 +118,11 @@ namespace Intel.SELRITIA.UI.Windows
                           // logged instead of shown, so a section can end up as a header with no
                           // rows.
                           if(!string.IsNullOrEmpty(summaryItem.ActiveValue)) {
-                                LoggingManager.Post(AlertType.INFORMATION, "CreateResultsGrid", "Adding " + summaryItem.Description);
+                                LoggingManager.Post(AlertType.Information, "CreateResultsGrid", "Adding " + summaryItem.Description);
                                 objResultsGrid = new AutoTuningResultsGrid(summaryItem.Description, summaryItem.DefaultValue, summaryItem.OriginalValue, summaryItem.ActiveValue, summaryItem.IsSubItem);
                                 spAutoTune.Children.Add(objResultsGrid);
                           } else {
-                              LoggingManager.Post(AlertType.INFORMATION, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", String.Format("Monitor {0} is null", summaryItem.MonitorName));
+                              LoggingManager.Post(AlertType.Information, "AutoTuneSummaryWindow.AutoTuneSummaryWindow_Loaded", String.Format("Monitor {0} is null", summaryItem.MonitorName));
                           }
                         }
                       );
@@ -132,7 +132,7 @@ namespace Intel.SELRITIA.UI.Windows
               }
               catch (Exception ex)
               {
-                  LoggingManager.Post(AlertType.EXCEPTION, "Exception during auto tuning logging", ex);
+                  LoggingManager.Post(AlertType.Exception, "Exception during auto tuning logging", ex);
               }
         }
 
@@ -148,7 +148,7 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (InvalidOperationException ex)
             {
-                LoggingManager.Post(AlertType.INFORMATION, "None primary mouse button pressed", ex);
+                LoggingManager.Post(AlertType.Information, "None primary mouse button pressed", ex);
             }
         }
 
@@ -164,7 +164,7 @@ namespace Intel.SELRITIA.UI.Windows
                 return;
             }
 
-            LoggingManager.Post(AlertType.INFORMATION, "InitializeStreamWriter", "stream writer initialized at start.");
+            LoggingManager.Post(AlertType.Information, "InitializeStreamWriter", "stream writer initialized at start.");
             var autotuneSessionDateTime = _AutoTuneStatus.SessionStartedDateTime;
 
             var fileDescriptor = new StringBuilder();
@@ -173,13 +173,13 @@ namespace Intel.SELRITIA.UI.Windows
             // The logs folder under the application base directory must already exist, or the
             // FileStream constructor throws here, outside the try block.
             var objFilenamePath = AppDomain.CurrentDomain.BaseDirectory + @"logs\" + fileDescriptor;
-            LoggingManager.Post(AlertType.INFORMATION, "Auto tune log directory", objFilenamePath);
+            LoggingManager.Post(AlertType.Information, "Auto tune log directory", objFilenamePath);
             // Appending keeps earlier summaries of the same session in the file.
             var fileMode = File.Exists(objFilenamePath) ? FileMode.Append : FileMode.Create;
             // FileShare.None locks the file while writing, and WriteThrough skips OS write
             // caching.
             StreamWriter sw = new StreamWriter(new FileStream(objFilenamePath, fileMode, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough));
-            LoggingManager.Post(AlertType.INFORMATION, "InitializeStreamWriter", "stream writer initialized at end.");
+            LoggingManager.Post(AlertType.Information, "InitializeStreamWriter", "stream writer initialized at end.");
             try
             {
                 if (sw != null)
@@ -198,7 +198,7 @@ namespace Intel.SELRITIA.UI.Windows
                     var autoTuneDictionary = GetAutoTuneSummaryItems();
 
                     if (autoTuneDictionary == null) {
-                        LoggingManager.Post(AlertType.ERROR, "AutoTuneSummaryWindow.BuildAutoTuneLogs", "Issue with getting knobs from TuningManager.");
+                        LoggingManager.Post(AlertType.Error, "AutoTuneSummaryWindow.BuildAutoTuneLogs", "Issue with getting knobs from TuningManager.");
                         // This early return leaves the writer open, and the file keeps its
                         // FileShare.None lock until the writer is finalized.
                         return;
@@ -209,7 +209,7 @@ namespace Intel.SELRITIA.UI.Windows
                         // for each autotuning category, print header and each knob in that category
 
                         sw.WriteLine(summaryDictionaryItem.Key);
-                        LoggingManager.Post(AlertType.INFORMATION, "AutoTuneSummaryWindow.BuildAutoTuneLogs", String.Format("Adding {0} Label", summaryDictionaryItem));
+                        LoggingManager.Post(AlertType.Information, "AutoTuneSummaryWindow.BuildAutoTuneLogs", String.Format("Adding {0} Label", summaryDictionaryItem));
 
                         summaryDictionaryItem.Value.ToList().ForEach(summaryItem =>
                         {
@@ -217,7 +217,7 @@ namespace Intel.SELRITIA.UI.Windows
                                 sw.WriteLine(String.Format("  {0,-34} {1,-10} {2,-10} {3}", summaryItem.Description, summaryItem.DefaultValue, summaryItem.OriginalValue, summaryItem.ActiveValue));
                             }
                             else {
-                                LoggingManager.Post(AlertType.INFORMATION, "AutoTuneSummaryWindow.BuildAutoTuneLogs", String.Format("Monitor {0} is null", summaryItem.MonitorName));
+                                LoggingManager.Post(AlertType.Information, "AutoTuneSummaryWindow.BuildAutoTuneLogs", String.Format("Monitor {0} is null", summaryItem.MonitorName));
                             }
                         }
                         );
@@ -228,7 +228,7 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (Exception ex)
             {
-                LoggingManager.Post(AlertType.EXCEPTION, "Exception during BuildAutoTuneLogs", ex);
+                LoggingManager.Post(AlertType.Exception, "Exception during BuildAutoTuneLogs", ex);
             }
         }
 
@@ -242,7 +242,7 @@ namespace Intel.SELRITIA.UI.Windows
             // Alt+F4 only logs here; the window still closes, and Closing removes the shortcut.
             if (objEventArgs.SystemKey == Key.F4 && Keyboard.Modifiers == ModifierKeys.Alt)
             {
-                LoggingManager.Post(AlertType.INFORMATION, "AutoTuneSummaryWindow_KeyDown", "Removing auto tuning restarting shortcut");
+                LoggingManager.Post(AlertType.Information, "AutoTuneSummaryWindow_KeyDown", "Removing auto tuning restarting shortcut");
             }
         }
 
@@ -340,7 +340,7 @@ namespace Intel.SELRITIA.UI.Windows
                                 }
                                 catch(Exception e) {
                                     LoggingManager.Post(
-                                        AlertType.EXCEPTION,
+                                        AlertType.Exception,
                                         "Could not convert the value to boolean",
                                         string.Format(
                                               "From Default Value: {0}, Active Value : {1} pre tune value: {2} \r\n Exception Details:\r\n{3}"

@@ -1,6 +1,5 @@
 using System;
 
-using PerfTuneLog;
 
 
 namespace Intel.PerfTune.CommonDefs

@@ -1,4 +1,3 @@
-using PerfTuneLog;
 
 
 namespace Intel.PerfTune.CommonDefs

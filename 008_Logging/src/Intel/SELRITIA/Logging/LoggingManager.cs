@@ -2,7 +2,9 @@ using System;
 
 namespace Intel.SELRITIA.Logging
 {
-    public enum AlertType { Debug, Info, Error, FatalError, Warning, OneButtonPrompt, TwoButtonPrompt };
+    public enum AlertType { Debug, Info, Error, FatalError, Warning, OneButtonPrompt, TwoButtonPrompt,
+        Information, Verbose, Exception, Critical, Special, ExceptionCritical, Alert, EventSniffer,
+        Medium, High, Low, Tracking, Broadcast, Issue, ScheduledDebug };
     
     /// <summary>
     /// Defines a LoggingManager class which acts as the main logging class
@@ -51,15 +53,32 @@ namespace Intel.SELRITIA.Logging
                     // Error and FatalError both log at error level, never at fatal.
                     case AlertType.Error:
                     case AlertType.FatalError:
+                    case AlertType.Exception:
+                    case AlertType.Issue:
+                    case AlertType.High:
                         LoggerProxy.LogErrorMessage(title, message);
                         break;
+                    case AlertType.Critical:
+                    case AlertType.ExceptionCritical:
+                        LoggerProxy.LogFatalMessage(title, message);
+                        break;
                     case AlertType.Warning:
+                    case AlertType.Alert:
+                    case AlertType.Medium:
                         LoggerProxy.LogWarningMessage(title, message);
                         break;
                     case AlertType.Debug:
+                    case AlertType.Verbose:
+                    case AlertType.ScheduledDebug:
+                    case AlertType.EventSniffer:
                         LoggerProxy.LogDebugMessage(title, message);
                         break;
                     case AlertType.Info:
+                    case AlertType.Information:
+                    case AlertType.Special:
+                    case AlertType.Low:
+                    case AlertType.Tracking:
+                    case AlertType.Broadcast:
                         LoggerProxy.LogInfoMessage(title, message);
                         break;
             }
