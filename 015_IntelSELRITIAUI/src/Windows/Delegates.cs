@@ -24,11 +24,6 @@ namespace Intel.SELRITIA.UI.Windows
     public delegate void MonitoringClose();
 
     /// <summary>
-    ///     The benchmarks close delegate.
-    /// </summary>
-    public delegate void BenchmarksClose();
-
-    /// <summary>
     ///     The system information close delegate.
     /// </summary>
     public delegate void SystemInformationClose();
