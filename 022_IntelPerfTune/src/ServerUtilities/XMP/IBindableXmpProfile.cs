@@ -5,7 +5,6 @@
  * Clone(bool) chooses whether a copy keeps those bindings.
  */
 using System;
-using Intel.PerfTune.Public;
 using Intel.GenericParameters.Input;
 
 namespace Intel.PerfTune.ServerUtilities.XMP
