@@ -519,13 +519,13 @@ namespace Intel.SELRITIA.Tuning
                 // AutoTuneCompletion without checking it for null.
                 switch (_ServiceReference.Tuning.AutoTuneCompletion.Status)
                 {
-                    case AutoTuneResultStatus.Success:
+                    case AutoTuneResultStatus.Succeeded:
                         inboundStatus = AutoTuneStatusEnum.Successful;
                         break;
-                    case AutoTuneResultStatus.Failure:
+                    case AutoTuneResultStatus.Failed:
                         inboundStatus = AutoTuneStatusEnum.Failed;
                         break;
-                    case AutoTuneResultStatus.Cancel:
+                    case AutoTuneResultStatus.Cancelled:
                         inboundStatus = AutoTuneStatusEnum.Canceled;
                         break;
                 }
