@@ -12,7 +12,6 @@ using System.IO;
 
 using Intel.SELRITIA.UI.Windows;
 using Intel.SELRITIA.UI.Windows.Palettes;
-using Intel.SELRITIA.UI.Maps;
 using Intel.SELRITIA.Monitoring;
 using Intel.SELRITIA.Adapters;
 using Intel.SELRITIA.Logging;
@@ -1386,7 +1385,7 @@ namespace Intel.SELRITIA
             // purpose between reboots.
             if ((srvInitErrors == Intel.SELRITIA.ServiceFactory.SrvInitErrors.InvalidSettings) && (!bifAutoTuning))
             {
-                TwoButtonMessage objRevertOptions = new TwoButtonMessage("Invalid settings crashed your system", "Back to last settings", "Revert to defaults", widthOfText: 110, enlargeWindowWidthInPixels: 340, enablePauseAction: true);
+                TwoButtonMessage objRevertOptions = new TwoButtonMessage("Invalid settings crashed your system", "Back to last settings", "Revert to defaults", 110, 340, true);
                 objRevertOptions.ShowDialog();
                 TuningManager tm = TuningManager.GetInstance();
 

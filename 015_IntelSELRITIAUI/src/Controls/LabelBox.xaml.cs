@@ -50,7 +50,7 @@ namespace Intel.SELRITIA.UI.Controls
             set { tblkText3.Content = value; }
         }
 
-        public Label Label
+        public System.Windows.Controls.Label Label
         {
             get
             {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Intel.SELRITIA.Utilities;
 using System.Collections.Generic;
-using Intel.SELRITIA.Resources;
 using Intel.SELRITIA.Logging;
 
 namespace Intel.SELRITIA.UI.Controls

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Intel.SELRITIA.Model.Tuning;
 using Intel.SELRITIA.Tuning;
 using Intel.SELRITIA.Utilities.Extensions;
 using Intel.SELRITIA.Logging;

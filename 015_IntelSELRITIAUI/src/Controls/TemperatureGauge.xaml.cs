@@ -6,7 +6,6 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using Intel.SELRITIA.Logging;
 using Intel.SELRITIA.Preferences;
-using Intel.SELRITIA.Resources;
 using Intel.SELRITIA.Utilities;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

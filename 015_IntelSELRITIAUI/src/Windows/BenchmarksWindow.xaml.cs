@@ -78,7 +78,7 @@ namespace Intel.SELRITIA.UI.Windows
                     }
                     else
                     {
-                        var objErrorWindow = new ErrorWindow(Resources.ErrorStart, Resources.ErrorStartingProgram);
+                        var objErrorWindow = new ErrorWindow(Properties.Resources.ErrorStart, Properties.Resources.ErrorStartingProgram);
                         objErrorWindow.Owner = this;
                         objErrorWindow.ShowDialog();
                     }
@@ -86,7 +86,7 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (Exception e)
             {
-                LoggingManager.Post(AlertType.Medium, Resources.Error, e);
+                LoggingManager.Post(AlertType.Medium, Properties.Resources.Error, e);
 
                 Exception newError = null;
                 {
@@ -104,7 +104,7 @@ namespace Intel.SELRITIA.UI.Windows
                     }
                 }
 
-                var objErrorWindow = new ErrorWindow(Resources.ErrorStartingProgram, newError);
+                var objErrorWindow = new ErrorWindow(Properties.Resources.ErrorStartingProgram, newError);
                 objErrorWindow.Owner = this;
                 objErrorWindow.ShowDialog();
             }
@@ -156,7 +156,7 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (Exception e)
             {
-                LoggingManager.Post(AlertType.Medium, Resources.Error, e);
+                LoggingManager.Post(AlertType.Medium, Properties.Resources.Error, e);
             }
         }
 
@@ -194,9 +194,9 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (Exception readError)
             {
-                LoggingManager.Post(AlertType.Medium, Resources.Error, readError);
+                LoggingManager.Post(AlertType.Medium, Properties.Resources.Error, readError);
 
-                var objErrorBox = new ErrorWindow(Resources.ErrorReadAccess, Resources.ErrorSystemRegistryRead);
+                var objErrorBox = new ErrorWindow(Properties.Resources.ErrorReadAccess, Properties.Resources.ErrorSystemRegistryRead);
                 objErrorBox.ShowDialog();
             }
         }
@@ -212,9 +212,9 @@ namespace Intel.SELRITIA.UI.Windows
             }
             catch (Exception e)
             {
-                LoggingManager.Post(AlertType.Medium, Resources.Error, e);
+                LoggingManager.Post(AlertType.Medium, Properties.Resources.Error, e);
 
-                var objErrorBox = new ErrorWindow(Resources.Error, Resources.ErrorTestwindowClose);
+                var objErrorBox = new ErrorWindow(Properties.Resources.Error, Properties.Resources.ErrorTestwindowClose);
                 objErrorBox.ShowDialog();
             }
         }

@@ -19,6 +19,11 @@ public enum ButtonState
     /// </summary>
     RightButtonClicked,
 
+    /// <summary>
+    /// OK is the left button of a two-button message.
+    /// </summary>
+    OK = LeftButtonClicked,
+
 }
 
 }

@@ -7,14 +7,10 @@ namespace Intel.SELRITIA.UI.Windows
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using CommonControls;
-    using Intel.SELRITIA.Core.Exceptions;
     using Intel.SELRITIA.Logging;
     using Intel.SELRITIA.Preferences;
     using Intel.SELRITIA.SystemInformation;
-    using Win32Api;
     using Controls;
-    using Intel.SELRITIA.UI.Help;
     using System.Windows.Media.Animation;
 
     #endregion Using Directives

@@ -11,6 +11,7 @@ using System.Text;
 using Intel.SELRITIA.Logging;
 using System.Windows.Controls.Primitives;
 using System.Linq;
+using Label = System.Windows.Controls.Label;
 
 namespace Intel.SELRITIA.UI.Windows
 {

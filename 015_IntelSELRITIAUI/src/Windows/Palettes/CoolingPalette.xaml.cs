@@ -28,7 +28,7 @@ namespace Intel.SELRITIA.UI.Windows.Palettes
             {
                 x_FanController02.KnobName = "FANCONTROLLER_02_DC_MANUAL";
                 x_FanController03.KnobName = "FANCONTROLLER_03_DC_MANUAL";
-                x_FanController04.KnobName = "FANCONTROLLER_03_DC_MANUAL";
+                x_FanController04.KnobName = "FANCONTROLLER_04_DC_MANUAL";
             }
 
             // The Checked handlers ignore events until Bind has set the initial radio state, so

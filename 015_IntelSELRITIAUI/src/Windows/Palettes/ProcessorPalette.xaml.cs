@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Intel.SELRITIA.UI.Controls;
-using Intel.SELRITIA.UIModel;
 using Intel.SELRITIA.Preferences;
 
 
