@@ -69,10 +69,10 @@ namespace Intel.PerfTune.Monitoring
                         IPlatformDetails pd = IoC.Resolve<IPlatformDetails>();
                         switch (pd.Chipset)
                         {
-                            case ChipsetType.Iop:
+                            case ChipsetType.TYLERSBURG:
                                 id = new MonitorID(ItemIdUtil.GetNonReservedName(idOfItem).Replace("MCH","IOH"));
                                 break;
-                            case ChipsetType.Pch:
+                            case ChipsetType.IBEX_PEAK:
                                 id = new MonitorID(ItemIdUtil.GetNonReservedName(idOfItem).Replace("MCH","PCH"));
                                 break;
                             default:

@@ -157,25 +157,25 @@ namespace Intel.PerfTune.DeviceData
                 }
 
                 // fill in float clock hashtable
-                m_FloatClockItems.Add(ItemId.ItemId_CPU_ClockFrequency, ClockImplementationType.ClockImplementationType_BCLK1);
-                m_FloatClockItems.Add(ItemId.ItemId_CPU_ClockFrequencyClk2, ClockImplementationType.ClockImplementationType_BCLK2);
+                m_FloatClockItems.Add(ItemId.HOST_CLOCK_FREQUENCY, ClockImplementationType.ClockImplementationType_BCLK1);
+                m_FloatClockItems.Add(ItemId.REFERENCE_FREQUENCY, ClockImplementationType.ClockImplementationType_BCLK2);
                 // These monitor items have no backing device. GetClockData serves them as derived
                 // monitors.
-                m_FloatClockMonitors.Add(ItemId.ItemId_CPU_ClockFrequencyMonitor0);
-                m_FloatClockMonitors.Add(ItemId.ItemId_CPU_ClockFrequencyMonitor1);
-                m_FloatClockMonitors.Add(ItemId.ItemId_CPU_ClockFrequencyMonitor2);
-                m_FloatClockMonitors.Add(ItemId.ItemId_CPU_ClockFrequencyMonitor3);
-                m_FloatClockMonitors.Add(ItemId.ItemId_CPU_ClockFrequencyMonitor4);
-                m_FloatClockMonitors.Add(ItemId.ItemId_CPU_ClockFrequencyMonitor5);
-                m_FloatClockMonitors.Add(ItemId.ItemId_CPU_ClockFrequencyMonitor6);
-                m_FloatClockItems.Add(ItemId.ItemId_Core_ClockFrequency, ClockImplementationType.ClockImplementationType_PCIE);
+                m_FloatClockMonitors.Add(ItemId.CPU_SPEED_MONITOR);
+                m_FloatClockMonitors.Add(ItemId.SYSTEM_BUS_SPEED_MONITOR);
+                m_FloatClockMonitors.Add(ItemId.MAX_TURBO_SPEED_MONITOR);
+                m_FloatClockMonitors.Add(ItemId.MEMORY_FREQUENCY_MONITOR);
+                m_FloatClockMonitors.Add(ItemId.QPI_FREQUENCY_MONITOR);
+                m_FloatClockMonitors.Add(ItemId.PCI_FREQUENCY_MONITOR);
+                m_FloatClockMonitors.Add(ItemId.UNCORE_SPEED_MONITOR);
+                m_FloatClockItems.Add(ItemId.PCIE_FREQUENCY, ClockImplementationType.ClockImplementationType_PCIE);
 
                 // fill in float voltage hashtable
-                m_FloatVoltageItems.Add(ItemId.ItemId_CPU_Vcc, VoltageImplementationType.VoltageImplementationType_VCC);
-                m_FloatVoltageItems.Add(ItemId.ItemId_CPU_VccP, VoltageImplementationType.VoltageImplementationType_VCCP);
-                m_FloatVoltageItems.Add(ItemId.ItemId_CPU_VccQPI, VoltageImplementationType.VoltageImplementationType_VCCQPI);
-                m_FloatVoltageItems.Add(ItemId.ItemId_CPU_VccSA, VoltageImplementationType.VoltageImplementationType_VCCSA);
-                m_FloatVoltageItems.Add(ItemId.ItemId_CPU_VccMem, VoltageImplementationType.VoltageImplementationType_VCCDDR);
+                m_FloatVoltageItems.Add(ItemId.CPU_VOLTAGE, VoltageImplementationType.VoltageImplementationType_VCC);
+                m_FloatVoltageItems.Add(ItemId.FSB_VOLTAGE, VoltageImplementationType.VoltageImplementationType_VCCP);
+                m_FloatVoltageItems.Add(ItemId.QPI_VOLTAGE, VoltageImplementationType.VoltageImplementationType_VCCQPI);
+                m_FloatVoltageItems.Add(ItemId.UNCORE_VOLTAGE, VoltageImplementationType.VoltageImplementationType_VCCSA);
+                m_FloatVoltageItems.Add(ItemId.MEMORY_VOLTAGE, VoltageImplementationType.VoltageImplementationType_VCCDDR);
                 m_FloatVoltageItems.Add(ItemId.ItemId_CPU_VccCstate, VoltageImplementationType.VoltageImplementationType_CStateVoltageNoPmbus);
                 m_FloatVoltageItems.Add(ItemId.ItemId_CPU_VccCstateOn, VoltageImplementationType.VoltageImplementationType_CStateVoltagePmbus);
                 m_FloatVoltageItems.Add(ItemId.ItemId_CPU_VccCstatePll, VoltageImplementationType.VoltageImplementationType_CStateVoltagePllPmbus);
@@ -188,23 +188,23 @@ namespace Intel.PerfTune.DeviceData
                 m_BoolBiosItems.Add(ItemId.ItemId_PCIe_VC1, BiosImplementationType.BiosImplementationType_PcieVC1Enable);
 
                 // fill in float bios hashtable
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_Vcc, BiosImplementationType.BiosImplementationType_VCC);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_VccSA, BiosImplementationType.BiosImplementationType_VCCDDR);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_VccP, BiosImplementationType.BiosImplementationType_VCCIO);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_VccQPI, BiosImplementationType.BiosImplementationType_VCCQPI);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_VccMem, BiosImplementationType.BiosImplementationType_VDDQ_TX_IO);
-                m_FloatBiosItems.Add(ItemId.ItemId_Core_ClockFrequency, BiosImplementationType.BiosImplementationType_PciClockRatio);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequency, BiosImplementationType.BiosImplementationType_BusSpeed);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyClk2, BiosImplementationType.BiosImplementationType_BusSpeedClk2);
+                m_FloatBiosItems.Add(ItemId.CPU_VOLTAGE, BiosImplementationType.BiosImplementationType_VCC);
+                m_FloatBiosItems.Add(ItemId.UNCORE_VOLTAGE, BiosImplementationType.BiosImplementationType_VCCDDR);
+                m_FloatBiosItems.Add(ItemId.FSB_VOLTAGE, BiosImplementationType.BiosImplementationType_VCCIO);
+                m_FloatBiosItems.Add(ItemId.QPI_VOLTAGE, BiosImplementationType.BiosImplementationType_VCCQPI);
+                m_FloatBiosItems.Add(ItemId.MEMORY_VOLTAGE, BiosImplementationType.BiosImplementationType_VDDQ_TX_IO);
+                m_FloatBiosItems.Add(ItemId.PCIE_FREQUENCY, BiosImplementationType.BiosImplementationType_PciClockRatio);
+                m_FloatBiosItems.Add(ItemId.HOST_CLOCK_FREQUENCY, BiosImplementationType.BiosImplementationType_BusSpeed);
+                m_FloatBiosItems.Add(ItemId.REFERENCE_FREQUENCY, BiosImplementationType.BiosImplementationType_BusSpeedClk2);
                 m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyMax0, BiosImplementationType.BiosImplementationType_MaxTurboFrequency);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyMax1, BiosImplementationType.BiosImplementationType_MaxTurboFrequency1);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyMax2, BiosImplementationType.BiosImplementationType_MaxTurboFrequency2);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyMax3, BiosImplementationType.BiosImplementationType_MaxTurboFrequency3);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyMax4, BiosImplementationType.BiosImplementationType_MaxTurboFrequency4);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyMax5, BiosImplementationType.BiosImplementationType_MaxTurboFrequency5);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_ClockFrequencyMax6, BiosImplementationType.BiosImplementationType_MaxTurboFrequency6);
+                m_FloatBiosItems.Add(ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO, BiosImplementationType.BiosImplementationType_MaxTurboFrequency1);
+                m_FloatBiosItems.Add(ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO, BiosImplementationType.BiosImplementationType_MaxTurboFrequency2);
+                m_FloatBiosItems.Add(ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO, BiosImplementationType.BiosImplementationType_MaxTurboFrequency3);
+                m_FloatBiosItems.Add(ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO, BiosImplementationType.BiosImplementationType_MaxTurboFrequency4);
+                m_FloatBiosItems.Add(ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO, BiosImplementationType.BiosImplementationType_MaxTurboFrequency5);
+                m_FloatBiosItems.Add(ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO, BiosImplementationType.BiosImplementationType_MaxTurboFrequency6);
                 m_FloatBiosItems.Add(ItemId.ItemId_CPU_Power, BiosImplementationType.BiosImplementationType_TDP);
-                m_FloatBiosItems.Add(ItemId.ItemId_CPU_PowerLimit, BiosImplementationType.BiosImplementationType_PowerLimit1);
+                m_FloatBiosItems.Add(ItemId.TURBO_MODE_POWER_MAX, BiosImplementationType.BiosImplementationType_PowerLimit1);
                 m_FloatBiosItems.Add(ItemId.ItemId_CPU_PowerLimitTime, BiosImplementationType.BiosImplementationType_PowerLimitTime1);
                 m_FloatBiosItems.Add(ItemId.ItemId_CPU_PowerLimitBoost, BiosImplementationType.BiosImplementationType_PowerLimit2);
                 m_FloatBiosItems.Add(ItemId.ItemId_CPU_PowerLimitBoostTime, BiosImplementationType.BiosImplementationType_PowerLimit2Time);
@@ -225,7 +225,7 @@ namespace Intel.PerfTune.DeviceData
                 m_IntBiosItems.Add(ItemId.ItemId_Memory_AllocationGranularity, BiosImplementationType.BiosImplementationType_MemoryAllocGranularity);
                 m_IntBiosItems.Add(ItemId.ItemId_Memory_AllocationMode, BiosImplementationType.BiosImplementationType_MemoryAllocMode);
                 m_IntBiosItems.Add(ItemId.ItemId_CPU_LocalityDisable, BiosImplementationType.BiosImplementationType_SncEnable);
-                m_IntBiosItems.Add(ItemId.ItemId_CPU_Turbo, BiosImplementationType.BiosImplementationType_Turbo);
+                m_IntBiosItems.Add(ItemId.TURBO_MODE_ENABLE, BiosImplementationType.BiosImplementationType_Turbo);
                 m_IntBiosItems.Add(ItemId.ItemId_CPU_TurboRatioLimitSelect, BiosImplementationType.BiosImplementationType_TurboRatioLimiYSelect);
                 m_IntBiosItems.Add(ItemId.ItemId_CPU_PStateDomains, BiosImplementationType.BiosImplementationType_PstateDomains);
                 m_IntBiosItems.Add(ItemId.ItemId_CPU_HyperThreading, BiosImplementationType.BiosImplementationType_HyperThreading);
@@ -305,7 +305,7 @@ namespace Intel.PerfTune.DeviceData
         public bool GetDerivedClockData(ItemId item, out ItemId derivingItem, out float ratio, out int precision)
         {
             bool isGetDerivedClock = false;
-            derivingItem = ItemId.ItemId_Invalid;
+            derivingItem = ItemId.RESERVED_ITEM_DEPENDENCY_UNKNOWN;
             ratio = 0;
             precision = 0;
 
@@ -317,7 +317,7 @@ namespace Intel.PerfTune.DeviceData
                 if ((m_SmbusClockDevices[ClockImplementationType.ClockImplementationType_BCLK1] != null) &&
                     (m_SmbusClockDevices[ClockImplementationType.ClockImplementationType_BCLK1].PciDerivedClock))
                 {
-                    derivingItem = ItemId.ItemId_CPU_ClockFrequency;
+                    derivingItem = ItemId.HOST_CLOCK_FREQUENCY;
                     ratio = m_SmbusClockDevices[ClockImplementationType.ClockImplementationType_BCLK1].PciClockRatio;
                     precision = 2; // hard-coded for 2 digits of precision for now
                     isGetDerivedClock = true;
@@ -325,7 +325,7 @@ namespace Intel.PerfTune.DeviceData
                 else if ((m_SmbusClockDevices[ClockImplementationType.ClockImplementationType_BCLK2] != null) &&
                          (m_SmbusClockDevices[ClockImplementationType.ClockImplementationType_BCLK2].PciDerivedClock))
                 {
-                    derivingItem = ItemId.ItemId_CPU_ClockFrequencyClk2;
+                    derivingItem = ItemId.REFERENCE_FREQUENCY;
                     ratio = m_SmbusClockDevices[ClockImplementationType.ClockImplementationType_BCLK2].PciClockRatio;
                     precision = 2; // hard-coded for 2 digits of precision for now
                     isGetDerivedClock = true;
@@ -459,7 +459,7 @@ namespace Intel.PerfTune.DeviceData
             SmbusByteItemData<float> voltageItem;
             // This is computed before the range check and wraps as unsigned for items below the
             // minimum. It is only used inside the branch that already checked the range.
-            UInt32 index = (uint)(item - ItemId.ItemId_Voltage_MinimumIndex);
+            UInt32 index = (uint)(item - ItemId.RESERVED_MONITOR_VOLT_START);
             if (m_FloatVoltageItems.ContainsKey(item))
             {
                 // ensure voltage type item is present
@@ -497,7 +497,7 @@ namespace Intel.PerfTune.DeviceData
                     _InitializeIoVoltageData(m_FloatVoltageItems[item], item, isWritable, out itemData);
                 }
             }
-            else if (item >= ItemId.ItemId_Voltage_MinimumIndex && item <= ItemId.ItemId_Voltage_MaximumIndex)
+            else if (item >= ItemId.RESERVED_MONITOR_VOLT_START && item <= ItemId.RESERVED_MONITOR_VOLT_END)
             {
                 // Heceta takes precedence over ACPI. If Heceta exists but has no range for this
                 // item, the result is null and ACPI is not consulted.
@@ -516,7 +516,7 @@ namespace Intel.PerfTune.DeviceData
                 }
                 else if ((m_AcpiThermalDevice != null) && (AcpiThermalInfo._IsDevicePresent(index, AcpiThermalInfo.AcpiThermalDeviceEnumeration.ENUM_ACPI_THERMAL_VOLTAGE_DEVICES, 0)))
                 {
-                    if (item >= ItemId.ItemId_Voltage_MinimumIndex && item <= ItemId.ItemId_Voltage_MaximumIndex)
+                    if (item >= ItemId.RESERVED_MONITOR_VOLT_START && item <= ItemId.RESERVED_MONITOR_VOLT_END)
                     {
                         System.Array tempDevices = null;
                         try
@@ -969,13 +969,13 @@ namespace Intel.PerfTune.DeviceData
             {
                 // Subtracting DutyCycleControl1 gives a zero-based controller number, 0 to 7,
                 // which is the key into the Heceta mapping tables.
-                if (item >= ItemId.ItemId_Thermal_DutyCycleControl1 && item <= ItemId.ItemId_Thermal_DutyCycleControl8)
+                if (item >= ItemId.FANCONTROLLER_00_OFFMODE && item <= ItemId.FANCONTROLLER_07_OFFMODE)
                 {
                     if ((m_Heceta != null) && (m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)))
                     {
                         itemData = new HecetaDutyCycleOffSetting(item, m_Heceta.IsWritable[item], m_Heceta.RebootRequired[item],
-                            m_Heceta.MappingFanControllerToTempUsages[(byte)(item - ItemId.ItemId_Thermal_DutyCycleControl1)],
-                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.ItemId_Thermal_DutyCycleControl1)]);
+                            m_Heceta.MappingFanControllerToTempUsages[(byte)(item - ItemId.FANCONTROLLER_00_OFFMODE)],
+                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.FANCONTROLLER_00_OFFMODE)]);
                     }
                 }
                 else
@@ -994,7 +994,7 @@ namespace Intel.PerfTune.DeviceData
             itemData = null;
             if(m_Heceta != null)
             {
-                if(item == ItemId.ItemId_Thermal_OperatingMode)
+                if(item == ItemId.THERMAL_MODE)
                 {
                     if ((m_Heceta != null) && (m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)))
                     {
@@ -1015,11 +1015,11 @@ namespace Intel.PerfTune.DeviceData
             itemData = null;
             // This is the default ACPI index for ordinary thermal items. The special items below
             // replace it with a fixed special index and a sub-index.
-            UInt32 index = (uint)(item - ItemId.ItemId_Thermal_MinimumIndex);
+            UInt32 index = (uint)(item - ItemId.RESERVED_MONITOR_TEMPERATURE_START);
             int thermalSubIndex = 0;
             switch (item)
             {
-                case ItemId.ItemId_Thermal_AmbientTemperaturePch:
+                case ItemId.PCH_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.AMBIENT_PCH;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_PCH;
@@ -1043,73 +1043,73 @@ namespace Intel.PerfTune.DeviceData
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_ZONE;
                         break;
                     }
-                case ItemId.ItemId_Thermal_CpuPackageTDPTemp:
+                case ItemId.CPU_CORE_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.CPU_TDP;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_CPU_TDP;
                         break;
                     }
-                case ItemId.ItemId_Thermal_CpuPackageTDPTemp1:
+                case ItemId.CPU_CORE2_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.CPU_TDP;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_CPU_TDP_1;
                         break;
                     }
-                case ItemId.ItemId_Thermal_CpuPackageTDPTemp2:
+                case ItemId.CPU_CORE3_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.CPU_TDP;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_CPU_TDP_2;
                         break;
                     }
-                case ItemId.ItemId_Thermal_CpuPackageTDPTemp3:
+                case ItemId.CPU_CORE4_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.CPU_TDP;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_CPU_TDP_3;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh0:
+                case ItemId.MEM_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_0;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh1:
+                case ItemId.MEM2_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_1;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh2:
+                case ItemId.MEM3_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_2;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh3:
+                case ItemId.MEM4_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_3;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh4:
+                case ItemId.MEM5_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_4;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh5:
+                case ItemId.MEM6_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_5;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh6:
+                case ItemId.MEM7_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_6;
                         break;
                     }
-                case ItemId.ItemId_Thermal_DimmMaxTempCh7:
+                case ItemId.MEM8_TEMPERATURE_MONITOR:
                     {
                         index = (uint)AcpiThermalInfo.AcpiThermalSpecialIndex.MEMORY;
                         thermalSubIndex = (int)AcpiThermalInfo.AcpiThermalTempSubIndex.TEMPERATURE_MEMORY_CH_7;
@@ -1132,85 +1132,85 @@ namespace Intel.PerfTune.DeviceData
                 if (item == ItemId.ItemId_Thermal_SpecialPurposeTriggerTemp ||
                     item == ItemId.ItemId_Thermal_SpecialPurposeExhaustTemp ||
                     item == ItemId.ItemId_Thermal_SpecialPurposeAmbAirTemp ||
-                    item == ItemId.ItemId_Thermal_CpuPackageTDPTemp1 ||
-                    item == ItemId.ItemId_Thermal_CpuPackageTDPTemp2 ||
-                    item == ItemId.ItemId_Thermal_CpuPackageTDPTemp3 ||
-                    item == ItemId.ItemId_Thermal_DimmMaxTempCh1 ||
-                    item == ItemId.ItemId_Thermal_DimmMaxTempCh2 ||
-                    item == ItemId.ItemId_Thermal_DimmMaxTempCh3 ||
-                    item == ItemId.ItemId_Thermal_DimmMaxTempCh4 ||
-                    item == ItemId.ItemId_Thermal_DimmMaxTempCh5 ||
-                    item == ItemId.ItemId_Thermal_DimmMaxTempCh6 ||
-                    item == ItemId.ItemId_Thermal_DimmMaxTempCh7)
+                    item == ItemId.CPU_CORE2_TEMPERATURE_MONITOR ||
+                    item == ItemId.CPU_CORE3_TEMPERATURE_MONITOR ||
+                    item == ItemId.CPU_CORE4_TEMPERATURE_MONITOR ||
+                    item == ItemId.MEM2_TEMPERATURE_MONITOR ||
+                    item == ItemId.MEM3_TEMPERATURE_MONITOR ||
+                    item == ItemId.MEM4_TEMPERATURE_MONITOR ||
+                    item == ItemId.MEM5_TEMPERATURE_MONITOR ||
+                    item == ItemId.MEM6_TEMPERATURE_MONITOR ||
+                    item == ItemId.MEM7_TEMPERATURE_MONITOR ||
+                    item == ItemId.MEM8_TEMPERATURE_MONITOR)
                 {
                     return;
                 }
-                else if (item >= ItemId.ItemId_Thermal_FanController1 && item <= ItemId.ItemId_Thermal_FanController8)
+                else if (item >= ItemId.FANCONTROLLER_00_DC_MANUAL && item <= ItemId.FANCONTROLLER_07_DC_MANUAL)
                 {
                     // The fan controller number is the item minus FanController1, which is 0 for
                     // the first controller. Each controller needs its range, its flags and its fan
                     // mapping, or the result is null.
                     if ((m_Heceta.Ranges.ContainsKey(item)) && (m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)) &&
-                       (m_Heceta.MappingFanControllerToFans.ContainsKey((byte)(item - ItemId.ItemId_Thermal_FanController1))))
+                       (m_Heceta.MappingFanControllerToFans.ContainsKey((byte)(item - ItemId.FANCONTROLLER_00_DC_MANUAL))))
                     {
                         itemData = new HecetaFanControllerSetting(
                             m_Heceta.Ranges[item].Minimum,
                             m_Heceta.Ranges[item].Maximum,
                             item, m_Heceta.IsWritable[item], m_Heceta.RebootRequired[item],
-                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.ItemId_Thermal_FanController1)]);
+                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.FANCONTROLLER_00_DC_MANUAL)]);
                     }
                 }
-                else if (item >= ItemId.ItemId_Thermal_AutomaticFanController1 && item <= ItemId.ItemId_Thermal_AutomaticFanController8)
+                else if (item >= ItemId.FANCONTROLLER_00_DC_MIN && item <= ItemId.FANCONTROLLER_07_DC_MIN)
                 {
                     // Automatic controllers also need a temperature-usage mapping under the same
                     // zero-based number.
                     if ((m_Heceta.Ranges.ContainsKey(item)) && (m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)) &&
-                        (m_Heceta.MappingFanControllerToFans.ContainsKey((byte)(item - ItemId.ItemId_Thermal_AutomaticFanController1))) &&
-                        (m_Heceta.MappingFanControllerToTempUsages.ContainsKey((byte)(item - ItemId.ItemId_Thermal_AutomaticFanController1))))
+                        (m_Heceta.MappingFanControllerToFans.ContainsKey((byte)(item - ItemId.FANCONTROLLER_00_DC_MIN))) &&
+                        (m_Heceta.MappingFanControllerToTempUsages.ContainsKey((byte)(item - ItemId.FANCONTROLLER_00_DC_MIN))))
                     {
                         itemData = new HecetaAutoFanControllerSetting(
                             m_Heceta.Ranges[item].Minimum,
                             m_Heceta.Ranges[item].Maximum,
                             item, m_Heceta.IsWritable[item], m_Heceta.RebootRequired[item],
-                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.ItemId_Thermal_AutomaticFanController1)],
-                            m_Heceta.MappingFanControllerToTempUsages[(byte)(item - ItemId.ItemId_Thermal_AutomaticFanController1)]);
+                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.FANCONTROLLER_00_DC_MIN)],
+                            m_Heceta.MappingFanControllerToTempUsages[(byte)(item - ItemId.FANCONTROLLER_00_DC_MIN)]);
                     }
                 }
-                else if (item >= ItemId.ItemId_Thermal_RmmFanController1 && item <= ItemId.ItemId_Thermal_RmmFanController8)
+                else if (item >= ItemId.FANCONTROLLER_00_DC_MAX && item <= ItemId.FANCONTROLLER_07_DC_MAX)
                 {
                     if ((m_Heceta.Ranges.ContainsKey(item)) && (m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)) &&
-                        (m_Heceta.MappingFanControllerToFans.ContainsKey((byte)(item - ItemId.ItemId_Thermal_RmmFanController1))) &&
-                        (m_Heceta.MappingFanControllerToTempUsages.ContainsKey((byte)(item - ItemId.ItemId_Thermal_RmmFanController1))))
+                        (m_Heceta.MappingFanControllerToFans.ContainsKey((byte)(item - ItemId.FANCONTROLLER_00_DC_MAX))) &&
+                        (m_Heceta.MappingFanControllerToTempUsages.ContainsKey((byte)(item - ItemId.FANCONTROLLER_00_DC_MAX))))
                     {
                         itemData = new HecetaAutoFanControllerSetting(
                             m_Heceta.Ranges[item].Minimum,
                             m_Heceta.Ranges[item].Maximum,
                             item, m_Heceta.IsWritable[item], m_Heceta.RebootRequired[item],
-                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.ItemId_Thermal_RmmFanController1)],
-                            m_Heceta.MappingFanControllerToTempUsages[(byte)(item - ItemId.ItemId_Thermal_RmmFanController1)]);
+                            m_Heceta.MappingFanControllerToFans[(byte)(item - ItemId.FANCONTROLLER_00_DC_MAX)],
+                            m_Heceta.MappingFanControllerToTempUsages[(byte)(item - ItemId.FANCONTROLLER_00_DC_MAX)]);
                     }
                 }
-                else if (item >= ItemId.ItemId_Thermal_ZoneMininimumTemperature1 && item <= ItemId.ItemId_Thermal_ZoneMininimumTemperature17)
+                else if (item >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN && item <= ItemId.TEMP_GPU_HCTA_MIN)
                 {
                     // The zone number is the item minus ZoneMininimumTemperature1, which is 0 to
                     // 16.
                     if ((m_Heceta.Ranges.ContainsKey(item)) && (m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)) &&
-                        (m_Heceta.MappingTempUsageToZoneIndex.ContainsKey((byte)(item - ItemId.ItemId_Thermal_ZoneMininimumTemperature1))))
+                        (m_Heceta.MappingTempUsageToZoneIndex.ContainsKey((byte)(item - ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN))))
                     {
                         itemData = new HecetaZoneMinTempSetting(m_Heceta.Ranges[item].Minimum, m_Heceta.Ranges[item].Maximum, item, m_Heceta.IsWritable[item], m_Heceta.RebootRequired[item]);
                     }
                 }
-                else if (item >= ItemId.ItemId_Thermal_ZoneTempRange1 && item <= ItemId.ItemId_Thermal_ZoneTempRange17)
+                else if (item >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE && item <= ItemId.TEMP_GPU_HCTA_RANGE)
                 {
                     // No range is needed here, because the range setting does not take minimum and
                     // maximum values.
                     if ((m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)) &&
-                        (m_Heceta.MappingTempUsageToZoneIndex.ContainsKey((byte)(item - ItemId.ItemId_Thermal_ZoneTempRange1))))
+                        (m_Heceta.MappingTempUsageToZoneIndex.ContainsKey((byte)(item - ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE))))
                     {
                         itemData = new HecetaZoneTempRangeSetting(item, m_Heceta.IsWritable[item], m_Heceta.RebootRequired[item]);
                     }
                 }
-                else if (item >= ItemId.ItemId_Thermal_MinimumIndex && item <= ItemId.ItemId_Thermal_MaximumIndex)
+                else if (item >= ItemId.RESERVED_MONITOR_TEMPERATURE_START && item <= ItemId.RESERVED_MONITOR_TEMPERATURE_END)
                 {
                     if (m_Heceta.Ranges.ContainsKey(item))
                     {
@@ -1223,7 +1223,7 @@ namespace Intel.PerfTune.DeviceData
                             m_Heceta.Ranges[item].HighDangerWarningThreshold);
                     }
                 }
-                else if (item >= ItemId.ItemId_Voltage_MinimumIndex && item <= ItemId.ItemId_Voltage_MaximumIndex)
+                else if (item >= ItemId.RESERVED_MONITOR_VOLT_START && item <= ItemId.RESERVED_MONITOR_VOLT_END)
                 {
                     if (m_Heceta.Ranges.ContainsKey(item))
                     {
@@ -1236,15 +1236,15 @@ namespace Intel.PerfTune.DeviceData
                             m_Heceta.Ranges[item].HighDangerWarningThreshold);
                     }
                 }
-                else if (item >= ItemId.ItemId_Thermal_ZoneAllOnTemp1 && item <= ItemId.ItemId_Thermal_ZoneAllOnTemp17)
+                else if (item >= ItemId.TEMP_UNKNOWN_OTHER_ALLON && item <= ItemId.TEMP_GPU_ALLON)
                 {
                     if ((m_Heceta.Ranges.ContainsKey(item)) && (m_Heceta.IsWritable.ContainsKey(item)) && (m_Heceta.RebootRequired.ContainsKey(item)) &&
-                        (m_Heceta.MappingTempUsageToZoneIndex.ContainsKey((byte)(item - ItemId.ItemId_Thermal_ZoneAllOnTemp1))))
+                        (m_Heceta.MappingTempUsageToZoneIndex.ContainsKey((byte)(item - ItemId.TEMP_UNKNOWN_OTHER_ALLON))))
                     {
                         itemData = new HecetaZoneAllOnTempSetting(m_Heceta.Ranges[item].Minimum, m_Heceta.Ranges[item].Maximum, item, m_Heceta.IsWritable[item], m_Heceta.RebootRequired[item]);
                     }
                 }
-                else if (item >= ItemId.ItemId_Thermal_RmmMaxiumumTemperature1 && item <= ItemId.ItemId_Thermal_RmmMaxiumumTemperature8)
+                else if (item >= ItemId.RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_START && item <= ItemId.RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_END)
                 {
                     //ItemsIds not implemented or used
                     return;
@@ -1256,7 +1256,7 @@ namespace Intel.PerfTune.DeviceData
             }
             else if ((m_AcpiThermalDevice != null) && (AcpiThermalInfo._IsDevicePresent(index, AcpiThermalInfo.AcpiThermalDeviceEnumeration.ENUM_ACPI_THERMAL_TEMPERATURE_DEVICES, thermalSubIndex)))
             {
-                if (item >= ItemId.ItemId_Thermal_MinimumIndex && item <= ItemId.ItemId_Thermal_MaximumIndex)
+                if (item >= ItemId.RESERVED_MONITOR_TEMPERATURE_START && item <= ItemId.RESERVED_MONITOR_TEMPERATURE_END)
                 {
                     System.Array tempDevices = null;
                     try
@@ -1266,8 +1266,8 @@ namespace Intel.PerfTune.DeviceData
                         {
                             throw new Exception("No ACPI Thermal temperature devices found with ItemId: " + item.ToString());
                         }
-                        if (item == ItemId.ItemId_Thermal_DimmMaxTempCh0 ||
-                            (item >= ItemId.ItemId_Thermal_DimmMaxTempCh1 && item <= ItemId.ItemId_Thermal_DimmMaxTempCh7))
+                        if (item == ItemId.MEM_TEMPERATURE_MONITOR ||
+                            (item >= ItemId.MEM2_TEMPERATURE_MONITOR && item <= ItemId.MEM8_TEMPERATURE_MONITOR))
                         {
                             // This flag stays set on the instance. After any DIMM channel has been
                             // served from ACPI, later calls skip the DIMM sensor fallback at the
@@ -1296,7 +1296,7 @@ namespace Intel.PerfTune.DeviceData
             else if (m_IsTSonDimmSupportedinBios == false)
             {
                 // Ch0 is tested on its own because it is not inside the Ch1 to Ch7 range.
-                if (((item >= ItemId.ItemId_Thermal_DimmMaxTempCh1) && (item <= ItemId.ItemId_Thermal_DimmMaxTempCh7)) || (item == ItemId.ItemId_Thermal_DimmMaxTempCh0))
+                if (((item >= ItemId.MEM2_TEMPERATURE_MONITOR) && (item <= ItemId.MEM8_TEMPERATURE_MONITOR)) || (item == ItemId.MEM_TEMPERATURE_MONITOR))
                 {
                     if (m_DimmThermalSensorInfo._IsDevicePresent(item))
                     {
@@ -1317,10 +1317,10 @@ namespace Intel.PerfTune.DeviceData
             itemData = null;
             // The zero-based fan number is the item minus ActiveFanSpeedMinimum. It wraps as
             // unsigned below the minimum, but it is only used after a range check.
-            UInt32 index = (uint)(item - ItemId.ItemId_Thermal_ActiveFanSpeedMinimum);
+            UInt32 index = (uint)(item - ItemId.RESERVED_MONITOR_FAN_SPEED_START);
             if (m_Heceta != null)
             {
-                if (item >= ItemId.ItemId_Thermal_ActiveFanSpeedMinimum && item <= ItemId.ItemId_Thermal_ActiveFanSpeedMaximum)
+                if (item >= ItemId.RESERVED_MONITOR_FAN_SPEED_START && item <= ItemId.RESERVED_MONITOR_FAN_SPEED_END)
                 {
                     if (m_Heceta.Ranges.ContainsKey(item))
                     {
@@ -1342,7 +1342,7 @@ namespace Intel.PerfTune.DeviceData
             }
             else if ((m_AcpiThermalDevice != null) && (AcpiThermalInfo._IsDevicePresent(index, AcpiThermalInfo.AcpiThermalDeviceEnumeration.ENUM_ACPI_THERMAL_FAN_DEVICES, 0)))
             {
-                if (item >= ItemId.ItemId_Thermal_ActiveFanSpeedMinimum && item <= ItemId.ItemId_Thermal_ActiveFanSpeedMaximum)
+                if (item >= ItemId.RESERVED_MONITOR_FAN_SPEED_START && item <= ItemId.RESERVED_MONITOR_FAN_SPEED_END)
                 {
                     System.Array fanDevices = null;
                     try

@@ -22,8 +22,8 @@ namespace Intel.PerfTune.DeviceData
         public HecetaDataMonitor(ItemId item_id, T range_min, T range_max)
             : base(item_id, range_min, range_max)
         {
-            if ((!((ItemId.TEMP_USAGE_000 <= item_id) && (item_id <= ItemId.TEMP_USAGE_034))) &&
-                (!((ItemId.VOLTAGE_USAGE_1 <= item_id) && (item_id <= ItemId.VOLTAGE_USAGE_20))))
+            if ((!((ItemId.UNKNOWN_OTHER_TEMPERATURE_MONITOR <= item_id) && (item_id <= ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR))) &&
+                (!((ItemId.UNKNOWN_OTHER_VOLT_RAIL_MONITOR <= item_id) && (item_id <= ItemId.PCH_VOLTAGE_MONITOR))))
             {
                 throw new ArgumentException("item_id is not valid for this class: " + item_id, "item_id");
             }
@@ -34,9 +34,9 @@ namespace Intel.PerfTune.DeviceData
             : base(item_id, range_min, range_max, normal_min, normal_max, warning_danger_low, warning_danger_high)
         {
             // The full constructor also admits the fan speed range, FAN_1 to FAN_14.
-            if ((!((ItemId.TEMP_USAGE_000 <= item_id) && (item_id <= ItemId.TEMP_USAGE_034))) &&
-                (!((ItemId.VOLTAGE_USAGE_1 <= item_id) && (item_id <= ItemId.VOLTAGE_USAGE_20))) &&
-                (!((ItemId.FAN_1_SPEED_MONITOR <= item_id) && (item_id <= ItemId.FAN_14_SPEED_MONITOR))))
+            if ((!((ItemId.UNKNOWN_OTHER_TEMPERATURE_MONITOR <= item_id) && (item_id <= ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR))) &&
+                (!((ItemId.UNKNOWN_OTHER_VOLT_RAIL_MONITOR <= item_id) && (item_id <= ItemId.PCH_VOLTAGE_MONITOR))) &&
+                (!((ItemId.RESERVED_MONITOR_FAN_SPEED_START <= item_id) && (item_id <= ItemId.RESERVED_MONITOR_FAN_SPEED_END))))
             {
                 throw new ArgumentException("item_id is not valid for this class: " + item_id, "item_id");
             }
@@ -59,7 +59,7 @@ namespace Intel.PerfTune.DeviceData
         {
             var sizzle = new List<IHardwareCommandMessage>();
 
-            if ((ItemId.FAN_1_SPEED_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.FAN_14_SPEED_MONITOR))
+            if ((ItemId.RESERVED_MONITOR_FAN_SPEED_START <= IdOfItem) && (IdOfItem <= ItemId.RESERVED_MONITOR_FAN_SPEED_END))
             {
                 // The mapping table is one-based, so subtracting 1 gives the fan controller index.
                 // A table entry of 0 wraps to 255 in the byte cast.
@@ -80,12 +80,12 @@ namespace Intel.PerfTune.DeviceData
                     (byte)((byte)HecetaSmbusRegisters.Fan1TachLower + ((byte)((usage * 2) + 1))),
                     hwResponse, exceptionContext));
             }
-            else if ((ItemId.TEMP_USAGE_000 <= IdOfItem) && (IdOfItem <= ItemId.TEMP_USAGE_034))
+            else if ((ItemId.UNKNOWN_OTHER_TEMPERATURE_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR))
             {
                 // This is the same one-based to zero-based conversion, applied to thermal zones.
                 var daZone =
                     (byte)
-                        (HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[(byte) (IdOfItem - ItemId.TEMP_USAGE_000)] -
+                        (HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[(byte) (IdOfItem - ItemId.UNKNOWN_OTHER_TEMPERATURE_MONITOR)] -
                          1);
 
                 // Zones past the supported count, including the 255 wrap produced by a table entry
@@ -103,33 +103,33 @@ namespace Intel.PerfTune.DeviceData
                         exceptionContext));
                 }
             }
-            else if ((ItemId.VOLTAGE_USAGE_1 <= IdOfItem) && (IdOfItem <= ItemId.VOLTAGE_USAGE_20))
+            else if ((ItemId.UNKNOWN_OTHER_VOLT_RAIL_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.PCH_VOLTAGE_MONITOR))
             {
                 // Only the voltage items listed below have a register. Any other voltage item
                 // throws.
                 switch (IdOfItem)
                 {
-                    case ItemId.VOLTAGE_USAGE_2:
+                    case ItemId.POS_12_VOLT_RAIL_MONITOR:
                         sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x24, hwResponse, exceptionContext));
                             break;
-                    case ItemId.VOLTAGE_USAGE_4:
+                    case ItemId.POS_5_VOLT_RAIL_MONITOR:
                         sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x23, hwResponse, exceptionContext));
                             break;
-                    case ItemId.VOLTAGE_USAGE_7:
+                    case ItemId.POS_3_3_VOLT_RAIL_MONITOR:
                         sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x22, hwResponse, exceptionContext));
                             break;
-                    case ItemId.VOLTAGE_USAGE_10:
+                    case ItemId.PROC1_VOLTAGE_MONITOR:
                         sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x21, hwResponse, exceptionContext));
                             break;
-                    case ItemId.VOLTAGE_USAGE_15:
+                    case ItemId.MCH_VOLTAGE_MONITOR:
                             sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                                 0x20, hwResponse, exceptionContext));
                             break;
-                    case ItemId.VOLTAGE_USAGE_18:
+                    case ItemId.UNCORE_VOLTAGE_MONITOR:
                             // Register 0x1E is read for this item only on ONSEMI parts. Other
                             // vendors throw instead of reading it.
                             if(HecetaInfo.TheHecetaVendor == HecetaInfo.HecetaVendor.ONSEMI)
@@ -143,7 +143,7 @@ namespace Intel.PerfTune.DeviceData
                             }
                             break;
                     // This reads the same register as VOLTAGE_USAGE_15.
-                    case ItemId.VOLTAGE_USAGE_19:
+                    case ItemId.IOH_VOLTAGE_MONITOR:
                             sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                                 0x20, hwResponse, exceptionContext));
                             break;

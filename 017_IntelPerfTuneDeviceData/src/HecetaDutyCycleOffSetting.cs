@@ -24,8 +24,8 @@ namespace Intel.PerfTune.DeviceData
             byte[] tempUsages, byte[] fanUsages)
             : base(HecetaInfo.TheHeceta.AllowedOffModes[item_id], item_id, value_writable, reboot_required)
         {
-            if (IdOfItem < ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_1 ||
-                (IdOfItem > ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_8))
+            if (IdOfItem < ItemId.FANCONTROLLER_00_OFFMODE ||
+                (IdOfItem > ItemId.FANCONTROLLER_07_OFFMODE))
             {
                 throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
             }
@@ -78,12 +78,12 @@ namespace Intel.PerfTune.DeviceData
 
             var hwCommand = new List<IHardwareCommandMessage>();
 
-            if ((ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_1 <= IdOfItem) &&
-                (IdOfItem <= ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_8))
+            if ((ItemId.FANCONTROLLER_00_OFFMODE <= IdOfItem) &&
+                (IdOfItem <= ItemId.FANCONTROLLER_07_OFFMODE))
             {
                 // Offset 0 is SETTING_1. Offsets of 4 or more are rejected here, and offset 0 is
                 // rejected by the switch, so only offsets 1 to 3 produce a write.
-                int daFanController = IdOfItem - ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_1;
+                int daFanController = IdOfItem - ItemId.FANCONTROLLER_00_OFFMODE;
 
                 if (daFanController >= 4)
                 {
@@ -156,8 +156,8 @@ namespace Intel.PerfTune.DeviceData
         {
             bool daBool;
 
-            if ((ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_1 <= IdOfItem) &&
-                (IdOfItem <= ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_8))
+            if ((ItemId.FANCONTROLLER_00_OFFMODE <= IdOfItem) &&
+                (IdOfItem <= ItemId.FANCONTROLLER_07_OFFMODE))
             {
                 byte mask;
                 byte lookFor;
@@ -166,7 +166,7 @@ namespace Intel.PerfTune.DeviceData
 
                 // Maps offsets 1 to 3 the same way GetApplyMessage does, so a value that is read
                 // back matches the value written.
-                int daFanController = ((int)IdOfItem - (int)ItemId.FAN_PWM_DUTY_CYCLE_OFF_CHOICE_SETTING_1);
+                int daFanController = ((int)IdOfItem - (int)ItemId.FANCONTROLLER_00_OFFMODE);
 
                 switch (daFanController)
                 {

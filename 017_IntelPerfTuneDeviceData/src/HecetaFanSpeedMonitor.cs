@@ -31,7 +31,7 @@ namespace Intel.PerfTune.DeviceData
 
         public override ushort GetValueFromData(object hardwareData)
         {
-            if ((ItemId.FAN_1_SPEED_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.FAN_14_SPEED_MONITOR))
+            if ((ItemId.RESERVED_MONITOR_FAN_SPEED_START <= IdOfItem) && (IdOfItem <= ItemId.RESERVED_MONITOR_FAN_SPEED_END))
             {
                 var byteArr = (object[]) hardwareData;
 

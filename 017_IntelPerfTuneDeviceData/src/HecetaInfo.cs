@@ -67,15 +67,15 @@ namespace Intel.PerfTune.DeviceData
             byte and_mask;
             byte data_cache_idx;
 
-            if ((IdOfItem >= ItemId.HF01TemperatureAllOnFanFirst) &&
-                    (IdOfItem <= ItemId.HF01TemperatureAllOnFanLast))
+            if ((IdOfItem >= ItemId.RESERVED_ITEM_FANCONTROLLER_MANUAL_START) &&
+                    (IdOfItem <= ItemId.RESERVED_ITEM_FANCONTROLLER_MANUAL_END))
             {
                 // Handle the HF-01...
                 and_mask = 0xff;
                 or_mask = HecetaInfo.ConvertFloatToByte(appliedSetting);
                 // The offset from the first fan item gives a zero-based fan index. Only 0 to 2 are
                 // accepted, so fan 2 writes register 49.
-                data_cache_idx = (byte)(IdOfItem - ItemId.HF01TemperatureAllOnFan1);
+                data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MANUAL);
                 if (data_cache_idx >= 3)
                 {
                     throw new Exception("Invalid Fan Controller");
@@ -88,13 +88,13 @@ namespace Intel.PerfTune.DeviceData
                 register = (byte)(48 + data_cache_idx);
             }
             else
-                if ((IdOfItem >= ItemId.HF01SpeedAutoFanFirst) &&
-                        (IdOfItem <= ItemId.HF01SpeedAutoFanLast))
+                if ((IdOfItem >= ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MIN_START) &&
+                        (IdOfItem <= ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MIN_END))
                 {
                     // Handle the HF-01...
                     and_mask = 0xff;
                     or_mask = HecetaInfo.ConvertFloatToByte(appliedSetting);
-                    data_cache_idx = (byte)(IdOfItem - ItemId.HF01SpeedAutoFan1);
+                    data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MIN);
                     if (data_cache_idx >= 3)
                     {
                         throw new Exception("Invalid Fan Controller");
@@ -103,13 +103,13 @@ namespace Intel.PerfTune.DeviceData
                     register = (byte)(100 + data_cache_idx);
                 }
                 else
-                    if ((IdOfItem >= ItemId.HF01StepAutoFanFirst) &&
-                            (IdOfItem <= ItemId.HF01StepAutoFanLast))
+                    if ((IdOfItem >= ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MAX_START) &&
+                            (IdOfItem <= ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MAX_END))
                     {
                         // Handle the HF-01...
                         and_mask = 0xff;
                         or_mask = HecetaInfo.ConvertFloatToByte(appliedSetting);
-                        data_cache_idx = (byte)(IdOfItem - ItemId.HF01StepAutoFan1);
+                        data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MAX);
                         if (data_cache_idx >= 3)
                         {
                             throw new Exception("Invalid Fan Controller");
@@ -118,13 +118,13 @@ namespace Intel.PerfTune.DeviceData
                         register = (byte)(56 + data_cache_idx);
                     }
                     else
-                        if ((IdOfItem >= ItemId.HF02ZoneMinimumTemperature1) &&
-                                (IdOfItem <= ItemId.HF02ZoneMinimumTemperatureLast))
+                        if ((IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN) &&
+                                (IdOfItem <= ItemId.TEMP_GPU_HCTA_MIN))
                         {
                             // Handle HF-02 value items...
                             and_mask = 0xff;
                             or_mask = HecetaInfo.ConvertTemperatureFloatToByte(appliedSetting, HecetaInfo.TheHeceta.RelativeTemperatureItems[IdOfItem]);
-                            byte temp_usage = (byte)(IdOfItem - ItemId.HF02ZoneMinimumTemperature1);
+                            byte temp_usage = (byte)(IdOfItem - ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN);
                             // Table 3.B.4 says "255 is the minimum temp for 'zone 4'"
                             data_cache_idx = (byte)(HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[temp_usage] - 1);
                             if (data_cache_idx >= 4)
@@ -153,13 +153,13 @@ namespace Intel.PerfTune.DeviceData
                             }
                         }
                         else
-                            if ((IdOfItem >= ItemId.HF02ZoneAllOnTemperature1) &&
-                                    (IdOfItem <= ItemId.HF02ZoneAllOnTemperatureLast))
+                            if ((IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_ALLON) &&
+                                    (IdOfItem <= ItemId.TEMP_GPU_ALLON))
                             {
                                 // Handle HF-02 value items...
                                 and_mask = 0xff;
                                 or_mask = HecetaInfo.ConvertTemperatureFloatToByte(appliedSetting, HecetaInfo.TheHeceta.RelativeTemperatureItems[IdOfItem]);
-                                byte temp_usage = (byte)(IdOfItem - ItemId.HF02ZoneAllOnTemperature1);
+                                byte temp_usage = (byte)(IdOfItem - ItemId.TEMP_UNKNOWN_OTHER_ALLON);
                                 // Table 3.B.4 says "255 is the minimum temp for 'zone 4'"
                                 data_cache_idx = (byte)(HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[temp_usage] - 1);
                                 if (data_cache_idx >= 4)
@@ -254,7 +254,7 @@ namespace Intel.PerfTune.DeviceData
         private List<T> m_SupportedValues = new List<T>();
 
         public HecetaDiscreteSetting(IEnumerable<T> allowed_vals, ItemId item_id, bool value_writable, bool reboot_required)
-            : base(item_id, value_writable, reboot_required, SettingModes.NoModeSpecified, Intel.GenericParameters.ReadOnly.ParameterConstraintTypes.SupportedValues)
+            : base(item_id, value_writable, reboot_required, SettingModes.None, Intel.GenericParameters.ReadOnly.ParameterConstraintTypes.SupportedValues)
         {
             // The values are copied into a private list, so later changes to the source do not
             // affect SupportedValues.
@@ -270,10 +270,10 @@ namespace Intel.PerfTune.DeviceData
             // based on id, get target registers
             byte register;
 
-            if ((IdOfItem >= ItemId.HF02ZoneRangeAboveMinimumTemperature1) && (IdOfItem <= ItemId.HF02ZoneRangeAboveMinimumTemperatureLast))
+            if ((IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE) && (IdOfItem <= ItemId.TEMP_GPU_HCTA_RANGE))
             {
                 // Handle HF-02 value items...
-                byte temp_usage = (byte)((int)IdOfItem - (int)ItemId.HF02ZoneRangeAboveMinimumTemperature1);
+                byte temp_usage = (byte)((int)IdOfItem - (int)ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE);
                 // Table 3.B.4 says "255 is the minimum temp for 'zone 4'"
                 byte data_cache_idx = (byte)(HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[temp_usage] - 1);
                 if (data_cache_idx >= 4)
@@ -313,7 +313,7 @@ namespace Intel.PerfTune.DeviceData
                     reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress, register, hwResponse, exceptionContext));
                 }
             }
-            else if ((IdOfItem >= ItemId.HF02FineTuneTemp1) && (IdOfItem <= ItemId.HF02FineTuneTempLast))
+            else if ((IdOfItem >= ItemId.HF02FineTuneTemp1) && (IdOfItem <= ItemId.HF02FineTuneTemp1))
             {
                 // Every fine-tune item reads the same register 98, whichever item ID is used.
                 register = (byte)(98);
@@ -422,8 +422,8 @@ namespace Intel.PerfTune.DeviceData
             if (GetType() == typeof(HecetaFanControllerSetting))
             {
                 // only a few item ids are valid for an instance of this class
-                if ((item_id < ItemId.HF01TemperatureAllOnFan1) ||
-                    (item_id > ItemId.HF01TemperatureAllOnFan3))
+                if ((item_id < ItemId.FANCONTROLLER_00_DC_MANUAL) ||
+                    (item_id > ItemId.FANCONTROLLER_02_DC_MANUAL))
                 {
                     throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
                 }
@@ -485,10 +485,10 @@ namespace Intel.PerfTune.DeviceData
             if (GetType() == typeof(HecetaAutoFanControllerSetting))
             {
                 // only a few item ids are valid for an instance of this class
-                if (!(((item_id >= ItemId.HF01SpeedAutoFan1) &&
-                    (item_id <= ItemId.HF01SpeedAutoFan3)) ||
-                    ((item_id >= ItemId.HF01StepAutoFan1) &&
-                    (item_id <= ItemId.HF01StepAutoFan3))))
+                if (!(((item_id >= ItemId.FANCONTROLLER_00_DC_MIN) &&
+                    (item_id <= ItemId.FANCONTROLLER_02_DC_MIN)) ||
+                    ((item_id >= ItemId.FANCONTROLLER_00_DC_MAX) &&
+                    (item_id <= ItemId.FANCONTROLLER_02_DC_MAX))))
                 {
                     throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
                 }
@@ -527,15 +527,15 @@ namespace Intel.PerfTune.DeviceData
             : base(min, max, item_id, value_writable, reboot_required)
         {
             // only a few item ids are valid for this class
-            if ((item_id < ItemId.HF02ZoneMinimumTemperature1) ||
-                (item_id > ItemId.HF02ZoneMinimumTemperatureLast))
+            if ((item_id < ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN) ||
+                (item_id > ItemId.TEMP_GPU_HCTA_MIN))
             {
                 throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
             }
 
             // TempUsage is the zero-based offset of the item within the minimum-temperature range.
             // It is used as the key into MappingTempUsageToZoneIndex.
-            m_TempUsage = (byte)(item_id - ItemId.HF02ZoneMinimumTemperature1);
+            m_TempUsage = (byte)(item_id - ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN);
         }
 
         public byte TempUsage
@@ -560,13 +560,13 @@ namespace Intel.PerfTune.DeviceData
             : base(min, max, item_id, value_writable, reboot_required)
         {
             // only a few item ids are valid for this class
-            if ((item_id < ItemId.HF02ZoneAllOnTemperature1) ||
-                (item_id > ItemId.HF02ZoneAllOnTemperatureLast))
+            if ((item_id < ItemId.TEMP_UNKNOWN_OTHER_ALLON) ||
+                (item_id > ItemId.TEMP_GPU_ALLON))
             {
                 throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
             }
 
-            m_TempUsage = (byte)(item_id - ItemId.HF02ZoneAllOnTemperature1);
+            m_TempUsage = (byte)(item_id - ItemId.TEMP_UNKNOWN_OTHER_ALLON);
         }
 
         public byte TempUsage
@@ -591,13 +591,13 @@ namespace Intel.PerfTune.DeviceData
             : base(HecetaInfo.TheHeceta.AllowedTempRanges.Values, item_id, value_writable, reboot_required)
         {
             // only a few item ids are valid for an instance of this class
-            if ((item_id < ItemId.HF02ZoneRangeAboveMinimumTemperature1) ||
-                (item_id > ItemId.HF02ZoneRangeAboveMinimumTemperatureLast))
+            if ((item_id < ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE) ||
+                (item_id > ItemId.TEMP_GPU_HCTA_RANGE))
             {
                 throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
             }
 
-            m_TempUsage = (byte)(item_id - ItemId.HF02ZoneRangeAboveMinimumTemperature1);
+            m_TempUsage = (byte)(item_id - ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE);
         }
 
         #region IDataItem Members
@@ -649,8 +649,8 @@ namespace Intel.PerfTune.DeviceData
             byte and_mask;
             byte data_cache_idx;
 
-            if ((IdOfItem >= ItemId.HF02ZoneRangeAboveMinimumTemperature1) &&
-                    (IdOfItem <= ItemId.HF02ZoneRangeAboveMinimumTemperatureLast))
+            if ((IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE) &&
+                    (IdOfItem <= ItemId.TEMP_GPU_HCTA_RANGE))
             {
                 // Handle HF-02 value items...
                 and_mask = 0xF0;
@@ -659,7 +659,7 @@ namespace Intel.PerfTune.DeviceData
                 // masks with 0xF0 and shifts right by 4 to recover the same index. A value missing
                 // from RangeToRanx throws before any message is built.
                 or_mask = (byte)(HecetaInfo.TheHeceta.RangeToRanx[appliedSetting] << 4);
-                byte temp_usage = (byte)(IdOfItem - ItemId.HF02ZoneRangeAboveMinimumTemperature1);
+                byte temp_usage = (byte)(IdOfItem - ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE);
                 // Table 3.B.4 says "255 is the minimum temp for 'zone 4'"
                 data_cache_idx = (byte)(HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[temp_usage] - 1);
                 if (data_cache_idx >= 4)
@@ -703,7 +703,7 @@ namespace Intel.PerfTune.DeviceData
         public override float GetValueFromData(Object hardwareData)
         {
             float value;
-            if ((IdOfItem >= ItemId.HF02ZoneRangeAboveMinimumTemperature1) && (IdOfItem <= ItemId.HF02ZoneRangeAboveMinimumTemperatureLast))
+            if ((IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_RANGE) && (IdOfItem <= ItemId.TEMP_GPU_HCTA_RANGE))
             {
                 // This is the inverse of the apply path: only the upper nibble is kept and used as
                 // the key into RanxToRange, so the lower four bits never affect the result. For

@@ -18,7 +18,7 @@ namespace Intel.PerfTune.DeviceData
         public HecetaOperatingModeSetting(ItemId item_id, bool value_writable, bool reboot_required)
             : base(HecetaInfo.TheHeceta.AllowedOperatingModes.Values, item_id, value_writable, reboot_required)
         {
-            if (item_id != ItemId.FAN_PWM_AUTO_MODE_SETTING)
+            if (item_id != ItemId.THERMAL_MODE)
             {
                 throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
             }
@@ -60,7 +60,7 @@ namespace Intel.PerfTune.DeviceData
 
             var hwCommand = new List<IHardwareCommandMessage>();
 
-            if (IdOfItem == ItemId.FAN_PWM_AUTO_MODE_SETTING)
+            if (IdOfItem == ItemId.THERMAL_MODE)
             {
                 // Handles exactly three fan controllers, with registers at consecutive offsets
                 // from FanControl1Configuration1.
@@ -73,11 +73,11 @@ namespace Intel.PerfTune.DeviceData
                     mask = (byte) (HecetaSmbusRegisters.OPERATING_MODE_DATA_BIT_MASK |
                                    HecetaSmbusRegisters.OPERATING_MODE_DATA_BIT_D3_MASK);
 
-                    if (appliedSetting == ThermalControlMode.AUTO)
+                    if (appliedSetting == ThermalControlMode.HecetaTemperature)
                     {
                         data = (byte) HecetaSmbusRegisters.OPERATING_MODE_DATA_BIT_MODE_AUTO_PWM;
                     }
-                    else if (appliedSetting == ThermalControlMode.MANUAL)
+                    else if (appliedSetting == ThermalControlMode.DutyCycle)
                     {
                         // MANUAL writes a per-controller value from a one-based table, so
                         // controller 0 uses entry 1.
@@ -120,7 +120,7 @@ namespace Intel.PerfTune.DeviceData
 
         public override ThermalControlMode GetValueFromData(object hardwareData)
         {
-            var daMode = ThermalControlMode.AUTO;
+            var daMode = ThermalControlMode.HecetaTemperature;
             bool isAuto;
             bool isManual;
             byte inMask;
@@ -128,7 +128,7 @@ namespace Intel.PerfTune.DeviceData
 
             isManual = false;
             isAuto = false;
-            daMode = ThermalControlMode.AUTO;
+            daMode = ThermalControlMode.HecetaTemperature;
 
             // Accepts either one boxed byte or an array of boxed bytes, one per controller.
             var hardwareArray = hardwareData as object[];
@@ -147,7 +147,7 @@ namespace Intel.PerfTune.DeviceData
                 }
             }
 
-            if (IdOfItem == ItemId.FAN_PWM_AUTO_MODE_SETTING)
+            if (IdOfItem == ItemId.THERMAL_MODE)
             {
                 // Any byte whose masked bits differ from the auto pattern counts as manual.
                 for (var i = 0; i < dataArray.Length; i++)
@@ -159,12 +159,12 @@ namespace Intel.PerfTune.DeviceData
                     if (inMask == onMask)
                     {
                         isAuto = true;
-                        daMode = ThermalControlMode.AUTO;
+                        daMode = ThermalControlMode.HecetaTemperature;
                     }
                     else
                     {
                         isManual = true;
-                        daMode = ThermalControlMode.MANUAL;
+                        daMode = ThermalControlMode.DutyCycle;
                     }
                 }
             }

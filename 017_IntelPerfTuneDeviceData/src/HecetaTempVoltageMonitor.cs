@@ -26,13 +26,13 @@ namespace Intel.PerfTune.DeviceData
 
         public override float GetValueFromData(object hardwareData)
         {
-            if ((ItemId.TEMP_USAGE_000 <= IdOfItem) && (IdOfItem <= ItemId.TEMP_USAGE_034))
+            if ((ItemId.UNKNOWN_OTHER_TEMPERATURE_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR))
             {
                 // TEMP_USAGE_001 and TEMP_USAGE_002 are converted with the flag set, and every
                 // other temperature item is converted with it clear.
-                return HecetaInfo.ConvertTemperatureByteToFloat((byte)hardwareData, (IdOfItem == ItemId.TEMP_USAGE_002) || (IdOfItem == ItemId.TEMP_USAGE_001));
+                return HecetaInfo.ConvertTemperatureByteToFloat((byte)hardwareData, (IdOfItem == ItemId.CPU_DIE_TEMPERATURE_MONITOR) || (IdOfItem == ItemId.CPU_CORE_TEMPERATURE_MONITOR));
             }
-            else if ((ItemId.VOLTAGE_USAGE_1 <= IdOfItem) && (IdOfItem <= ItemId.VOLTAGE_USAGE_20))
+            else if ((ItemId.UNKNOWN_OTHER_VOLT_RAIL_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.PCH_VOLTAGE_MONITOR))
             {
                 // The item id is passed along so the conversion can scale each voltage input on
                 // its own terms.

@@ -22,14 +22,14 @@ namespace Intel.PerfTune.DeviceData
             : base(item_id, range_min, range_max)
         {
             // Nested checks: an id is rejected only if it falls outside all three ranges.
-            if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_BEGIN ) || 
-                item_id > ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_END ) )
+            if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_START ) || 
+                item_id > ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_END ) )
             {
-                if (item_id < (Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_BEGIN ) ||
-                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_END ))
+                if (item_id < (Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_START ) ||
+                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_END ))
                 {
-                    if (item_id  < ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_BEGIN ) ||
-                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_END ))
+                    if (item_id  < ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_START ) ||
+                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_END ))
                     {
                         throw new ArgumentException("item_id is not valid for this class: " + item_id.ToString(), "item_id");
                     }
@@ -45,14 +45,14 @@ namespace Intel.PerfTune.DeviceData
             T normal_min, T normal_max, T warning_danger_low, T warning_danger_high )
             : base(item_id, range_min, range_max, normal_min, normal_max, warning_danger_low, warning_danger_high)
         {
-            if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_BEGIN ) || 
-                item_id > ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_END ) )
+            if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_START ) || 
+                item_id > ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_END ) )
             {
-                if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_BEGIN ) ||
-                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_END ))
+                if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_START ) ||
+                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_END ))
                 {
-                    if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_BEGIN ) ||
-                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_END ))
+                    if (item_id < ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_START ) ||
+                    item_id > ( Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_END ))
                     {
                         throw new ArgumentException("item_id is not valid for this class: " + item_id.ToString(), "item_id");
                     }
@@ -82,8 +82,8 @@ namespace Intel.PerfTune.DeviceData
 
             //********************************************
             // Fan device
-            if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_BEGIN && 
-                IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_END)
+            if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_START && 
+                IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_END)
             {
                 // A new COM device object is created on every call, and each sensor family below
                 // queries it separately.
@@ -97,7 +97,7 @@ namespace Intel.PerfTune.DeviceData
                 {
                     // The usage id is the item's offset within the fan range, so BEGIN+2 queries
                     // usage id 2.
-                    UsageId = (UInt32)IdOfItem - (UInt32)Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_BEGIN;
+                    UsageId = (UInt32)IdOfItem - (UInt32)Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_START;
                     // usageidToQuery = 0 for ACPI GUID: 5BC24C02-045C-11DC-8AE3-FF1355D89593
                     acpidev.GetFanDeviceData(UsageId, out devs);
 
@@ -126,8 +126,8 @@ namespace Intel.PerfTune.DeviceData
 
             //********************************************
             // Temperature device
-            else if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_BEGIN &&
-                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_END)
+            else if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_START &&
+                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_END)
             {
                 // Temperature items use a usage id and also a device index into the returned
                 // array, unlike fan and voltage items, which always use entry 0.
@@ -141,7 +141,7 @@ namespace Intel.PerfTune.DeviceData
                 {
                     // Default usage id is the offset within the temperature range; the switch
                     // below overrides it for the listed ids.
-                    UsageId = (UInt32)IdOfItem - (UInt32)Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_BEGIN;
+                    UsageId = (UInt32)IdOfItem - (UInt32)Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_START;
                     // Map hardcoded usageids for the related temperatures
                     switch (IdOfItem)
                     {
@@ -255,8 +255,8 @@ namespace Intel.PerfTune.DeviceData
 
             //********************************************
             // Voltage device
-            else if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_BEGIN &&
-                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_END)
+            else if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_START &&
+                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_END)
             {
                 // The voltage branch mirrors the fan branch: usage id from the range offset, and
                 // the first device is read.
@@ -267,7 +267,7 @@ namespace Intel.PerfTune.DeviceData
                 try
                 {
                     // For example, ACPI_ThermalVoltage_BEGIN+1 gives usage id 1.
-                    UsageId = (UInt32)IdOfItem - (UInt32)Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_BEGIN;
+                    UsageId = (UInt32)IdOfItem - (UInt32)Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_START;
                     // usageidToQuery = 0 for ACPI GUID: 5BC24C02-045C-11DC-8AE3-FF1355D89593
                     acpidev.GetVoltageDeviceData(UsageId, out devs);
 
@@ -353,8 +353,8 @@ namespace Intel.PerfTune.DeviceData
         public override UInt16 GetValueFromData(object hardwareData)
         {
             // Fan speed
-            if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_BEGIN &&
-                IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalFan_END)
+            if (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_START &&
+                IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_FAN_SPEED_END)
             {
                 // The COM object returned this as state value (which should be an unsigned int)
                 //   This was converted to an object, use the object deferencing operator to get the
@@ -406,10 +406,10 @@ namespace Intel.PerfTune.DeviceData
         /// </summary>
         public override float GetValueFromData(object hardwareData)
         {
-            if ((IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_BEGIN &&
-                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalTemperature_END) ||
-                (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_BEGIN &&
-                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.ACPI_ThermalVoltage_END))
+            if ((IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_START &&
+                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_TEMPERATURE_END) ||
+                (IdOfItem >= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_START &&
+                        IdOfItem <= Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_END))
             {
                 // The COM object returned a float (which should be a float)
                 //   This was converted to an object, use the object deferencing operator to get the

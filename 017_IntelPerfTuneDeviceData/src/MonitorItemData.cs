@@ -19,7 +19,7 @@ namespace Intel.PerfTune.DeviceData
         /// range.
         /// </summary>
         public MonitorItemData(ItemId item, T min, T max)
-            : base(min, max, item, false, false, SettingModes.MONITOR)
+            : base(min, max, item, false, false, SettingModes.Monitor)
         {
             m_LowWarningThreshold = min;
             m_NormalMin = min;
@@ -29,7 +29,7 @@ namespace Intel.PerfTune.DeviceData
 
         public MonitorItemData(ItemId item, T range_min, T range_max, T normal_min, T normal_max,
             T warning_danger_low, T warning_danger_high)
-            : base(range_min, range_max, item, false, false, SettingModes.MONITOR)
+            : base(range_min, range_max, item, false, false, SettingModes.Monitor)
         {
 
 

@@ -248,37 +248,37 @@ namespace Intel.PerfTune.DeviceData
             // Each group of item ids maps to its own base register, and the byte address is the
             // base plus the computed index. The id ranges depend on the declaration order of
             // ItemId.
-            if (IdOfItem >= ItemId.HecetaFanControllerOneFanOneCurrentFanSpeedPercent
-                && IdOfItem <= ItemId.HecetaFanControllerOneFanThreeCurrentFanSpeedPercent)
+            if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MANUAL
+                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MANUAL)
             {
-                fan_loc = (byte)(IdOfItem - ItemId.HecetaFanControllerOneFanOneCurrentFanSpeedPercent - 1); // 0, then 1, then 2 (index into array)
+                fan_loc = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MANUAL - 1); // 0, then 1, then 2 (index into array)
                 if (fan_loc >= 3)
                     throw new Exception("Invalid Fan Controller");
                 dest = (byte)(48 + fan_loc);
             }
-            else if (IdOfItem >= ItemId.HecetaFanControllerOneFanOneCurrentFanSpeedRpm
-                && IdOfItem <= ItemId.HecetaFanControllerOneFanThreeCurrentFanSpeedRpm)
+            else if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MIN
+                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MIN)
             {
-                fan_loc = (byte)(IdOfItem - ItemId.HecetaFanControllerOneFanOneCurrentFanSpeedRpm - 1); // 0, then 1, then 2 (index into array)
+                fan_loc = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MIN - 1); // 0, then 1, then 2 (index into array)
                 if (fan_loc >= 3)
                     throw new Exception("Invalid Fan Controller");
                 dest = (byte)(100 + fan_loc);
             }
-            else if (IdOfItem >= ItemId.HecetaFanControllerOneFanOneMaxFanSpeedRpm
-                && IdOfItem <= ItemId.HecetaFanControllerOneFanThreeMaxFanSpeedRpm)
+            else if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MAX
+                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MAX)
             {
-                fan_loc = (byte)(IdOfItem - ItemId.HecetaFanControllerOneFanOneMaxFanSpeedRpm - 1); // 0, then 1, then 2 (index into array)
+                fan_loc = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MAX - 1); // 0, then 1, then 2 (index into array)
                 if (fan_loc >= 3)
                     throw new Exception("Invalid Fan Controller");
                 dest = (byte)(56 + fan_loc);
             }
-            else if (IdOfItem >= ItemId.HecetaThermalZone1TemperaturePrimary
-                && IdOfItem <= ItemId.HecetaThermalZoneUnkownTemperatureSecondary)
+            else if (IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN
+                && IdOfItem <= ItemId.TEMP_GPU_HCTA_MIN)
             {
                 // loc1 is the offset within the temperature ids and selects an entry in
                 // MappingTempUsageToZoneIndex. The mapped zone index, not the id, decides the
                 // register.
-                byte loc1 = (byte)(IdOfItem - ItemId.HecetaThermalZone1TemperaturePrimary);
+                byte loc1 = (byte)(IdOfItem - ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN);
                 fan_loc = (byte)(Thermals.HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[loc1] - 1);
                 if (fan_loc >= 4)
                     throw new Exception("Invalid Zone Index");
@@ -288,12 +288,12 @@ namespace Intel.PerfTune.DeviceData
                 else
                     dest = (byte)(103 + fan_loc);
             }
-            else if (IdOfItem >= ItemId.HecetaThermalZone1TargetTemperaturePrimary
-                && IdOfItem <= ItemId.HecetaThermalZone5TargetTemperaturePrimary)
+            else if (IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_ALLON
+                && IdOfItem <= ItemId.TEMP_GPU_ALLON)
             {
                 // Target temperatures use the same zone mapping, but they are offset from the
                 // first target id and use their own register bases.
-                byte loc1 = (byte)(IdOfItem - ItemId.HecetaThermalZone1TargetTemperaturePrimary);
+                byte loc1 = (byte)(IdOfItem - ItemId.TEMP_UNKNOWN_OTHER_ALLON);
                 fan_loc = (byte)(Thermals.HecetaInfo.TheHeceta.MappingTempUsageToZoneIndex[loc1] - 1);
                 if (fan_loc >= 4)
                     throw new Exception("Invalid Zone Index");
@@ -324,32 +324,32 @@ namespace Intel.PerfTune.DeviceData
  GetValueFromData(object hardwareData)
         {
             float ret;
-            if (IdOfItem >= ItemId.HecetaFanControllerOneFanOneCurrentFanSpeedPercent
-                && IdOfItem <= ItemId.HecetaFanControllerOneFanThreeCurrentFanSpeedPercent)
+            if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MANUAL
+                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MANUAL)
             {
                 // The percent and RPM branches use the same byte conversion; they are kept as
                 // separate id checks.
                 ret = Thermals.HecetaInfo.ConvertByteToFloat((byte)hardwareData);
             }
-            else if ((IdOfItem >= ItemId.HecetaFanControllerOneFanOneCurrentFanSpeedRpm
-                && IdOfItem <= ItemId.HecetaFanControllerOneFanThreeCurrentFanSpeedRpm)
-                ||(IdOfItem >= ItemId.HecetaFanControllerOneFanOneMaxFanSpeedRpm
-                && IdOfItem <= ItemId.HecetaFanControllerOneFanThreeMaxFanSpeedRpm))
+            else if ((IdOfItem >= ItemId.FANCONTROLLER_00_DC_MIN
+                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MIN)
+                ||(IdOfItem >= ItemId.FANCONTROLLER_00_DC_MAX
+                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MAX))
             {
                 ret = Thermals.HecetaInfo.ConvertByteToFloat((byte)hardwareData);
             }
-            else if (IdOfItem >= ItemId.HecetaThermalZone1TemperaturePrimary
-                && IdOfItem <= ItemId.HecetaThermalZoneUnkownTemperatureSecondary
-                || IdOfItem >= ItemId.HecetaThermalZone1TargetTemperaturePrimary
-                && IdOfItem <= ItemId.HecetaThermalZone5TargetTemperaturePrimary)
+            else if (IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_HCTA_MIN
+                && IdOfItem <= ItemId.TEMP_GPU_HCTA_MIN
+                || IdOfItem >= ItemId.TEMP_UNKNOWN_OTHER_ALLON
+                && IdOfItem <= ItemId.TEMP_GPU_ALLON)
             {
                 // The second argument is true only for the zone 2 ids (current and target, primary
                 // and secondary), which selects a different temperature conversion for that zone.
                 ret = Thermals.HecetaInfo.ConvertTemperatureByteToFloat((byte)hardwareData,
-                    (IdOfItem == ItemId.HecetaThermalZone2TemperaturePrimary
-                    || IdOfItem == ItemId.HecetaThermalZone2TemperatureSecondary
-                    || IdOfItem == ItemId.HecetaThermalZone2TargetTemperaturePrimary
-                    || IdOfItem == ItemId.HecetaThermalZone2TargetTemperatureSecondary));
+                    (IdOfItem == ItemId.TEMP_CPU_CORE_HCTA_MIN
+                    || IdOfItem == ItemId.TEMP_CPU_DIE_HCTA_MIN
+                    || IdOfItem == ItemId.TEMP_CPU_CORE_ALLON
+                    || IdOfItem == ItemId.TEMP_CPU_DIE_ALLON));
             }
             else
             {

@@ -31,17 +31,17 @@ namespace Intel.PerfTune.Knobs
             switch (itemId)
             {
                 case ItemId.OS_MCH_INLET_TEMP:
-                case ItemId.OS_MCH_TEMP:
+                case ItemId.MCH_TEMPERATURE_MONITOR:
                 case ItemId.OS_MCH_EXIT_TEMP:
                     // Platform details are resolved only for these three items.
                     var pd = IoC.Resolve<IPlatformDetails>();
 
                     switch (pd.Chipset)
                     {
-                        case ChipsetType.Boxboro_Ioh:
+                        case ChipsetType.TYLERSBURG:
                             knobId = new KnobID(ItemIdUtil.GetNonReservedName(itemId).Replace("MCH", "IOH"));
                             break;
-                        case ChipsetType.Patsburg_Pch:
+                        case ChipsetType.IBEX_PEAK:
                             knobId = new KnobID(ItemIdUtil.GetNonReservedName(itemId).Replace("MCH", "PCH"));
                             break;
                         // An unrecognised chipset keeps the MCH name and logs a warning instead of
@@ -88,7 +88,7 @@ namespace Intel.PerfTune.Knobs
             // Each branch tests an inclusive ItemId range, so the enum values within each family
             // must stay contiguous. Manual duty and auto-off cover 00 to 07; the other families
             // cover 00 to 15.
-            if (ItemId.COOL_MODE == itemId)
+            if (ItemId.THERMAL_MODE == itemId)
             {
                 var knob = new CoolingModeKnob(config);
                 // The as cast yields null for a setting of the wrong type, and Initialize then
@@ -103,7 +103,7 @@ namespace Intel.PerfTune.Knobs
                     return null;
                 }
             }
-            else if (ItemId.FC_MANUAL_DUTY_00 <= itemId && itemId <= ItemId.FC_MANUAL_DUTY_07)
+            else if (ItemId.RESERVED_ITEM_FANCONTROLLER_MANUAL_START <= itemId && itemId <= ItemId.RESERVED_ITEM_FANCONTROLLER_MANUAL_END)
             {
                 var knob = new FanControllerManualDutyCycleKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedFanControllerConfigSetting))
@@ -119,7 +119,7 @@ namespace Intel.PerfTune.Knobs
                     return null;
                 }
             }
-            else if ((ItemId.FC_AUTO_DUTY_00 <= itemId) && (itemId <= ItemId.FC_AUTO_DUTY_15))
+            else if ((ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MIN_START <= itemId) && (itemId <= ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MAX_END))
             {
                 var knob = new FanControllerAutoDutyCycleKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedHecetaAutoFanControllerConfigSetting))
@@ -133,7 +133,7 @@ namespace Intel.PerfTune.Knobs
                     return null;
                 }
             }
-            else if ((ItemId.FC_AUTO_OFF_00 <= itemId) && (itemId <= ItemId.FC_AUTO_OFF_07))
+            else if ((ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_START <= itemId) && (itemId <= ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_END))
             {
                 var knob = new FanControllerAutoOffKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedHecetaDutyCycleOffSetting))
@@ -149,7 +149,7 @@ namespace Intel.PerfTune.Knobs
                     return null;
                 }
             }
-            else if ((ItemId.ZONE_MIN_00 <= itemId) && (itemId <= ItemId.ZONE_MIN_15))
+            else if ((ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START <= itemId) && (itemId <= ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_END))
             {
                 var knob = new ZoneMinTempKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedHecetaMinTempSetting))
@@ -163,7 +163,7 @@ namespace Intel.PerfTune.Knobs
                     return null;
                 }
             }
-            else if ((ItemId.ZONE_TARGET_00 <= itemId) && (itemId <= ItemId.ZONE_TARGET_15))
+            else if ((ItemId.RESERVED_ITEM_TEMP_HCTA_RANGE_START <= itemId) && (itemId <= ItemId.RESERVED_ITEM_TEMP_HCTA_RANGE_END))
             {
                 var knob = new ZoneTempRangeKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedHecetaTempRangeSetting))
@@ -177,7 +177,7 @@ namespace Intel.PerfTune.Knobs
                     return null;
                 }
             }
-            else if ((ItemId.ZONE_ALLON_00 <= itemId) && (itemId <= ItemId.ZONE_ALLON_15))
+            else if ((ItemId.RESERVED_ITEM_TEMP_ALLON_START <= itemId) && (itemId <= ItemId.RESERVED_ITEM_TEMP_ALLON_END))
             {
                 var knob = new ZoneAllOnKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedAllOnTempSetting))
@@ -275,7 +275,7 @@ namespace Intel.PerfTune.Knobs
                 {
                     // Get the CT name of the fan controller that needs to be mapped
                     // to the corresponding CT that represents its monitor
-                    var monItemId = (ItemId)Convert.ToInt32(ItemId.OS_FAN_SPEED + fanUsage);
+                    var monItemId = (ItemId)Convert.ToInt32(ItemId.RESERVED_MONITOR_FAN_SPEED_START + fanUsage);
                     // A missing monitor or a monitor without a "Name" entry is logged and skipped,
                     // so "Fans" may list fewer fans than FanUsages.
                     if (monitors.ContainsKey(monItemId) && monitors[monItemId].Metadata.ContainsKey("Name"))

@@ -134,11 +134,11 @@ namespace Intel.PerfTune.Knobs
 			// Only the HCF and PCIE sources are handled; any other source makes Initialize fail.
 			switch (pd.PCISource)
 			{
-				case Svr.PCIFrequencySource.HCF:
+				case Svr.PCIFrequencySource.HostClockFrequency:
 					derivedFrom = hcfID;
 					ratio = pd.PCIRatio;
 					break;
-				case Svr.PCIFrequencySource.PCIE:
+				case Svr.PCIFrequencySource.PCIe:
 					derivedFrom = pcieID;
 					ratio = pd.PCIRatio;
 					break;

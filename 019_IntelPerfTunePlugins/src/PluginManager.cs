@@ -61,43 +61,43 @@ namespace Intel.PerfTune.Plugins
         private static Dictionary<ItemId, KnobID> hardwareKnobIDs =
             new Dictionary<ItemId, KnobID>()
             {
-                {ItemId.hostClockFrequency,new KnobID("HostClockFrequency")},
-                {ItemId.maxNonTurboRatio,new KnobID("MaxNonTurboRatio")},
-                {ItemId.CPUCoreVoltage,new KnobID("CPUCoreVoltage")},
-                {ItemId.unCoreVoltage,new KnobID("UncoreVoltage")},
-                {ItemId.memoryVoltage,new KnobID("MemoryVoltage")},
-                {ItemId.PCHVoltage,new KnobID("PCHVoltage")},
-                {ItemId.ICHVoltage,new KnobID("ICHVoltage")},
-                {ItemId.IOHVoltage,new KnobID("IOHVoltage")},
-                {ItemId.QPIVoltage,new KnobID("QPIVoltage")},
-                {ItemId.TMCEnabled,new KnobID("TurboModeEnable")},
-                {ItemId.maxTurboRatio,new KnobID("MaxTurboRatio1Core")},
-                {ItemId.maxTurboRatio2c,new KnobID("MaxTurboRatio2Core")},
-                {ItemId.maxTurboRatio3c,new KnobID("MaxTurboRatio3Core")},
-                {ItemId.maxTurboRatio4c,new KnobID("MaxTurboRatio4Core")},
-                {ItemId.maxTurboRatio5c,new KnobID("MaxTurboRatio5Core")},
-                {ItemId.maxTurboRatio6c,new KnobID("MaxTurboRatio6Core")},
-                {ItemId.currentLimiter,new KnobID("TurboCurrentLimiter")},
-                {ItemId.currentMax,new KnobID("TurboCurrentMax")},
-                {ItemId.turboPowerMax,new KnobID("TurboPowerMax")},
-                {ItemId.EISTEnabled,new KnobID("EISTEnable")},
-                {ItemId.memoryMultiplier,new KnobID("MemoryMultiplier")},
-                {ItemId.uncoreMultiplier,new KnobID("UncoreMultiplier")},
-                {ItemId.qpiMultiplier,new KnobID("QPIMultiplier")},
-                {ItemId.tCL,new KnobID("tCL")},
-                {ItemId.tRCD,new KnobID("tRCD")},
-                {ItemId.tRP,new KnobID("tRP")},
-                {ItemId.tRAS,new KnobID("tRAS")},
-                {ItemId.CMDRate,new KnobID("CMDRate")},
-                {ItemId.tWR,new KnobID("tWR")},
-                {ItemId.tRFC,new KnobID("tRFC")},
-                {ItemId.tRRD,new KnobID("tRRD")},
-                {ItemId.tFAW,new KnobID("tFAW")},
-                {ItemId.tRC,new KnobID("tRC")},
-                {ItemId.tWTR,new KnobID("tWTR")},
-                {ItemId.tRTP,new KnobID("tRTP")},
-                {ItemId.PCIFreq,new KnobID("PCIFreq")},
-                {ItemId.PCIeFreq,new KnobID("PCIeFreq")}
+                {ItemId.HOST_CLOCK_FREQUENCY,new KnobID("HostClockFrequency")},
+                {ItemId.MAX_NON_TURBO_RATIO,new KnobID("MaxNonTurboRatio")},
+                {ItemId.CPU_VOLTAGE,new KnobID("CPUCoreVoltage")},
+                {ItemId.UNCORE_VOLTAGE,new KnobID("UncoreVoltage")},
+                {ItemId.MEMORY_VOLTAGE,new KnobID("MemoryVoltage")},
+                {ItemId.PCH_VOLTAGE,new KnobID("PCHVoltage")},
+                {ItemId.ICH_VOLTAGE,new KnobID("ICHVoltage")},
+                {ItemId.IOH_VOLTAGE,new KnobID("IOHVoltage")},
+                {ItemId.QPI_VOLTAGE,new KnobID("QPIVoltage")},
+                {ItemId.TURBO_MODE_ENABLE,new KnobID("TurboModeEnable")},
+                {ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO,new KnobID("MaxTurboRatio1Core")},
+                {ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO,new KnobID("MaxTurboRatio2Core")},
+                {ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO,new KnobID("MaxTurboRatio3Core")},
+                {ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO,new KnobID("MaxTurboRatio4Core")},
+                {ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO,new KnobID("MaxTurboRatio5Core")},
+                {ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO,new KnobID("MaxTurboRatio6Core")},
+                {ItemId.TURBO_MODE_CURRENT_LIMITER,new KnobID("TurboCurrentLimiter")},
+                {ItemId.TURBO_MODE_CURRENT_MAX,new KnobID("TurboCurrentMax")},
+                {ItemId.TURBO_MODE_POWER_MAX,new KnobID("TurboPowerMax")},
+                {ItemId.EIST_ENABLE,new KnobID("EISTEnable")},
+                {ItemId.MEMORY_MULTIPLIER,new KnobID("MemoryMultiplier")},
+                {ItemId.UNCORE_MULTIPLIER,new KnobID("UncoreMultiplier")},
+                {ItemId.QPI_MULTIPLIER,new KnobID("QPIMultiplier")},
+                {ItemId.TCL,new KnobID("tCL")},
+                {ItemId.TRCD,new KnobID("tRCD")},
+                {ItemId.TRP,new KnobID("tRP")},
+                {ItemId.TRAS,new KnobID("tRAS")},
+                {ItemId.MEM_COMMANDS_PER_CLOCK,new KnobID("CMDRate")},
+                {ItemId.TWR,new KnobID("tWR")},
+                {ItemId.TRFC,new KnobID("tRFC")},
+                {ItemId.TRRD,new KnobID("tRRD")},
+                {ItemId.TFAW,new KnobID("tFAW")},
+                {ItemId.TRC,new KnobID("tRC")},
+                {ItemId.TWTR,new KnobID("tWTR")},
+                {ItemId.TRTP,new KnobID("tRTP")},
+                {ItemId.PCI_FREQUENCY,new KnobID("PCIFreq")},
+                {ItemId.PCIE_FREQUENCY,new KnobID("PCIeFreq")}
             };
 
         #region NOTIFY   
@@ -127,8 +127,8 @@ namespace Intel.PerfTune.Plugins
                 // they never enter m_ItemInitList, so completion does not wait on them.
                 switch (item)
                 {
-                    case ItemId.qpiMultiplier:
-                    case ItemId.QPIVoltage:
+                    case ItemId.QPI_MULTIPLIER:
+                    case ItemId.QPI_VOLTAGE:
                         // only supported in Nehalem processors, not Lynnfield
                         if (ProcessorDetails.ProcessorDetails.Codename == "Bloomfield" ||
                             ProcessorDetails.ProcessorDetails.Codename == "Gulftown")
@@ -145,18 +145,18 @@ namespace Intel.PerfTune.Plugins
             LoggerBase<Logger>.Trace("Initializing cooling hardware knobs");
 
             // Specific items handled outside VDCP
-            m_ItemInitList.Add(ItemId.currentCoolingDevice, InitStatus.NOT_INITIALIZED);
+            m_ItemInitList.Add(ItemId.THERMAL_MODE, InitStatus.NOT_INITIALIZED);
             // These loops rely on each ItemId range being contiguous in the enum; Add throws if
             // any value here duplicates one already registered.
-            for (ItemId i = ItemId.fanDutyCycle1; i <= ItemId.fanDutyCycle32; ++i)
+            for (ItemId i = ItemId.RESERVED_ITEM_FANCONTROLLER_START; i <= ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_END; ++i)
                 m_ItemInitList.Add(i, InitStatus.NOT_INITIALIZED);
-            for (ItemId i = ItemId.fanRPM1; i <= ItemId.fanRPM50; ++i)
+            for (ItemId i = ItemId.RESERVED_MONITOR_FAN_SPEED_START; i <= ItemId.RESERVED_MONITOR_FAN_SPEED_END; ++i)
                 m_ItemInitList.Add(i, InitStatus.NOT_INITIALIZED);
-            for (ItemId i = ItemId.temperature1; i <= ItemId.temperature48; ++i)
+            for (ItemId i = ItemId.RESERVED_ITEM_TEMP_START; i <= ItemId.RESERVED_ITEM_TEMP_END; ++i)
                 m_ItemInitList.Add(i, InitStatus.NOT_INITIALIZED);
-            for (ItemId i = ItemId.temperature_AMB; i <= ItemId.temperature_VR4; ++i)
+            for (ItemId i = ItemId.RESERVED_MONITOR_TEMPERATURE_START; i <= ItemId.RESERVED_MONITOR_TEMPERATURE_END; ++i)
                 m_ItemInitList.Add(i, InitStatus.NOT_INITIALIZED);
-            for (ItemId i = ItemId.volts_PSU1; i <= ItemId.volts_VR5; ++i)
+            for (ItemId i = ItemId.RESERVED_MONITOR_VOLT_START; i <= ItemId.RESERVED_MONITOR_VOLT_END; ++i)
                 m_ItemInitList.Add(i, InitStatus.NOT_INITIALIZED);
 
             // Call common initialization handler, which handles OnInitialized callback
@@ -336,9 +336,9 @@ namespace Intel.PerfTune.Plugins
 
             // Deferred settings are accepted only for the cooling device and the fan RPM and
             // duty-cycle ranges; anything else throws.
-            if (ItemId.currentCoolingDevice == itemId || 
-                (itemId >= ItemId.fanRPM1 && itemId <= ItemId.fanRPM50) ||
-                (itemId >= ItemId.fanDutyCycle1 && itemId <= ItemId.fanDutyCycle32))
+            if (ItemId.THERMAL_MODE == itemId || 
+                (itemId >= ItemId.RESERVED_MONITOR_FAN_SPEED_START && itemId <= ItemId.RESERVED_MONITOR_FAN_SPEED_END) ||
+                (itemId >= ItemId.RESERVED_ITEM_FANCONTROLLER_START && itemId <= ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_END))
             {
                 // Cooling knobs are deferred for more specific type
                 k = CoolingKnobs.Create(itemId, initset);

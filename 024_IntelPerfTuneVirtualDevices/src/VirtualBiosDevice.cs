@@ -37,7 +37,7 @@ namespace Intel.PerfTune.VirtualDevices
 
             m_Overrides.Add(ItemId.HOST_CLOCK_FREQUENCY, ovHandlers);
 
-            m_Overrides.Add(ItemId.TURBO_ENABLED, ovHandlers);
+            m_Overrides.Add(ItemId.TURBO_MODE_ENABLE, ovHandlers);
 
             m_Overrides.Add(ItemId.LLC_DEMOTION_SPECIAL, ovHandlers);
 
@@ -76,17 +76,17 @@ namespace Intel.PerfTune.VirtualDevices
 
             m_Overrides.Add(ItemId.RATIO_LIMIT_8C, ovHandlers);
 
-            m_Overrides.Add(ItemId.MAX_RATIO_CORE0, ovHandlers);
+            m_Overrides.Add(ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO, ovHandlers);
 
-            m_Overrides.Add(ItemId.MAX_RATIO_CORE1, ovHandlers);
+            m_Overrides.Add(ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO, ovHandlers);
             
-            m_Overrides.Add(ItemId.MAX_RATIO_CORE2, ovHandlers);
+            m_Overrides.Add(ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO, ovHandlers);
 
-            m_Overrides.Add(ItemId.MAX_RATIO_CORE3, ovHandlers);
+            m_Overrides.Add(ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO, ovHandlers);
 
-            m_Overrides.Add(ItemId.MAX_RATIO_CORE4, ovHandlers);
+            m_Overrides.Add(ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO, ovHandlers);
 
-            m_Overrides.Add(ItemId.MAX_RATIO_CORE5, ovHandlers);
+            m_Overrides.Add(ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO, ovHandlers);
             
             m_Overrides.Add(ItemId.MEMORY_MULTIPLIER, ovHandlers);
 

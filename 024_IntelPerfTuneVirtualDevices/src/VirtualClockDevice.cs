@@ -97,12 +97,12 @@ namespace Intel.PerfTune.VirtualDevices
             m_ItemPresenceDictionary.Add(ItemId.MAX_NON_TURBO_RATIO, m_VdCommandProcessor.CheckDevicePresence(ItemId.MAX_NON_TURBO_RATIO));
             m_ItemPresenceDictionary.Add(ItemId.REFERENCE_FREQUENCY, m_VdCommandProcessor.CheckDevicePresence(ItemId.REFERENCE_FREQUENCY));
             m_ItemPresenceDictionary.Add(ItemId.MEMORY_FREQUENCY, m_VdCommandProcessor.CheckDevicePresence(ItemId.MEMORY_FREQUENCY));
-            m_ItemPresenceDictionary.Add(ItemId.MAX_RATIO_CORE0, m_VdCommandProcessor.CheckDevicePresence(ItemId.MAX_RATIO_CORE0));
-            m_ItemPresenceDictionary.Add(ItemId.MAX_RATIO_CORE1, m_VdCommandProcessor.CheckDevicePresence(ItemId.MAX_RATIO_CORE1));
-            m_ItemPresenceDictionary.Add(ItemId.MAX_RATIO_CORE2, m_VdCommandProcessor.CheckDevicePresence(ItemId.MAX_RATIO_CORE2));
-            m_ItemPresenceDictionary.Add(ItemId.MAX_RATIO_CORE3, m_VdCommandProcessor.CheckDevicePresence(ItemId.MAX_RATIO_CORE3));
-            m_ItemPresenceDictionary.Add(ItemId.MAX_RATIO_CORE4, m_VdCommandProcessor.CheckDevicePresence(ItemId.MAX_RATIO_CORE4));
-            m_ItemPresenceDictionary.Add(ItemId.MAX_RATIO_CORE5, m_VdCommandProcessor.CheckDevicePresence(ItemId.MAX_RATIO_CORE5));
+            m_ItemPresenceDictionary.Add(ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO, m_VdCommandProcessor.CheckDevicePresence(ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO));
+            m_ItemPresenceDictionary.Add(ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO, m_VdCommandProcessor.CheckDevicePresence(ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO));
+            m_ItemPresenceDictionary.Add(ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO, m_VdCommandProcessor.CheckDevicePresence(ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO));
+            m_ItemPresenceDictionary.Add(ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO, m_VdCommandProcessor.CheckDevicePresence(ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO));
+            m_ItemPresenceDictionary.Add(ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO, m_VdCommandProcessor.CheckDevicePresence(ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO));
+            m_ItemPresenceDictionary.Add(ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO, m_VdCommandProcessor.CheckDevicePresence(ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO));
             m_ItemPresenceDictionary.Add(ItemId.MEMORY_MULTIPLIER, m_VdCommandProcessor.CheckDevicePresence(ItemId.MEMORY_MULTIPLIER));
             m_ItemPresenceDictionary.Add(ItemId.QPI_MULTIPLIER, m_VdCommandProcessor.CheckDevicePresence(ItemId.QPI_MULTIPLIER));
             m_ItemPresenceDictionary.Add(ItemId.UNCORE_MULTIPLIER, m_VdCommandProcessor.CheckDevicePresence(ItemId.UNCORE_MULTIPLIER));
@@ -116,68 +116,68 @@ namespace Intel.PerfTune.VirtualDevices
             // PCI_CLOCK is registered only when device detection supplies a source item, a ratio
             // and a rounding precision; the three out fields are used later by the PCI_CLOCK
             // calculation.
-            if (m_DeviceDetection.GetDerivedClockData(ItemId.PCI_CLOCK, out m_DerivedPciClockSource, out m_DerivedPciClockRatio, out m_DerivedPciClockPrecision))
+            if (m_DeviceDetection.GetDerivedClockData(ItemId.PCI_FREQUENCY_MONITOR, out m_DerivedPciClockSource, out m_DerivedPciClockRatio, out m_DerivedPciClockPrecision))
             {
-                _AddDerivedItemDependency(ItemId.PCI_CLOCK, m_DerivedPciClockSource);
-                m_OverridesDerived.Add(ItemId.PCI_CLOCK, ovHandlers);
+                _AddDerivedItemDependency(ItemId.PCI_FREQUENCY_MONITOR, m_DerivedPciClockSource);
+                m_OverridesDerived.Add(ItemId.PCI_FREQUENCY_MONITOR, ovHandlers);
             }
 
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] &&
                 m_ItemPresenceDictionary[ItemId.MAX_NON_TURBO_RATIO])
             {
-                m_OverridesDerived.Add(ItemId.CPU_CLOCK, ovHandlers);
-                _AddDerivedItemDependency(ItemId.CPU_CLOCK, ItemId.HOST_CLOCK_FREQUENCY);
-                _AddDerivedItemDependency(ItemId.CPU_CLOCK, ItemId.MAX_NON_TURBO_RATIO);
+                m_OverridesDerived.Add(ItemId.CPU_SPEED_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.CPU_SPEED_MONITOR, ItemId.HOST_CLOCK_FREQUENCY);
+                _AddDerivedItemDependency(ItemId.CPU_SPEED_MONITOR, ItemId.MAX_NON_TURBO_RATIO);
             }
 
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] &&
                 m_ItemPresenceDictionary[ItemId.QPI_MULTIPLIER])
             {
-                m_OverridesDerived.Add(ItemId.QPI_CLOCK, ovHandlers);
-                _AddDerivedItemDependency(ItemId.QPI_CLOCK, ItemId.HOST_CLOCK_FREQUENCY);
-                _AddDerivedItemDependency(ItemId.QPI_CLOCK, ItemId.QPI_MULTIPLIER);
+                m_OverridesDerived.Add(ItemId.QPI_FREQUENCY_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.QPI_FREQUENCY_MONITOR, ItemId.HOST_CLOCK_FREQUENCY);
+                _AddDerivedItemDependency(ItemId.QPI_FREQUENCY_MONITOR, ItemId.QPI_MULTIPLIER);
             }
             
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] &&
                 m_ItemPresenceDictionary[ItemId.UNCORE_MULTIPLIER])
             {
-                m_OverridesDerived.Add(ItemId.UNCORE_CLOCK, ovHandlers);
-                _AddDerivedItemDependency(ItemId.UNCORE_CLOCK, ItemId.HOST_CLOCK_FREQUENCY);
-                _AddDerivedItemDependency(ItemId.UNCORE_CLOCK, ItemId.UNCORE_MULTIPLIER);
+                m_OverridesDerived.Add(ItemId.UNCORE_SPEED_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.UNCORE_SPEED_MONITOR, ItemId.HOST_CLOCK_FREQUENCY);
+                _AddDerivedItemDependency(ItemId.UNCORE_SPEED_MONITOR, ItemId.UNCORE_MULTIPLIER);
             }
 
             // MAX_RATIO requires cores 0 to 3; cores 4 and 5 are added as extra dependencies only
             // when both are present.
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] &&
-                m_ItemPresenceDictionary[ItemId.MAX_RATIO_CORE0] &&
-                m_ItemPresenceDictionary[ItemId.MAX_RATIO_CORE1] &&
-                m_ItemPresenceDictionary[ItemId.MAX_RATIO_CORE2] &&
-                m_ItemPresenceDictionary[ItemId.MAX_RATIO_CORE3])
+                m_ItemPresenceDictionary[ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO] &&
+                m_ItemPresenceDictionary[ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO] &&
+                m_ItemPresenceDictionary[ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO] &&
+                m_ItemPresenceDictionary[ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO])
             {
-                m_OverridesDerived.Add(ItemId.MAX_RATIO, ovHandlers);
-                _AddDerivedItemDependency(ItemId.MAX_RATIO, ItemId.HOST_CLOCK_FREQUENCY);
-                _AddDerivedItemDependency(ItemId.MAX_RATIO, ItemId.MAX_RATIO_CORE0);
-                _AddDerivedItemDependency(ItemId.MAX_RATIO, ItemId.MAX_RATIO_CORE1);
-                _AddDerivedItemDependency(ItemId.MAX_RATIO, ItemId.MAX_RATIO_CORE2);
-                _AddDerivedItemDependency(ItemId.MAX_RATIO, ItemId.MAX_RATIO_CORE3);
+                m_OverridesDerived.Add(ItemId.MAX_TURBO_SPEED_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.HOST_CLOCK_FREQUENCY);
+                _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO);
+                _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO);
+                _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO);
+                _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO);
             }
 
             // This block only adds dependencies and never registers MAX_RATIO itself. When cores 0
             // to 3 are absent, MAX_RATIO still has no handler.
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] &&
-                m_ItemPresenceDictionary[ItemId.MAX_RATIO_CORE4] &&
-                m_ItemPresenceDictionary[ItemId.MAX_RATIO_CORE5])
+                m_ItemPresenceDictionary[ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO] &&
+                m_ItemPresenceDictionary[ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO])
             {
-                _AddDerivedItemDependency(ItemId.MAX_RATIO, ItemId.MAX_RATIO_CORE4);
-                _AddDerivedItemDependency(ItemId.MAX_RATIO, ItemId.MAX_RATIO_CORE5);
+                _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO);
+                _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO);
 
             }
 
             // The system bus clock is not exposed on the PHI platform.
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] && IoC.Resolve<IPlatformDetection>().GetPlatformType() != Platform.PHI)
             {
-                m_OverridesDerived.Add(ItemId.SBS_CLOCK, ovHandlers);
-                _AddDerivedItemDependency(ItemId.SBS_CLOCK, ItemId.HOST_CLOCK_FREQUENCY);
+                m_OverridesDerived.Add(ItemId.SYSTEM_BUS_SPEED_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.SYSTEM_BUS_SPEED_MONITOR, ItemId.HOST_CLOCK_FREQUENCY);
             }
 
             // The three branches are exclusive. MEMORY_FREQUENCY takes precedence over
@@ -185,28 +185,28 @@ namespace Intel.PerfTune.VirtualDevices
             // when present.
             if (m_ItemPresenceDictionary[ItemId.MEMORY_FREQUENCY])
             {
-                m_OverridesDerived.Add(ItemId.MEMORY_CLOCK, ovHandlers);
-                _AddDerivedItemDependency(ItemId.MEMORY_CLOCK, ItemId.MEMORY_FREQUENCY);
+                m_OverridesDerived.Add(ItemId.MEMORY_FREQUENCY_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.MEMORY_FREQUENCY_MONITOR, ItemId.MEMORY_FREQUENCY);
 
                 if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY])
                 {
-                    _AddDerivedItemDependency(ItemId.MEMORY_CLOCK, ItemId.HOST_CLOCK_FREQUENCY);
+                    _AddDerivedItemDependency(ItemId.MEMORY_FREQUENCY_MONITOR, ItemId.HOST_CLOCK_FREQUENCY);
                 }
                 if (m_ItemPresenceDictionary[ItemId.REFERENCE_FREQUENCY])
                 {
-                    _AddDerivedItemDependency(ItemId.MEMORY_CLOCK, ItemId.REFERENCE_FREQUENCY);
+                    _AddDerivedItemDependency(ItemId.MEMORY_FREQUENCY_MONITOR, ItemId.REFERENCE_FREQUENCY);
                 }
             }
             else if (m_ItemPresenceDictionary[ItemId.MEMORY_MULTIPLIER] && m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY])
             {
-                m_OverridesDerived.Add(ItemId.MEMORY_CLOCK, ovHandlers);
-                _AddDerivedItemDependency(ItemId.MEMORY_CLOCK, ItemId.HOST_CLOCK_FREQUENCY);
-                _AddDerivedItemDependency(ItemId.MEMORY_CLOCK, ItemId.MEMORY_MULTIPLIER);
+                m_OverridesDerived.Add(ItemId.MEMORY_FREQUENCY_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.MEMORY_FREQUENCY_MONITOR, ItemId.HOST_CLOCK_FREQUENCY);
+                _AddDerivedItemDependency(ItemId.MEMORY_FREQUENCY_MONITOR, ItemId.MEMORY_MULTIPLIER);
             }
             else if (m_ItemPresenceDictionary[ItemId.MEMORY_MULTIPLIER])
             {
-                m_OverridesDerived.Add(ItemId.MEMORY_CLOCK, ovHandlers);
-                _AddDerivedItemDependency(ItemId.MEMORY_CLOCK, ItemId.MEMORY_MULTIPLIER);
+                m_OverridesDerived.Add(ItemId.MEMORY_FREQUENCY_MONITOR, ovHandlers);
+                _AddDerivedItemDependency(ItemId.MEMORY_FREQUENCY_MONITOR, ItemId.MEMORY_MULTIPLIER);
             }
 
             // Logs every derived item with its dependency list, for example
@@ -301,7 +301,7 @@ namespace Intel.PerfTune.VirtualDevices
             {
                 switch (derivedItem)
                 {
-                    case ItemId.CPU_CLOCK:
+                    case ItemId.CPU_SPEED_MONITOR:
                         {
                             HOST_CLOCK_FREQUENCY = (float)inputList[ItemId.HOST_CLOCK_FREQUENCY];
                             MAX_NON_TURBO_RATIO = (float)inputList[ItemId.MAX_NON_TURBO_RATIO];
@@ -312,23 +312,23 @@ namespace Intel.PerfTune.VirtualDevices
                             SB.AppendFormat("{0} = HOST_CLOCK_FREQUENCY({1}) * MAX_NON_TURBO_RATIO({2})", returnValue, HOST_CLOCK_FREQUENCY, MAX_NON_TURBO_RATIO);
                         }
                         break;
-                    case ItemId.MAX_RATIO:
+                    case ItemId.MAX_TURBO_SPEED_MONITOR:
                         {
                             // Reads cores 4 and 5 unconditionally. If they were not registered as
                             // dependencies, the lookup throws KeyNotFoundException and the result
                             // becomes 0.
-                            float MAX_RATIO = (float)Math.Max((float)inputList[ItemId.MAX_RATIO_CORE0], (float)inputList[ItemId.MAX_RATIO_CORE1]);
-                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.MAX_RATIO_CORE2]);
-                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.MAX_RATIO_CORE3]);
-                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.MAX_RATIO_CORE4]);
-                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.MAX_RATIO_CORE5]);
+                            float MAX_RATIO = (float)Math.Max((float)inputList[ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO], (float)inputList[ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO]);
+                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO]);
+                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO]);
+                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO]);
+                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO]);
                             HOST_CLOCK_FREQUENCY = (float)inputList[ItemId.HOST_CLOCK_FREQUENCY];
 
                             returnValue = (float)MAX_RATIO * HOST_CLOCK_FREQUENCY;
                             SB.AppendFormat("{0} = HOST_CLOCK_FREQUENCY({1}) * MAX_RATIO({2})", returnValue, HOST_CLOCK_FREQUENCY, MAX_RATIO);
                         }
                         break;
-                    case ItemId.SBS_CLOCK:
+                    case ItemId.SYSTEM_BUS_SPEED_MONITOR:
                         {
                             HOST_CLOCK_FREQUENCY = (float)inputList[ItemId.HOST_CLOCK_FREQUENCY];
 
@@ -336,7 +336,7 @@ namespace Intel.PerfTune.VirtualDevices
                             SB.AppendFormat("{0} = HOST_CLOCK_FREQUENCY({1}) * SBS_MUL({2})", returnValue, HOST_CLOCK_FREQUENCY, m_SystemBusSpeedMultiplicand);
                         }
                         break;
-                    case ItemId.MEMORY_CLOCK:
+                    case ItemId.MEMORY_FREQUENCY_MONITOR:
                         {
                             // The branch order must match the registration order in
                             // InitializeDerivedItems, so the formula uses exactly the inputs that
@@ -379,7 +379,7 @@ namespace Intel.PerfTune.VirtualDevices
                             }
                         }
                         break;
-                    case ItemId.PCI_CLOCK:
+                    case ItemId.PCI_FREQUENCY_MONITOR:
                         {
                             float _derived = m_DerivedPciClockRatio;
                             float _source = (float)inputList[m_DerivedPciClockSource];
@@ -390,7 +390,7 @@ namespace Intel.PerfTune.VirtualDevices
                             SB.AppendFormat("{0}<-{1} = DER_PCI_CLK_SRC({2}) * DER_PCI_CLK_RATIO({3})", returnValue, _value, _source, _derived);
                         }
                         break;
-                    case ItemId.QPI_CLOCK:
+                    case ItemId.QPI_FREQUENCY_MONITOR:
                         {
                             HOST_CLOCK_FREQUENCY = (float)inputList[ItemId.HOST_CLOCK_FREQUENCY];
                             QPI_MULTIPLIER = (float)inputList[ItemId.QPI_MULTIPLIER];
@@ -401,7 +401,7 @@ namespace Intel.PerfTune.VirtualDevices
                             SB.AppendFormat("{0}<-{1} = HOST_CLOCK_FREQUENCY({2}) * QPI_MULTIPLIER({3})", returnValue, QPI_CLOCK, HOST_CLOCK_FREQUENCY, QPI_MULTIPLIER);
                         }
                         break;
-                    case ItemId.UNCORE_CLOCK:
+                    case ItemId.UNCORE_SPEED_MONITOR:
                         {
                             HOST_CLOCK_FREQUENCY = (float)inputList[ItemId.HOST_CLOCK_FREQUENCY];
                             UNCORE_MULTIPLIER = (float)inputList[ItemId.UNCORE_MULTIPLIER];

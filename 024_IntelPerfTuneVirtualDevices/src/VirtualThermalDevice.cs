@@ -34,22 +34,22 @@ namespace Intel.PerfTune.VirtualDevices
 
 
             //45-76
-            for (ItemId id = ItemId.SENSOR_INLET_TEMPERATURE_AT_CPU; id <= ItemId.PSYS_ABSOLUTE_MAX_POWER; id++)
+            for (ItemId id = ItemId.RESERVED_ITEM_FANCONTROLLER_START; id <= ItemId.RESERVED_ITEM_FANCONTROLLER_END; id++)
                 m_Overrides.Add(id, ovHandlers);
 
             //77-127
-            for (ItemId id = ItemId.POWER_RANGE_TURBO; id <= ItemId.H264_AVC_COUNT; id++)
+            for (ItemId id = ItemId.RESERVED_ITEM_TEMP_START; id <= ItemId.RESERVED_ITEM_TEMP_END; id++)
                 m_Overrides.Add(id, ovHandlers);
 
             //44
-            m_Overrides.Add(ItemId.THERMAL_CONTROL_MODE, ovHandlers);
+            m_Overrides.Add(ItemId.THERMAL_MODE, ovHandlers);
 
             //136-149
-            for (ItemId id = ItemId.PCH_FAN_DUTY_CYCLE_MIN; id <= ItemId.PCH_TEMPERATURE_LIMIT; id++)
+            for (ItemId id = ItemId.RESERVED_MONITOR_FAN_SPEED_START; id <= ItemId.RESERVED_MONITOR_FAN_SPEED_END; id++)
                 m_Overrides.Add(id, ovHandlers);
             
             //150-184
-            for (ItemId id = ItemId.PKG_WAKE_RESIDENCY; id <= ItemId.THREAD_COUNT; id++)
+            for (ItemId id = ItemId.RESERVED_MONITOR_TEMPERATURE_START; id <= ItemId.RESERVED_MONITOR_TEMPERATURE_END; id++)
                 m_Overrides.Add(id, ovHandlers);
 
             // Called after all items are registered so every one is initialized.

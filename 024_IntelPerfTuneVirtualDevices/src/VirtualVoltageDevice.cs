@@ -29,15 +29,15 @@ namespace Intel.PerfTune.VirtualDevices
 
             // Adding a key twice would throw, so each voltage item must appear only once across
             // these lines and the loop below.
-            m_Overrides.Add(ItemId.PntCoreVoltage, override_);
-            m_Overrides.Add(ItemId.PntCpuVoltage, override_);
-            m_Overrides.Add(ItemId.PntL1Voltage, override_);
-            m_Overrides.Add(ItemId.PntL2Voltage, override_);
-            m_Overrides.Add(ItemId.PntL3Voltage, override_);
-            m_Overrides.Add(ItemId.PntDimmVoltage, override_);
-            m_Overrides.Add(ItemId.PntPcieVoltage, override_);
-            m_Overrides.Add(ItemId.PntNehVoltage, override_);
-            m_Overrides.Add(ItemId.PntQpiVoltage, override_);
+            m_Overrides.Add(ItemId.CPU_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.FSB_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.MCH_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.ICH_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.PCH_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.MEMORY_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.IOH_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.UNCORE_VOLTAGE, override_);
+            m_Overrides.Add(ItemId.QPI_VOLTAGE, override_);
             
             // at this time we've only defined one core (as opposed to the available QPI links)
             for (ItemId id = ItemId.PntCore0Voltage; id <= ItemId.PntCore0NehAndQPIVoltage; id++)
@@ -70,15 +70,15 @@ namespace Intel.PerfTune.VirtualDevices
             {
                 // only support the 0.2 supplied as optional setting
                 //  in the config file at this time
-                case ItemId.PntCoreVoltage:
-                case ItemId.PntCpuVoltage:
-                case ItemId.PntL1Voltage:
-                case ItemId.PntL2Voltage:
-                case ItemId.PntL3Voltage:
-                case ItemId.PntDimmVoltage:
-                case ItemId.PntPcieVoltage:
-                case ItemId.PntNehVoltage:
-                case ItemId.PntQpiVoltage:
+                case ItemId.CPU_VOLTAGE:
+                case ItemId.FSB_VOLTAGE:
+                case ItemId.MCH_VOLTAGE:
+                case ItemId.ICH_VOLTAGE:
+                case ItemId.PCH_VOLTAGE:
+                case ItemId.MEMORY_VOLTAGE:
+                case ItemId.IOH_VOLTAGE:
+                case ItemId.UNCORE_VOLTAGE:
+                case ItemId.QPI_VOLTAGE:
                     // only support the 0.2 supplied as optional setting in the config file at this time
                     oValueToUse = 0.2f;     
                     oValue = (System.IComparable)oValueToUse;

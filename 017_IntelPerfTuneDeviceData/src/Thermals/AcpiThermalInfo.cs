@@ -315,8 +315,8 @@ namespace Intel.PerfTune.DeviceData.Thermals
                                  ? m_Config.MaxFanSpeeds[tempUsage].Value : m_Config.DefaultFanSpeedMax;
                     // The item id is FAN_1_RPM offset by the usage number. FAN_1_RPM..FAN_14_RPM
                     // are the bounds passed to _AddRange.
-                    _AddRange((ItemId)(ItemId.FAN_1_RPM + i), new MonitorRange<ushort>(0, max),
-                              ItemId.FAN_1_RPM, ItemId.FAN_14_RPM);
+                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_FAN_SPEED_START + i), new MonitorRange<ushort>(0, max),
+                              ItemId.RESERVED_MONITOR_FAN_SPEED_START, ItemId.RESERVED_MONITOR_FAN_SPEED_END);
                 }
             }
         }
@@ -336,14 +336,14 @@ namespace Intel.PerfTune.DeviceData.Thermals
                 byte TemperatureType = i;
                 bool IsPresent;
                 byte index = 0;
-                switch ((ItemId)(ItemId.TEMPERATURE_THERMAL_ZONE_1 + i))
+                switch ((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + i))
                 {
-                    case ItemId.TEMPERATURE_DTS_CPU: /* Digital Thermal Sensor */
+                    case ItemId.CPU_CORE_TEMPERATURE_MONITOR: /* Digital Thermal Sensor */
                         TemperatureType = 1;
                         index = 0;
                         break;
 
-                    case ItemId.TEMPERATURE_ANALOG_CPU: /**< Temperature of Analog Thermal Diode. */
+                    case ItemId.CPU_DIE_TEMPERATURE_MONITOR: /**< Temperature of Analog Thermal Diode. */
                         TemperatureType = 1;
                         index = 1;
                         break;
@@ -358,27 +358,27 @@ namespace Intel.PerfTune.DeviceData.Thermals
                         index = 3;
                         break;
 
-                    case ItemId.TEMPERATURE_DIMM0_ON_BOARD: /**< On-Board Memory Channel 0. */
+                    case ItemId.MEM_TEMPERATURE_MONITOR: /**< On-Board Memory Channel 0. */
                         TemperatureType = 8;
                         index = 0;
                         break;
 
-                    case ItemId.TEMPERATURE_DIMM1_ON_BOARD: /**< On-Board Memory Channel 1. */
+                    case ItemId.MEM2_TEMPERATURE_MONITOR: /**< On-Board Memory Channel 1. */
                         TemperatureType = 8;
                         index = 1;
                         break;
 
-                    case ItemId.TEMPERATURE_DIMM2_ON_BOARD: /**< On-Board Memory Channel 2. */
+                    case ItemId.MEM3_TEMPERATURE_MONITOR: /**< On-Board Memory Channel 2. */
                         TemperatureType = 8;
                         index = 2;
                         break;
 
-                    case ItemId.TEMPERATURE_DIMM3_ON_BOARD: /**< On-Board Memory Channel 3. */
+                    case ItemId.MEM4_TEMPERATURE_MONITOR: /**< On-Board Memory Channel 3. */
                         TemperatureType = 8;
                         index = 3;
                         break;
 
-                    case ItemId.TEMPERATURE_CHIPSET_MAX: /**< Temperature of Chipset die. */
+                    case ItemId.PCH_TEMPERATURE_MONITOR: /**< Temperature of Chipset die. */
                         TemperatureType = 6;
                         index = 0;
                         break;
@@ -429,7 +429,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
 
                 // Items whose id is past TEMPERATURE_DIMM3_ON_BOARD get no range, even if the
                 // switch maps them.
-                if (IsPresent && (ItemId.TEMPERATURE_THERMAL_ZONE_1 + i) <= ItemId.TEMPERATURE_DIMM3_ON_BOARD)
+                if (IsPresent && (ItemId.RESERVED_MONITOR_TEMPERATURE_START + i) <= ItemId.MEM4_TEMPERATURE_MONITOR)
                 {
                     float RangeMin;
                     float RangeMax;
@@ -506,15 +506,15 @@ namespace Intel.PerfTune.DeviceData.Thermals
                         }
                     }
                     // The low warning threshold passed here is RangeMin itself.
-                    _AddRange((ItemId)(ItemId.TEMPERATURE_THERMAL_ZONE_1 + i),
+                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + i),
                               new MonitorRange<float>(RangeMin,
                                                       RangeMax,
                                                       NominalMin,
                                                       NominalMax,
                                                       RangeMin,
                                                       LowDangerWarningThreshold),
-                              ItemId.TEMPERATURE_THERMAL_ZONE_1,
-                              ItemId.TEMPERATURE_DIMM3_ON_BOARD);
+                              ItemId.RESERVED_MONITOR_TEMPERATURE_START,
+                              ItemId.MEM4_TEMPERATURE_MONITOR);
                 }
             }
 
@@ -674,44 +674,44 @@ namespace Intel.PerfTune.DeviceData.Thermals
         {
             switch (id)
             {
-                case ItemId.VOLTAGE_MONITOR_12V:
+                case ItemId.POS_12_VOLT_RAIL_MONITOR:
                     return 12.0f;
 
-                case ItemId.VOLTAGE_MONITOR_NEG_12V:
+                case ItemId.NEG_12_VOLT_RAIL_MONITOR:
                     return -12.0f;
 
-                case ItemId.VOLTAGE_MONITOR_5V:
-                case ItemId.VOLTAGE_MONITOR_5USB:
+                case ItemId.POS_5_VOLT_RAIL_MONITOR:
+                case ItemId.POS_5_VOLT_BACKUP_RAIL_MONITOR:
                     return 5.0f;
 
-                case ItemId.VOLTAGE_MONITOR_NEG_5V:
+                case ItemId.NEG_5_VOLT_RAIL_MONITOR:
                     return -5.0f;
 
-                case ItemId.VOLTAGE_MONITOR_3_3V:
+                case ItemId.POS_3_3_VOLT_RAIL_MONITOR:
                     return 3.3f;
 
-                case ItemId.VOLTAGE_MONITOR_2_5V:
+                case ItemId.POS_2_5_VOLT_RAIL_MONITOR:
                     return 2.5f;
 
-                case ItemId.VOLTAGE_MONITOR_1_5:
+                case ItemId.POS_1_5_VOLT_RAIL_MONITOR:
                     return 1.5f;
 
-                case ItemId.VOLTAGE_MONITOR_VCCP_CPU:
-                case ItemId.VOLTAGE_MONITOR_VCCSA_CPU:
-                case ItemId.VOLTAGE_MONITOR_VDDQ:
-                case ItemId.VOLTAGE_MONITOR_VCORE:
+                case ItemId.PROC1_VOLTAGE_MONITOR:
+                case ItemId.PROC2_VOLTAGE_MONITOR:
+                case ItemId.PROC3_VOLTAGE_MONITOR:
+                case ItemId.PROC4_VOLTAGE_MONITOR:
                     return 1.1f;
 
-                case ItemId.VOLTAGE_MONITOR_12VCPU: // 12.0V
+                case ItemId.PSU_INPUT_VOLTAGE_MONITOR: // 12.0V
                     return 12.0f;
 
-                case ItemId.VOLTAGE_MONITOR_VNN:
+                case ItemId.MCH_VOLTAGE_MONITOR:
                     return 1.05f;
 
-                case ItemId.VOLTAGE_MONITOR_3_3VacDimm:
+                case ItemId.STANDBY3_3_VOLTAGE_MONITOR:
                     return 3.3f;
 
-                case ItemId.VOLTAGE_MONITOR_1_5VacDimmDdr3:
+                case ItemId.MEMORY_VOLTAGE_MONITOR:
                     return 1.5f;
 
                 default:
@@ -754,9 +754,9 @@ namespace Intel.PerfTune.DeviceData.Thermals
         {
             // The item is VOLTAGE_THERMAL_MONITOR_1 + i. It must lie between VOLTAGE_MONITOR_12V
             // and VOLTAGE_MONITOR_1_5VacDimmDdr3, or ArgumentException is thrown.
-            ItemId id = (ItemId)(ItemId.VOLTAGE_THERMAL_MONITOR_1 + i);
-            if (id < ItemId.VOLTAGE_MONITOR_12V ||
-                id > ItemId.VOLTAGE_MONITOR_1_5VacDimmDdr3)
+            ItemId id = (ItemId)(ItemId.RESERVED_MONITOR_VOLT_START + i);
+            if (id < ItemId.POS_12_VOLT_RAIL_MONITOR ||
+                id > ItemId.MEMORY_VOLTAGE_MONITOR)
             {
                 throw new ArgumentException("Unhandled voltage type");
             }
@@ -785,11 +785,11 @@ namespace Intel.PerfTune.DeviceData.Thermals
             // Set bottom = top - threshold for warning or critical
             if (target > 0)
             {
-                if (id == ItemId.VOLTAGE_MONITOR_VCCP_CPU ||
-                    id == ItemId.VOLTAGE_MONITOR_VCCSA_CPU ||
-                    id == ItemId.VOLTAGE_MONITOR_VDDQ ||
-                    id == ItemId.VOLTAGE_MONITOR_VCORE ||
-                    id == ItemId.VOLTAGE_MONITOR_VNN)
+                if (id == ItemId.PROC1_VOLTAGE_MONITOR ||
+                    id == ItemId.PROC2_VOLTAGE_MONITOR ||
+                    id == ItemId.PROC3_VOLTAGE_MONITOR ||
+                    id == ItemId.PROC4_VOLTAGE_MONITOR ||
+                    id == ItemId.MCH_VOLTAGE_MONITOR)
                 {
                     // Worked example with target 1.1 and margins of 0.05 (warning) and 0.05
                     // (critical): wlow 0.99, nmin 1.045, nmax 1.155. rmin is 1.1 - 1.1*0.3 = 0.77,
@@ -805,7 +805,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     rmax = (float)Math.Round((double)(target + target * (0.5f + m_Config.DefaultVoltageWarningMargin + m_Config.DefaultVoltageCriticalMargin)),
                                              1, MidpointRounding.ToEven);
                 }
-                else if (id == ItemId.VOLTAGE_MONITOR_1_5VacDimmDdr3)
+                else if (id == ItemId.MEMORY_VOLTAGE_MONITOR)
                 {
                     // The DDR3 DIMM rail uses fixed bounds. The low warning equals the normal
                     // minimum.
@@ -827,11 +827,11 @@ namespace Intel.PerfTune.DeviceData.Thermals
             {
                 // With a negative target, adding target*margin moves further below zero. So rmin
                 // is still the more negative bound: -12V gives rmin -12.6 and rmax -11.4.
-                if (id == ItemId.VOLTAGE_MONITOR_VCCP_CPU ||
-                    id == ItemId.VOLTAGE_MONITOR_VCCSA_CPU ||
-                    id == ItemId.VOLTAGE_MONITOR_VDDQ ||
-                    id == ItemId.VOLTAGE_MONITOR_VCORE ||
-                    id == ItemId.VOLTAGE_MONITOR_VNN)
+                if (id == ItemId.PROC1_VOLTAGE_MONITOR ||
+                    id == ItemId.PROC2_VOLTAGE_MONITOR ||
+                    id == ItemId.PROC3_VOLTAGE_MONITOR ||
+                    id == ItemId.PROC4_VOLTAGE_MONITOR ||
+                    id == ItemId.MCH_VOLTAGE_MONITOR)
                 {
                     wlow = target + target * (m_Config.DefaultVoltageWarningMargin + m_Config.DefaultVoltageCriticalMargin);
                     nmin = target + target * m_Config.DefaultVoltageWarningMargin;
@@ -876,11 +876,11 @@ namespace Intel.PerfTune.DeviceData.Thermals
                                       out LowDangerWarningThreshold, out HighDangerWarningThreshold);
                     // VOLTAGE_THERMAL_MONITOR_1..VOLTAGE_MONITOR_1_8V are the bounds passed to
                     // _AddRange for voltage items.
-                    _AddRange((ItemId)(ItemId.VOLTAGE_THERMAL_MONITOR_1 + i),
+                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_VOLT_START + i),
                               new MonitorRange<float>(RangeMin, RangeMax,
                                                       NominalMin, NominalMax,
                                                       LowDangerWarningThreshold, HighDangerWarningThreshold),
-                              ItemId.VOLTAGE_THERMAL_MONITOR_1, ItemId.VOLTAGE_MONITOR_1_8V);
+                              ItemId.RESERVED_MONITOR_VOLT_START, ItemId.RESERVED_MONITOR_VOLT_END);
                 }
             }
         }

@@ -34,7 +34,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
         }
         protected void _EnableFanController(ItemId id, MonitorRange<float> range)
         {
-            _AddRange(id, range, ItemId.TSFanController0DutyCycleUpperLimit, ItemId._TSFanControllerDutyCycleUpperLimit_End - 1);
+            _AddRange(id, range, ItemId.RESERVED_ITEM_FANCONTROLLER_START, ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_START - 1);
             IsWritable.Add(id, true);
             RebootRequired.Add(id, false);
         }
@@ -89,104 +89,104 @@ namespace Intel.PerfTune.DeviceData.Thermals
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         protected void _GetTempDefaults(byte tempusage, out float noncrit, out float crit, out float nre)
         {
-            // tempusage counts from 1, so usage 1 maps to TSSensor0TemperatureTarget; usage 0 or
+            // tempusage counts from 1, so usage 1 maps to CPU_CORE_TEMPERATURE_MONITOR; usage 0 or
             // an unlisted value falls to default and throws.
-            switch ((ItemId)((int)ItemId.TSSensor0TemperatureTarget - 1 + tempusage))
+            switch ((ItemId)((int)ItemId.CPU_CORE_TEMPERATURE_MONITOR - 1 + tempusage))
             {
-                case ItemId.TSSensor0TemperatureTarget: // TEMPERATURE_USAGE_TARGET_TMAX:
-                case ItemId.TSSensor21TemperatureTarget: // TEMPERATURE_USAGE_EC_THROTTLE:
-                case ItemId.TSSensor22TemperatureTarget: // TEMPERATURE_USAGE_HARDWARE_PROCHOT:
-                case ItemId.TSSensor23TemperatureTarget: // TEMPERATURE_USAGE_VR_HOT:
+                case ItemId.CPU_CORE_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_TARGET_TMAX:
+                case ItemId.CPU_CORE2_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_EC_THROTTLE:
+                case ItemId.CPU_CORE3_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_HARDWARE_PROCHOT:
+                case ItemId.CPU_CORE4_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_VR_HOT:
                     noncrit = 85f; crit = 95f; nre = 105f;
                     break;
 
-                case ItemId.TSSensor1TemperatureTarget: // TEMPERATURE_USAGE_HOT:
+                case ItemId.CPU_DIE_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_HOT:
                     noncrit = 85f; crit = 95f; nre = 105f;
                     break;
 
-                case ItemId.TSSensor2TemperatureTarget: // TEMPERATURE_USAGE_CRITICAL:
+                case ItemId.ICH_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_CRITICAL:
                     noncrit = 100f; crit = 110f; nre = 120f;
                     break;
 
-                case ItemId.TSSensor3TemperatureTarget: // TEMPERATURE_USAGE_HOT_ALERT:
+                case ItemId.MCH_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_HOT_ALERT:
                     noncrit = 80f; crit = 90f; nre = 100f;
                     break;
 
-                case ItemId.TSSensor4TemperatureTarget: // TEMPERATURE_USAGE_TSKIN_EVENT:
+                case ItemId.VR_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_TSKIN_EVENT:
                     noncrit = 85f; crit = 95f; nre = 105f;
                     break;
 
-                case ItemId.TSSensor5TemperatureTarget: // TEMPERATURE_USAGE_THERMAL_TOLERANCE:
-                case ItemId.TSSensor24TemperatureTarget: // TEMPERATURE_USAGE_AMBIENT:
-                case ItemId.TSSensor25TemperatureTarget: // TEMPERATURE_USAGE_OTHER:
-                case ItemId.TSSensor26TemperatureTarget: // TEMPERATURE_USAGE_SKU:
-                case ItemId.TSSensor27TemperatureTarget: // TEMPERATURE_USAGE_BOARD:
-                case ItemId.TSSensor28TemperatureTarget: // TEMPERATURE_USAGE_MEMORY:
-                case ItemId.TSSensor29TemperatureTarget: // TEMPERATURE_USAGE_VCCIN_AUX:
-                case ItemId.TSSensor30TemperatureTarget:
+                case ItemId.MEM_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_THERMAL_TOLERANCE:
+                case ItemId.MEM2_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_AMBIENT:
+                case ItemId.MEM3_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_OTHER:
+                case ItemId.MEM4_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_SKU:
+                case ItemId.MEM5_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_BOARD:
+                case ItemId.MEM6_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_MEMORY:
+                case ItemId.MEM7_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_VCCIN_AUX:
+                case ItemId.MEM8_TEMPERATURE_MONITOR:
                     noncrit = 65f; crit = 75f; nre = 85f;
                     break;
 
-                case ItemId.TSSensor6TemperatureTarget: // TEMPERATURE_USAGE_MAX_SSD:
+                case ItemId.MOBO_AMBIENT_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_MAX_SSD:
                     noncrit = 80f; crit = 90f; nre = 100f;
                     break;
 
-                case ItemId.TSSensor7TemperatureTarget: // TEMPERATURE_USAGE_RAM:
-                case ItemId.TSSensor31TemperatureTarget:
-                case ItemId.TSSensor32TemperatureTarget:
-                case ItemId.TSSensor33TemperatureTarget:
+                case ItemId.SYS_AMBIENT_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_RAM:
+                case ItemId.SYS_AMBIENT2_TEMPERATURE_MONITOR:
+                case ItemId.SYS_AMBIENT3_TEMPERATURE_MONITOR:
+                case ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR:
                     noncrit = 65f; crit = 75f; nre = 85f;
                     break;
 
-                case ItemId.TSSensor8TemperatureTarget: // TEMPERATURE_USAGE_GPU:
+                case ItemId.CPU_INLET_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_GPU:
                     noncrit = 65f; crit = 75f; nre = 85f;
                     break;
 
-                case ItemId.TSSensor9TemperatureTarget: // TEMPERATURE_USAGE_FAN:
+                case ItemId.SYS_INLET_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_FAN:
                     noncrit = 50f; crit = 55f; nre = 60f;
                     break;
 
-                case ItemId.TSSensor10TemperatureTarget: // TEMPERATURE_USAGE_AMBIENT_ROOM:
+                case ItemId.SYS_OUTLET_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_AMBIENT_ROOM:
                     noncrit = 80f; crit = 85f; nre = 90f;
                     break;
 
-                case ItemId.TSSensor11TemperatureTarget: // TEMPERATURE_USAGE_BATTERY:
+                case ItemId.PSU_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_BATTERY:
                     noncrit = 50f; crit = 55f; nre = 60f;
                     break;
 
-                case ItemId.TSSensor12TemperatureTarget: // TEMPERATURE_USAGE_LIQUID:
+                case ItemId.PSU_INLET_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_LIQUID:
                     noncrit = 50f; crit = 55f; nre = 60f;
                     break;
 
-                case ItemId.TSSensor13TemperatureTarget: // TEMPERATURE_USAGE_GPU4:
+                case ItemId.PSU_OUTLET_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_GPU4:
                     noncrit = 70f; crit = 80f; nre = 90f;
                     break;
 
-                case ItemId.TSSensor14TemperatureTarget: // TEMPERATURE_USAGE_REGION:
+                case ItemId.HDD_TEMPERATURE_MONITOR: // TEMPERATURE_USAGE_REGION:
                     noncrit = 70f; crit = 80f; nre = 90f;
                     break;
 
-                case ItemId.TSSensor15TemperatureTarget:
+                case ItemId.GPU_TEMPERATURE_MONITOR:
                     noncrit = 85f; crit = 95f; nre = 105f;
                     break;
 
-                case ItemId.TSSensor16TemperatureTarget:
+                case ItemId.SKIN_TEMPERATURE_MONITOR:
                     noncrit = 50f; crit = 55f; nre = 60f;
                     break;
 
-                case ItemId.TSSensor17TemperatureTarget:
+                case ItemId.OPTICAL_DISKDRIVE_TEMPERATURE_MONITOR:
                     noncrit = 70f; crit = 80f; nre = 90f;
                     break;
 
-                case ItemId.TSSensor18TemperatureTarget:
+                case ItemId.PCMCIA_SLOT_TEMPERATURE_MONITOR:
                     noncrit = 70f; crit = 80f; nre = 90f;
                     break;
 
-                case ItemId.TSSensor19TemperatureTarget:
+                case ItemId.PCH_TEMPERATURE_MONITOR:
                     noncrit = 100f; crit = 110f; nre = 120f;
                     break;
 
-                case ItemId.TSSensor20TemperatureTarget:
+                case ItemId.BATTERY_TEMPERATURE_MONITOR:
                     noncrit = 65f; crit = 75f; nre = 85f;
                     break;
                 default: throw new System.Exception("Invalid ItemId. Can't process temperature defaults");

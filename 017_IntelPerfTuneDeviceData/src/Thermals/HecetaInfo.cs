@@ -353,14 +353,14 @@ namespace Intel.PerfTune.DeviceData.Thermals
         {
             List<ItemId> allNominalTempIds = new List<ItemId>(4);  // Using list as we need to modify the contents of the list
 
-            allNominalTempIds.Add(ItemId.ZONE1_ROTATION_MIN);       // initialize them as the user may access them later
-            allNominalTempIds.Add(ItemId.ZONE2_ROTATION_MIN);
-            allNominalTempIds.Add(ItemId.ZONE3_ROTATION_MIN);
+            allNominalTempIds.Add(ItemId.FANCONTROLLER_00_DC_MANUAL);       // initialize them as the user may access them later
+            allNominalTempIds.Add(ItemId.FANCONTROLLER_00_DC_MIN);
+            allNominalTempIds.Add(ItemId.FANCONTROLLER_00_DC_MAX);
 
             _EnableFanController(i, allNominalTempIds);
 
-            this.IsWritable.Add(ItemId.FAN1_OFF_MODE + i, true);
-            this.RebootRequired.Add(ItemId.FAN1_OFF_MODE + i, false);
+            this.IsWritable.Add(ItemId.FANCONTROLLER_00_OFFMODE + i, true);
+            this.RebootRequired.Add(ItemId.FANCONTROLLER_00_OFFMODE + i, false);
         }
 
         private bool _IsFanPresent(byte fan_index)
@@ -546,7 +546,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                         // fully off.
                         List<bool> offModes = new List<bool>();
                         offModes.Add(false);
-                        this.AllowedOffModes.Add(ItemId.FAN1_OFF_MODE + fanController, offModes);
+                        this.AllowedOffModes.Add(ItemId.FANCONTROLLER_00_OFFMODE + fanController, offModes);
                         switch (fanController)
                         {
                             // Keep the fan at minimum duty cycle instead of off.
@@ -590,19 +590,19 @@ namespace Intel.PerfTune.DeviceData.Thermals
                         List<bool> offModes = new List<bool>();
                         offModes.Add(true);
                         offModes.Add(false);
-                        this.AllowedOffModes.Add(ItemId.FAN1_OFF_MODE + fanController, offModes);
+                        this.AllowedOffModes.Add(ItemId.FANCONTROLLER_00_OFFMODE + fanController, offModes);
                     }
                 }
             }
 
             // The secondary fan count is always writable and never needs a reboot, whatever
             // controllers were found.
-            this.RebootRequired.Add(ItemId.SECONDARY_SYSTEM_FAN_COUNT, false);
-            this.IsWritable.Add(ItemId.SECONDARY_SYSTEM_FAN_COUNT, true);
+            this.RebootRequired.Add(ItemId.THERMAL_MODE, false);
+            this.IsWritable.Add(ItemId.THERMAL_MODE, true);
 
             // supported operating modes
-            this.AllowedOperatingModes.Add(0.0F, ThermalControlMode.Quiet);
-            this.AllowedOperatingModes.Add(1.0F, ThermalControlMode.Performance);
+            this.AllowedOperatingModes.Add(0.0F, ThermalControlMode.DutyCycle);
+            this.AllowedOperatingModes.Add(1.0F, ThermalControlMode.HecetaTemperature);
         }
 
         private void _SetFanSpeedInfo()
@@ -645,7 +645,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     }
 
                     // The reading range runs from 0 RPM to the maximum speed.
-                    _AddRange((ItemId)(ItemId.ROTATION_1_READING + tempFanUsage), new MonitorRange<ushort>(0, max_fan_speed), ItemId.ROTATION_1_READING, ItemId.ROTATION_BOTTOM);
+                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_FAN_SPEED_START + tempFanUsage), new MonitorRange<ushort>(0, max_fan_speed), ItemId.RESERVED_MONITOR_FAN_SPEED_START, ItemId.RESERVED_MONITOR_FAN_SPEED_END);
 
                     // map the fan to index
                     this.MappingFanUsageToFanIndex.Add(tempFanUsage, i);
@@ -929,26 +929,26 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     // The reading and STP minimum items share one range. Their ItemIds are
                     // TEMPERATURE_1_READING or TEMPERATURE_1_STP_MIN plus the usage byte, not the
                     // zone index.
-                    _AddRange((ItemId)(ItemId.TEMPERATURE_1_READING + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.TEMPERATURE_1_READING, ItemId.TEMPERATURE_HOTSPOT_LIMIT);
-                    _AddRange((ItemId)(ItemId.TEMPERATURE_1_STP_MIN + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.TEMPERATURE_1_STP_MIN, ItemId.TEMPERATURE_STP_MIN_LAST);
+                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_MONITOR_TEMPERATURE_START, ItemId.RESERVED_MONITOR_TEMPERATURE_END);
+                    _AddRange((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START, ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_END);
 
                     // The relative flag equals the isCpu decision, so readings for CPU zones are
                     // interpreted as offsets from the sensor base.
-                    this.RelativeTemperatureItems.Add((ItemId)(ItemId.TEMPERATURE_1_READING + tempUsage), isCpu);
-                    this.RelativeTemperatureItems.Add((ItemId)(ItemId.TEMPERATURE_1_STP_MIN + tempUsage), isCpu);
-                    this.RebootRequired.Add((ItemId)(ItemId.TEMPERATURE_1_READING + tempUsage), false);
-                    this.IsWritable.Add((ItemId)(ItemId.TEMPERATURE_1_READING + tempUsage), true);
+                    this.RelativeTemperatureItems.Add((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), isCpu);
+                    this.RelativeTemperatureItems.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), isCpu);
+                    this.RebootRequired.Add((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), false);
+                    this.IsWritable.Add((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), true);
 
-                    this.RebootRequired.Add((ItemId)(ItemId.TEMPERATURE_1_STP_SETTING + tempUsage), false);
-                    this.IsWritable.Add((ItemId)(ItemId.TEMPERATURE_1_STP_SETTING + tempUsage), true);
+                    this.RebootRequired.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_RANGE_START + tempUsage), false);
+                    this.IsWritable.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_RANGE_START + tempUsage), true);
 
                     if (peciInUse)
                     {
-                        _AddRange((ItemId)(ItemId.TEMPERATURE_1_STP_MAX + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.TEMPERATURE_1_STP_MAX, ItemId.TEMPERATURE_STP_MAX_LAST);
+                        _AddRange((ItemId)(ItemId.RESERVED_ITEM_TEMP_ALLON_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_ITEM_TEMP_ALLON_START, ItemId.RESERVED_ITEM_TEMP_ALLON_END);
 
-                        this.RelativeTemperatureItems.Add((ItemId)(ItemId.TEMPERATURE_1_STP_MAX + tempUsage), isCpu);
-                        this.RebootRequired.Add((ItemId)(ItemId.TEMPERATURE_1_STP_MAX + tempUsage), false);
-                        this.IsWritable.Add((ItemId)(ItemId.TEMPERATURE_1_STP_MAX + tempUsage), true);
+                        this.RelativeTemperatureItems.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_ALLON_START + tempUsage), isCpu);
+                        this.RebootRequired.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_ALLON_START + tempUsage), false);
+                        this.IsWritable.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_ALLON_START + tempUsage), true);
                     }
                 }
             }
@@ -1113,17 +1113,17 @@ namespace Intel.PerfTune.DeviceData.Thermals
             {
                 case Constants.VoltageMonitorOffset_Vccp:
                     {
-                        mapping = ItemId.VCCP_MONITOR_MASK;
+                        mapping = ItemId.PROC1_VOLTAGE_MONITOR;
                         break;
                     }
                 case Constants.VoltageMonitorOffset_5_0V:
                     {
-                        mapping = ItemId.VOLTAGE_5V_MONITOR_MASK;
+                        mapping = ItemId.POS_5_VOLT_RAIL_MONITOR;
                         break;
                     }
                 case Constants.VoltageMonitorOffset_3_3V:
                     {
-                        mapping = ItemId.VOLTAGE_3_3V_MONITOR_MASK;
+                        mapping = ItemId.POS_3_3_VOLT_RAIL_MONITOR;
                         break;
                     }
                 case Constants.VoltageMonitorOffset_2_5V:
@@ -1134,7 +1134,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
 
                         if (dev != null)
                         {
-                            mapping = ItemId.VOLTAGE_GLVIO18_MONITOR_MASK;
+                            mapping = ItemId.IOH_VOLTAGE_MONITOR;
                         }
                         else
                         {
@@ -1142,7 +1142,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
 
                             if (dev != null)
                             {
-                                mapping = ItemId.VOLTAGE_2_5V_MONITOR_MASK;
+                                mapping = ItemId.MCH_VOLTAGE_MONITOR;
                             }
                         }
 
@@ -1150,14 +1150,14 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     }
                 case Constants.VoltageMonitorOffset_12_V:
                     {
-                        mapping = ItemId.VOLTAGE_12V_MONITOR_MASK;
+                        mapping = ItemId.POS_12_VOLT_RAIL_MONITOR;
                         break;
                     }
                 case Constants.VoltageMonitorOffset_Uncore:
                     {
                         if (TheHecetaVendor == HecetaVendor.ONSEMI)
                         {
-                            mapping = ItemId.VOLTAGE_UNCORE_MONITOR_MASK;
+                            mapping = ItemId.UNCORE_VOLTAGE_MONITOR;
                         }
                         break;
                     }
@@ -1179,35 +1179,35 @@ namespace Intel.PerfTune.DeviceData.Thermals
         {
             switch (id)
             {
-                case ItemId.VOLTAGE_12V_MONITOR_MASK:
+                case ItemId.POS_12_VOLT_RAIL_MONITOR:
                     {
                         return 16.0f;
                     }
-                case ItemId.VOLTAGE_VCC_MONITOR_MASK:
-                case ItemId.VOLTAGE_GLVIO_MONITOR_MASK:
-                case ItemId.VOLTAGE_VDDQ_MONITOR_MASK:
+                case ItemId.STANDBY3_3_VOLTAGE_MONITOR:
+                case ItemId.PCH_VOLTAGE_MONITOR:
+                case ItemId.MEMORY_VOLTAGE_MONITOR:
                 default:
                     {
                         throw new System.Exception("Invalid ItemId");
                     }
-                case ItemId.VOLTAGE_3_3V_MONITOR_MASK:
+                case ItemId.POS_3_3_VOLT_RAIL_MONITOR:
                     {
                         return 4.4f;
                     }
-                case ItemId.VOLTAGE_GLVIO18_MONITOR_MASK:
-                case ItemId.VOLTAGE_2_5V_MONITOR_MASK:
+                case ItemId.IOH_VOLTAGE_MONITOR:
+                case ItemId.MCH_VOLTAGE_MONITOR:
                     {
                         return 3.33f;
                     }
-                case ItemId.VOLTAGE_5V_MONITOR_MASK:
+                case ItemId.POS_5_VOLT_RAIL_MONITOR:
                     {
                         return 6.66f;
                     }
-                case ItemId.VOLTAGE_UNCORE_MONITOR_MASK:
+                case ItemId.UNCORE_VOLTAGE_MONITOR:
                     {
                         return 2.25f;
                     }
-                case ItemId.VCCP_MONITOR_MASK:
+                case ItemId.PROC1_VOLTAGE_MONITOR:
                     {
                         return 3.0f;
                     }
@@ -1218,34 +1218,34 @@ namespace Intel.PerfTune.DeviceData.Thermals
         {
             switch (id)
             {
-                case ItemId.VOLTAGE_VCC_MONITOR_MASK:
-                case ItemId.VOLTAGE_GLVIO_MONITOR_MASK:
-                case ItemId.VOLTAGE_VDDQ_MONITOR_MASK:
+                case ItemId.STANDBY3_3_VOLTAGE_MONITOR:
+                case ItemId.PCH_VOLTAGE_MONITOR:
+                case ItemId.MEMORY_VOLTAGE_MONITOR:
                 default:
                     {
                         throw new System.Exception("Invalid ItemId");
                     }
-                case ItemId.VOLTAGE_12V_MONITOR_MASK:
+                case ItemId.POS_12_VOLT_RAIL_MONITOR:
                     {
                         return 12.0f;
                     }
-                case ItemId.VOLTAGE_3_3V_MONITOR_MASK:
+                case ItemId.POS_3_3_VOLT_RAIL_MONITOR:
                     {
                         return 3.3f;
                     }
-                case ItemId.VOLTAGE_GLVIO18_MONITOR_MASK:
+                case ItemId.IOH_VOLTAGE_MONITOR:
                     {
                         return 2.5f;
                     }
-                case ItemId.VOLTAGE_2_5V_MONITOR_MASK:
+                case ItemId.MCH_VOLTAGE_MONITOR:
                     {
                         return 2.5f;
                     }
-                case ItemId.VOLTAGE_5V_MONITOR_MASK:
+                case ItemId.POS_5_VOLT_RAIL_MONITOR:
                     {
                         return 5.0f;
                     }
-                case ItemId.VOLTAGE_UNCORE_MONITOR_MASK:
+                case ItemId.UNCORE_VOLTAGE_MONITOR:
                     {
                         // The uncore target depends on processor type: 1.1V for one type, 1.15V
                         // for all others.
@@ -1254,7 +1254,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                             1.15f;
                     }
 
-                case ItemId.VCCP_MONITOR_MASK:
+                case ItemId.PROC1_VOLTAGE_MONITOR:
                     {
                         throw new System.Exception("Processor Voltage IDs are not supported by the GetFloatTargetVoltage method");
                     }
@@ -1354,7 +1354,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
             // this is a real hack -- do we want to encapsulate the GetBiosSettingDevice here and load it once, or push it down
             // to the places where it is used (to make it test-oriented?)
 
-            if (id == ItemId.VCCP_MONITOR_MASK)
+            if (id == ItemId.PROC1_VOLTAGE_MONITOR)
             {
                 // The CPU target voltage is the default entry of a firmware setting device. This
                 // branch uses the dynamic low-end margin for the low side, unlike the other
@@ -1384,7 +1384,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                    1));
                 whigh = dutyCycleRanged + dutyCycleRanged * this.m_Config.DefaultSiliconHighSideMargin;
             }
-            else if (id == ItemId.VOLTAGE_GLVIO18_MONITOR_MASK)
+            else if (id == ItemId.IOH_VOLTAGE_MONITOR)
             {
                 BiosSettingDevice cpu_voltage;
                 TheBiosTables.GetBiosSettingDevice(BiosDeviceGlvio18, out cpu_voltage);
@@ -1416,7 +1416,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     1);
                 whigh = dutyCycleRanged + dutyCycleRanged * this.m_Config.DefaultSiliconHighSideMargin;
             }
-            else if (id == ItemId.VOLTAGE_2_5V_MONITOR_MASK)
+            else if (id == ItemId.MCH_VOLTAGE_MONITOR)
             {
                 BiosSettingDevice cpu_voltage;
                 TheBiosTables.GetBiosSettingDevice(BiosDevice2_5V, out cpu_voltage);
@@ -1447,7 +1447,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     1);
                 whigh = dutyCycleRanged + dutyCycleRanged * this.m_Config.DefaultSiliconHighSideMargin;
             }
-            else if (id == ItemId.VOLTAGE_UNCORE_MONITOR_MASK)
+            else if (id == ItemId.UNCORE_VOLTAGE_MONITOR)
             {
                 dutyCycleRanged = _GetFloatTargetVoltage(id);
                 // The uncore limits are computed in register bytes, so the warning values fall on
@@ -1543,8 +1543,8 @@ namespace Intel.PerfTune.DeviceData.Thermals
 
                     _AddRange(id.Value,
                         new MonitorRange<float>(rmin, rmax, nmin, nmax, wlow, whigh),
-                        ItemId.MIN_VOLTAGE_RANGE,
-                        ItemId.MAX_VOLTAGE_RANGE);
+                        ItemId.RESERVED_MONITOR_VOLT_START,
+                        ItemId.RESERVED_MONITOR_VOLT_END);
                 }
             }
         }

@@ -74,6 +74,59 @@ namespace Intel.PerfTune.CommonDefs
         TFAW,
         TRC,
 
+        // Clocks, power, turbo and platform settings named by the BIOS and device layers
+        CPU_FREQUENCY,
+        UNCORE_FREQUENCY,
+        ItemId_CPU_ClockFrequencyMax0,
+        ItemId_CPU_Power,
+        ItemId_CPU_PowerLimitTime,
+        ItemId_CPU_PowerLimitBoost,
+        ItemId_CPU_PowerLimitBoostTime,
+        ItemId_CPU_Tau,
+        ItemId_CPU_TauBoost,
+        ItemId_Core_DynamicL1,
+        ItemId_CPU_LP,
+        ItemId_Memory_ImrTemperature,
+        ItemId_PCIe_VC1,
+        ItemId_Memory_GraphicsRefreshRate,
+        ItemId_Memory_ExtendedRefreshRange,
+        ItemId_Memory_ImrOperatingMode,
+        ItemId_CPU_Hitme,
+        ItemId_Memory_AllocationPolicy,
+        ItemId_Memory_AllocationSize,
+        ItemId_Memory_AllocationGranularity,
+        ItemId_Memory_AllocationMode,
+        ItemId_CPU_LocalityDisable,
+        ItemId_CPU_TurboRatioLimitSelect,
+        ItemId_CPU_PStateDomains,
+        ItemId_CPU_HyperThreading,
+        LLC_DEMOTION_SPECIAL,
+        LLC_DEMOTION,
+        WINDOW_SIZE,
+        MON_ACTIVE_STATE,
+        MON_ACTIVE_PERF_STATE,
+        MON_ACTIVE_PERF_STATUS,
+        CORE_COUNT,
+        RATIO_LIMIT_1C,
+        RATIO_LIMIT_2C,
+        RATIO_LIMIT_5C,
+        RATIO_LIMIT_6C,
+        RATIO_LIMIT_7C,
+        RATIO_LIMIT_8C,
+        CUSTOMER_POWER_LIMIT_3,
+        CUSTOMER_POWER_LIMIT_4,
+        CUSTOMER_POWER_LIMIT_5,
+        VOLTAGE_GUARD_BAND_5CONTROL,
+        VOLTAGE_GUARD_BAND_11CONTROL,
+        VOLTAGE_GUARD_BAND_12CONTROL,
+        VR_TDC_CURRENT_LIMIT_1_POWER_CONTROL,
+        VR_TDC_CURRENT_LIMIT_2_POWER_CONTROL,
+        VR_TDC_CURRENT_MAX_POWER_CONTROL,
+        CONSTANT_CURRENT_POWER_CONTROL,
+        VR_PEAK_POWER_CONTROL,
+        OOB_CTL_MEMHOT_THROTTLING,
+        LOCK_TEMP,
+
         // Voltage
         RESERVED_ITEM_VOLTAGE_START,
         CPU_VOLTAGE = RESERVED_ITEM_VOLTAGE_START,
@@ -85,11 +138,18 @@ namespace Intel.PerfTune.CommonDefs
         UNCORE_VOLTAGE,
         QPI_VOLTAGE,
         PCH_VOLTAGE,
+        ItemId_CPU_VccCstate,
+        ItemId_CPU_VccCstateOn,
+        ItemId_CPU_VccCstatePll,
+        ItemId_CPU_VccCstatePllNoPmBus,
+        // Core 0 voltages, contiguous from PntCore0Voltage to PntCore0NehAndQPIVoltage
+        PntCore0Voltage,
+        PntCore0NehAndQPIVoltage,
         /// <summary>
         /// This END must move whenever a voltage item is appended, or the new item falls outside
         /// the voltage range.
         /// </summary>
-        RESERVED_ITEM_VOLTAGE_END = PCH_VOLTAGE,
+        RESERVED_ITEM_VOLTAGE_END = PntCore0NehAndQPIVoltage,
         
         // Settings Thermal Mode Setting
         THERMAL_MODE,
@@ -104,8 +164,8 @@ namespace Intel.PerfTune.CommonDefs
 
         #region RESERVED_ITEM_FANCONTROLLER
         /// <summary>
-        /// Each fan block has eight ids, one per controller 00 to 07: manual 45..52, min 53..60,
-        /// max 61..68, off mode 69..76. The controller index is (id - block START).
+        /// Each fan block has eight ids, one per controller 00 to 07: manual 102..109, min 110..117,
+        /// max 118..125, off mode 126..133, RMM maximum temperature 134..141. The controller index is (id - block START).
         /// </summary>
         RESERVED_ITEM_FANCONTROLLER_START = RESERVED_ITEM_TUNE_END + 1,
         
@@ -161,14 +221,27 @@ namespace Intel.PerfTune.CommonDefs
 
         RESERVED_ITEM_FANCONTROLLER_OFFMODE_END = FANCONTROLLER_07_OFFMODE,
 
-        RESERVED_ITEM_FANCONTROLLER_END = RESERVED_ITEM_FANCONTROLLER_OFFMODE_END, // THIS SHOULD BE THE LAST FANCONTROLLER ITEM!
+        // RMM maximum temperature, one per controller 1 to 8
+        RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_START = RESERVED_ITEM_FANCONTROLLER_OFFMODE_END + 1,
+        ItemId_Thermal_RmmMaxiumumTemperature1 = RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_START,
+        ItemId_Thermal_RmmMaxiumumTemperature2,
+        ItemId_Thermal_RmmMaxiumumTemperature3,
+        ItemId_Thermal_RmmMaxiumumTemperature4,
+        ItemId_Thermal_RmmMaxiumumTemperature5,
+        ItemId_Thermal_RmmMaxiumumTemperature6,
+        ItemId_Thermal_RmmMaxiumumTemperature7,
+        ItemId_Thermal_RmmMaxiumumTemperature8,
+
+        RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_END = ItemId_Thermal_RmmMaxiumumTemperature8,
+
+        RESERVED_ITEM_FANCONTROLLER_END = RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_END, // THIS SHOULD BE THE LAST FANCONTROLLER ITEM!
 
         #endregion RESERVED_ITEM_FANCONTROLLER
 
         #region RESERVED_ITEM_TEMP
         /// <summary>
-        /// Each temperature policy block lists the same 17 sensors in the same order (ALLON 77..93,
-        /// HCTA min 94..110, HCTA range 111..127), so a sensor's offset from its block START is the
+        /// Each temperature policy block lists the same 17 sensors in the same order (ALLON 142..158,
+        /// HCTA min 159..175, HCTA range 176..192), so a sensor's offset from its block START is the
         /// same in every block.
         /// </summary>
         RESERVED_ITEM_TEMP_START = RESERVED_ITEM_FANCONTROLLER_END + 1,
@@ -248,18 +321,23 @@ namespace Intel.PerfTune.CommonDefs
 
         #endregion RESERVED_ITEM_TEMP
 
+        // Heceta zone settings that act on all zones at once; kept out of the per-sensor blocks
+        // above so the sensor offsets stay the same in every block.
+        HF02ZoneRangeAboveMinimumTemperatureAll,
+        HF02FineTuneTemp1,
+
         /// <summary>
         /// Derived ids start right after this. Anything that treats ids &lt;= RESERVED_ITEM_END as
         /// settings depends on this alias tracking the last temperature item.
         /// </summary>
-        RESERVED_ITEM_END = RESERVED_ITEM_TEMP_END, // *************** THIS SHOULD BE THE LAST RESERVED ITEM UNDER SETTINGS! ********************
+        RESERVED_ITEM_END = HF02FineTuneTemp1, // *************** THIS SHOULD BE THE LAST RESERVED ITEM UNDER SETTINGS! ********************
         #endregion RESERVED_ITEM_RANGES_END
 
         #region RESERVED_DERIVED_LIST
         RESERVED_DERIVED_START = RESERVED_ITEM_END + 1,
 
         /// <summary>
-        /// Derived ids run 128..135.
+        /// Derived ids run 195..202.
         /// </summary>
         CPU_SPEED_MONITOR = RESERVED_DERIVED_START,
         SYSTEM_BUS_SPEED_MONITOR,
@@ -279,8 +357,8 @@ namespace Intel.PerfTune.CommonDefs
 
         #region RESERVED_MONITOR_FAN_SPEED
         /// <summary>
-        /// Monitor ids start at 136. Fan monitors run 136..149, temperature monitors 150..184 and
-        /// voltage monitors 185..204.
+        /// Monitor ids start at 203. Fan monitors run 203..216, temperature monitors 217..281,
+        /// voltage monitors 282..301 and MCH monitors 302..304.
         /// </summary>
         RESERVED_MONITOR_FAN_SPEED_START = RESERVED_MONITOR_START,
         UNKNOWN_OTHER_FAN_SPEED_MONITOR = RESERVED_MONITOR_FAN_SPEED_START,
@@ -341,7 +419,38 @@ namespace Intel.PerfTune.CommonDefs
         SYS_AMBIENT2_TEMPERATURE_MONITOR,
         SYS_AMBIENT3_TEMPERATURE_MONITOR,
         SYS_AMBIENT4_TEMPERATURE_MONITOR,
-        RESERVED_MONITOR_TEMPERATURE_END = SYS_AMBIENT4_TEMPERATURE_MONITOR,
+        // Monitors past the 35 sensor usages; nothing computes them by offset.
+        OS_MCH_INLET_TEMP,
+        OS_MCH_EXIT_TEMP,
+        ItemId_Thermal_SpecialPurposeAmbAirTemp,
+        ItemId_Thermal_SpecialPurposeExhaustTemp,
+        ItemId_Thermal_SpecialPurposeTriggerTemp,
+        TEMPERATURE_REMOTE_TEMPERATURE_MONITOR1,
+        TEMPERATURE_REMOTE_TEMPERATURE_MONITOR2,
+        TEMPERATURE_CHIPSET_DIE,
+        TEMPERATURE_CHIPSET_ON_BOARD,
+        TEMPERATURE_CHIPSET_AMBIENT,
+        TEMPERATURE_CHIPSET_JUNCTION,
+        TEMPERATURE_CHIPSET_AIN2_THERMISTOR,
+        TEMPERATURE_CHIPSET_ON_BOARD_SENSOR,
+        TEMPERATURE_CHIPSET_VR,
+        ACPI_ThermalTemperature_DIMM_PCH,
+        ACPI_ThermalTemperature_DIMM_1,
+        ACPI_ThermalTemperature_DIMM_2,
+        ACPI_ThermalTemperature_DIMM_3,
+        ACPI_ThermalTemperature_PWRCLK_DIMMA_EGRS_CHN1,
+        ACPI_ThermalTemperature_PWRCLK_DIMMB_EGRS_CHN1,
+        ACPI_ThermalTemperature_PWRCLK_DIMMC_EGRS_CHN2,
+        ACPI_ThermalTemperature_PWRCLK_DIMMD_EGRS_CHN2,
+        ACPI_ThermalTemperature_VR_CPU_SA,
+        ACPI_ThermalTemperature_VR_CPU_PKG,
+        ACPI_ThermalTemperature_VR_CPU_CORE1,
+        ACPI_ThermalTemperature_VR_CPU_CORE2,
+        ACPI_ThermalTemperature_CPU_PKG_MAX,
+        ACPI_ThermalTemperature_CPU_PARTS_MAX,
+        ACPI_ThermalTemperature_PCH_MAX,
+        ACPI_ThermalTemperature_IE_MIN,
+        RESERVED_MONITOR_TEMPERATURE_END = ACPI_ThermalTemperature_IE_MIN,
         #endregion RESERVED_MONITOR_TEMPERATURE
 
         #region RESERVED_MONITOR_VOLTAGE
@@ -369,7 +478,15 @@ namespace Intel.PerfTune.CommonDefs
         RESERVED_MONITOR_VOLT_END = PCH_VOLTAGE_MONITOR,
         #endregion RESERVED_MONITOR_VOLTAGE
 
-        RESERVED_MONITOR_END = RESERVED_MONITOR_VOLT_END, // THIS SHOULD BE THE LAST MONITOR ITEM!
+        #region RESERVED_MONITOR_MCH
+        RESERVED_MONITOR_MCH_START = RESERVED_MONITOR_VOLT_END + 1,
+        MCHMonitoring = RESERVED_MONITOR_MCH_START,
+        MCHReadBandwidth,
+        MCHWriteBandwidth,
+        RESERVED_MONITOR_MCH_END = MCHWriteBandwidth,
+        #endregion RESERVED_MONITOR_MCH
+
+        RESERVED_MONITOR_END = RESERVED_MONITOR_MCH_END, // THIS SHOULD BE THE LAST MONITOR ITEM!
 
         #endregion RESERVED_MONITOR_LIST
 

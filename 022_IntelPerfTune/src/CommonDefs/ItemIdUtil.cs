@@ -10,8 +10,8 @@ namespace Intel.PerfTune.CommonDefs
     /// <summary>
     /// Maps ItemId values to display labels, value types, item categories and meter types. Several
     /// methods depend on the numeric layout of ItemId: contiguous groups, each opened by a
-    /// RESERVED_*_START name, and fixed numbers such as 45, 185 and 204. Reordering or inserting
-    /// enum members shifts those results.
+    /// RESERVED_*_START name, and the block START/END names. Reordering or inserting enum members
+    /// outside a block's START/END shifts those results.
     /// </summary>
     public static class ItemIdUtil
     {
@@ -198,7 +198,7 @@ namespace Intel.PerfTune.CommonDefs
                     sb.AppendFormat(Resources.ItemId_TRTP);
                     break;
                 // The label number comes from the enum value, not from the case name. Subtracting
-                // 45 makes the value 46 read "01". "D2" zero-pads to two digits, so 7 becomes
+                // the block START makes its second value read "01". "D2" zero-pads to two digits, so 7 becomes
                 // "07". The RESERVED start shares a value with the first controller, so it yields
                 // the same number.
                 case ItemId.RESERVED_ITEM_FANCONTROLLER_START:
@@ -209,11 +209,9 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.FANCONTROLLER_05_DC_MANUAL:
                 case ItemId.FANCONTROLLER_06_DC_MANUAL:
                 case ItemId.FANCONTROLLER_07_DC_MANUAL:
-                    // Only correct while the manual duty-cycle group sits directly after value 45.
-                    // If the group moves, the constant must change with it.
-                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_DC_MANUAL, ((int)(item_id) - 45).ToString("D2"));
+                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_DC_MANUAL, ((int)(item_id) - (int)ItemId.RESERVED_ITEM_FANCONTROLLER_MANUAL_START).ToString("D2"));
                     break;
-                // The same scheme with a base of 53, so the value 54 gives "01".
+                // The same scheme with the DC_MIN block START as base.
                 case ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MIN_START:
                 case ItemId.FANCONTROLLER_01_DC_MIN:
                 case ItemId.FANCONTROLLER_02_DC_MIN:
@@ -222,9 +220,9 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.FANCONTROLLER_05_DC_MIN:
                 case ItemId.FANCONTROLLER_06_DC_MIN:
                 case ItemId.FANCONTROLLER_07_DC_MIN:
-                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_DC_MIN, ((int)(item_id) - 53).ToString("D2"));
+                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_DC_MIN, ((int)(item_id) - (int)ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MIN_START).ToString("D2"));
                     break;
-                // The same scheme with a base of 61, so the value 62 gives "01".
+                // The same scheme with the DC_MAX block START as base.
                 case ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MAX_START:
                 case ItemId.FANCONTROLLER_01_DC_MAX:
                 case ItemId.FANCONTROLLER_02_DC_MAX:
@@ -233,9 +231,9 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.FANCONTROLLER_05_DC_MAX:
                 case ItemId.FANCONTROLLER_06_DC_MAX:
                 case ItemId.FANCONTROLLER_07_DC_MAX:
-                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_DC_MAX, ((int)(item_id) - 61).ToString("D2"));
+                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_DC_MAX, ((int)(item_id) - (int)ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MAX_START).ToString("D2"));
                     break;
-                // The same scheme with a base of 69, so the value 70 gives "01".
+                // The same scheme with the OFFMODE block START as base.
                 case ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_START:
                 case ItemId.FANCONTROLLER_01_OFFMODE:
                 case ItemId.FANCONTROLLER_02_OFFMODE:
@@ -244,7 +242,7 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.FANCONTROLLER_05_OFFMODE:
                 case ItemId.FANCONTROLLER_06_OFFMODE:
                 case ItemId.FANCONTROLLER_07_OFFMODE:
-                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_OFFMODE, ((int)(item_id) - 69).ToString("D2"));
+                    sb.AppendFormat(Resources.ItemId_FANCONTROLLER_xx_OFFMODE, ((int)(item_id) - (int)ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_START).ToString("D2"));
                     break;
                 // Each temperature group's RESERVED start gets the template filled with the
                 // "unknown/other" component. These case bodies differ from the first real entry of
@@ -594,7 +592,7 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.POS_1_5_VOLT_RAIL_MONITOR:
                     sb.AppendFormat(Resources.ItemId_xx_VOLT_RAIL_MONITOR, Resources.Component_POS_1_5_VOLT);
                     break;
-                // The processor number is the enum value minus 194, so 195 gives "1" and 198 gives
+                // The processor number counts from PROC1, so PROC1 gives "1" and PROC4 gives
                 // "4". It is formatted without padding, unlike the fan controller numbers.
                 case ItemId.PROC1_VOLTAGE_MONITOR:
                 case ItemId.PROC2_VOLTAGE_MONITOR:
@@ -602,7 +600,7 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.PROC4_VOLTAGE_MONITOR:
                     // The processor label is built first and then nested as the component inside
                     // the voltage-monitor template.
-                    component.AppendFormat(Resources.Component_PROC_xx, ((int)item_id - 194).ToString());
+                    component.AppendFormat(Resources.Component_PROC_xx, ((int)item_id - (int)ItemId.PROC1_VOLTAGE_MONITOR + 1).ToString());
                     sb.AppendFormat(Resources.ItemId_xx_VOLTAGE_MONITOR, component.ToString());
                     break;
                 case ItemId.PSU_INPUT_VOLTAGE_MONITOR:
@@ -686,6 +684,10 @@ namespace Intel.PerfTune.CommonDefs
             {
                 return typeof(System.Boolean);
             }
+            if ((item >= ItemId.RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_START) && (item <= ItemId.RESERVED_ITEM_FANCONTROLLER_RMM_MAX_TEMP_END))
+            {
+                return typeof(System.Single);
+            }
             if ((item >= ItemId.RESERVED_ITEM_TEMP_HCTA_START) && (item <= ItemId.TEMP_GPU_HCTA_MIN))
             {
                 return typeof(System.Single);
@@ -707,9 +709,8 @@ namespace Intel.PerfTune.CommonDefs
             {
                 return typeof(System.Single);
             }
-            // The values 185 through 204 form the voltage monitor block used by GetMeterType. They
-            // are compared as integers because no enum names bound the block here.
-            if (((int)item >= 185) && ((int)item <= 204))
+            // The voltage monitor block used by GetMeterType.
+            if ((item >= ItemId.RESERVED_MONITOR_VOLT_START) && (item <= ItemId.RESERVED_MONITOR_VOLT_END))
             {
                 return typeof(System.Single);
             }
@@ -750,6 +751,88 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.QPI_FREQUENCY_MONITOR:
                 case ItemId.PCI_FREQUENCY_MONITOR:
                 case ItemId.UNCORE_SPEED_MONITOR:
+                case ItemId.NON_TURBO_SPEED_MONITOR:
+                case ItemId.CPU_CORE2_TEMPERATURE_MONITOR:
+                case ItemId.CPU_CORE3_TEMPERATURE_MONITOR:
+                case ItemId.CPU_CORE4_TEMPERATURE_MONITOR:
+                case ItemId.MEM2_TEMPERATURE_MONITOR:
+                case ItemId.MEM3_TEMPERATURE_MONITOR:
+                case ItemId.MEM4_TEMPERATURE_MONITOR:
+                case ItemId.MEM5_TEMPERATURE_MONITOR:
+                case ItemId.MEM6_TEMPERATURE_MONITOR:
+                case ItemId.MEM7_TEMPERATURE_MONITOR:
+                case ItemId.MEM8_TEMPERATURE_MONITOR:
+                case ItemId.SYS_AMBIENT2_TEMPERATURE_MONITOR:
+                case ItemId.SYS_AMBIENT3_TEMPERATURE_MONITOR:
+                case ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR:
+                case ItemId.CPU_FREQUENCY:
+                case ItemId.UNCORE_FREQUENCY:
+                case ItemId.ItemId_CPU_ClockFrequencyMax0:
+                case ItemId.ItemId_CPU_Power:
+                case ItemId.ItemId_CPU_PowerLimitTime:
+                case ItemId.ItemId_CPU_PowerLimitBoost:
+                case ItemId.ItemId_CPU_PowerLimitBoostTime:
+                case ItemId.ItemId_CPU_Tau:
+                case ItemId.ItemId_CPU_TauBoost:
+                case ItemId.RATIO_LIMIT_1C:
+                case ItemId.RATIO_LIMIT_2C:
+                case ItemId.RATIO_LIMIT_5C:
+                case ItemId.RATIO_LIMIT_6C:
+                case ItemId.RATIO_LIMIT_7C:
+                case ItemId.RATIO_LIMIT_8C:
+                case ItemId.CUSTOMER_POWER_LIMIT_3:
+                case ItemId.CUSTOMER_POWER_LIMIT_4:
+                case ItemId.CUSTOMER_POWER_LIMIT_5:
+                case ItemId.VOLTAGE_GUARD_BAND_5CONTROL:
+                case ItemId.VOLTAGE_GUARD_BAND_11CONTROL:
+                case ItemId.VOLTAGE_GUARD_BAND_12CONTROL:
+                case ItemId.VR_TDC_CURRENT_LIMIT_1_POWER_CONTROL:
+                case ItemId.VR_TDC_CURRENT_LIMIT_2_POWER_CONTROL:
+                case ItemId.VR_TDC_CURRENT_MAX_POWER_CONTROL:
+                case ItemId.CONSTANT_CURRENT_POWER_CONTROL:
+                case ItemId.VR_PEAK_POWER_CONTROL:
+                case ItemId.LOCK_TEMP:
+                case ItemId.ItemId_CPU_VccCstate:
+                case ItemId.ItemId_CPU_VccCstateOn:
+                case ItemId.ItemId_CPU_VccCstatePll:
+                case ItemId.ItemId_CPU_VccCstatePllNoPmBus:
+                case ItemId.PntCore0Voltage:
+                case ItemId.PntCore0NehAndQPIVoltage:
+                case ItemId.HF02ZoneRangeAboveMinimumTemperatureAll:
+                case ItemId.HF02FineTuneTemp1:
+                case ItemId.OS_MCH_INLET_TEMP:
+                case ItemId.OS_MCH_EXIT_TEMP:
+                case ItemId.ItemId_Thermal_SpecialPurposeAmbAirTemp:
+                case ItemId.ItemId_Thermal_SpecialPurposeExhaustTemp:
+                case ItemId.ItemId_Thermal_SpecialPurposeTriggerTemp:
+                case ItemId.TEMPERATURE_REMOTE_TEMPERATURE_MONITOR1:
+                case ItemId.TEMPERATURE_REMOTE_TEMPERATURE_MONITOR2:
+                case ItemId.TEMPERATURE_CHIPSET_DIE:
+                case ItemId.TEMPERATURE_CHIPSET_ON_BOARD:
+                case ItemId.TEMPERATURE_CHIPSET_AMBIENT:
+                case ItemId.TEMPERATURE_CHIPSET_JUNCTION:
+                case ItemId.TEMPERATURE_CHIPSET_AIN2_THERMISTOR:
+                case ItemId.TEMPERATURE_CHIPSET_ON_BOARD_SENSOR:
+                case ItemId.TEMPERATURE_CHIPSET_VR:
+                case ItemId.ACPI_ThermalTemperature_DIMM_PCH:
+                case ItemId.ACPI_ThermalTemperature_DIMM_1:
+                case ItemId.ACPI_ThermalTemperature_DIMM_2:
+                case ItemId.ACPI_ThermalTemperature_DIMM_3:
+                case ItemId.ACPI_ThermalTemperature_PWRCLK_DIMMA_EGRS_CHN1:
+                case ItemId.ACPI_ThermalTemperature_PWRCLK_DIMMB_EGRS_CHN1:
+                case ItemId.ACPI_ThermalTemperature_PWRCLK_DIMMC_EGRS_CHN2:
+                case ItemId.ACPI_ThermalTemperature_PWRCLK_DIMMD_EGRS_CHN2:
+                case ItemId.ACPI_ThermalTemperature_VR_CPU_SA:
+                case ItemId.ACPI_ThermalTemperature_VR_CPU_PKG:
+                case ItemId.ACPI_ThermalTemperature_VR_CPU_CORE1:
+                case ItemId.ACPI_ThermalTemperature_VR_CPU_CORE2:
+                case ItemId.ACPI_ThermalTemperature_CPU_PKG_MAX:
+                case ItemId.ACPI_ThermalTemperature_CPU_PARTS_MAX:
+                case ItemId.ACPI_ThermalTemperature_PCH_MAX:
+                case ItemId.ACPI_ThermalTemperature_IE_MIN:
+                case ItemId.MCHMonitoring:
+                case ItemId.MCHReadBandwidth:
+                case ItemId.MCHWriteBandwidth:
                     return typeof(System.Single);
 
                 // Integers - ItemID.
@@ -773,6 +856,23 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.CHASSIS_COOLING_FAN_SPEED_MONITOR:
                 case ItemId.CHASSIS_INLET_FAN_SPEED_MONITOR:
                 case ItemId.CHASSIS_OUTLET_FAN_SPEED_MONITOR:
+                case ItemId.ItemId_Memory_GraphicsRefreshRate:
+                case ItemId.ItemId_Memory_ExtendedRefreshRange:
+                case ItemId.ItemId_Memory_ImrOperatingMode:
+                case ItemId.ItemId_CPU_Hitme:
+                case ItemId.ItemId_Memory_AllocationPolicy:
+                case ItemId.ItemId_Memory_AllocationSize:
+                case ItemId.ItemId_Memory_AllocationGranularity:
+                case ItemId.ItemId_Memory_AllocationMode:
+                case ItemId.ItemId_CPU_LocalityDisable:
+                case ItemId.ItemId_CPU_TurboRatioLimitSelect:
+                case ItemId.ItemId_CPU_PStateDomains:
+                case ItemId.ItemId_CPU_HyperThreading:
+                case ItemId.WINDOW_SIZE:
+                case ItemId.MON_ACTIVE_STATE:
+                case ItemId.MON_ACTIVE_PERF_STATE:
+                case ItemId.MON_ACTIVE_PERF_STATUS:
+                case ItemId.CORE_COUNT:
                     return typeof(System.Int32);
 
                 // Bool - ItemId
@@ -780,6 +880,13 @@ namespace Intel.PerfTune.CommonDefs
                 case ItemId.TURBO_MODE_CURRENT_LIMITER:
                 case ItemId.PLL_SWITCH:
                 case ItemId.EIST_ENABLE:
+                case ItemId.ItemId_Core_DynamicL1:
+                case ItemId.ItemId_CPU_LP:
+                case ItemId.ItemId_Memory_ImrTemperature:
+                case ItemId.ItemId_PCIe_VC1:
+                case ItemId.LLC_DEMOTION_SPECIAL:
+                case ItemId.LLC_DEMOTION:
+                case ItemId.OOB_CTL_MEMHOT_THROTTLING:
                     return typeof(System.Boolean);
 
                 // THERMAL_MODE
@@ -803,18 +910,17 @@ namespace Intel.PerfTune.CommonDefs
         {
             // Settings start at 1, so the value 0 and negatives never count as settings. They
             // throw unless a later range covers them.
-            if (((int)item >= 1) && (item <= ItemId.TEMP_GPU_HCTA_RANGE))
+            if ((item >= ItemId.RESERVED_ITEM_START) && (item <= ItemId.RESERVED_ITEM_END))
             {
                 return ItemType.SETTING_ITEM_TYPE;
             }
-            // Monitors run from RESERVED_MONITOR_START up to 204, the end of the voltage monitor
-            // block.
-            if ((item >= ItemId.RESERVED_MONITOR_START) && ((int)item <= 204))
+            // Monitors run from RESERVED_MONITOR_START up to RESERVED_MONITOR_END.
+            if ((item >= ItemId.RESERVED_MONITOR_START) && (item <= ItemId.RESERVED_MONITOR_END))
             {
                 return ItemType.MONITORING_ITEM_TYPE;
             }
-            // Derived values run from RESERVED_DERIVED_START up to 135.
-            if ((item >= ItemId.RESERVED_DERIVED_START) && ((int)item <= 135))
+            // Derived values run from RESERVED_DERIVED_START up to RESERVED_DERIVED_END.
+            if ((item >= ItemId.RESERVED_DERIVED_START) && (item <= ItemId.RESERVED_DERIVED_END))
             {
                 return ItemType.DERIVED_SETTING_TYPE;
             }
@@ -835,10 +941,10 @@ namespace Intel.PerfTune.CommonDefs
                 // start. The range check keeps it small enough for the byte cast.
                 byte offset = (byte)((int)itemId - (int)ItemId.RESERVED_MONITOR_START);
                 // Meter values are reached by adding the offset to the first fan meter. An offset
-                // of 3 therefore gives the fourth fan meter after FAN_MONITOR_01_CPU_FAN.
-                MeterTypes retVal = MeterTypes.FAN_MONITOR_01_CPU_FAN + offset;
+                // of 3 therefore gives the fourth fan meter, Fan_MCH.
+                MeterTypes retVal = MeterTypes.Fan_UNKNOWN_OTHER + offset;
                 // Anything past the fourteenth fan meter has no matching meter and throws.
-                if (retVal > MeterTypes.FAN_MONITOR_14_AUX)
+                if (retVal > MeterTypes.Reserved_Fan_QST_LAST)
                 {
                     throw new Exception("Currently no non-QST Fan Speeds are supported");
                 }
@@ -855,23 +961,23 @@ namespace Intel.PerfTune.CommonDefs
                 MeterTypes retVal = (MeterTypes)offset;
                 // Offsets that land past the GPU temperature meter throw instead of returning an
                 // unrelated meter.
-                if (retVal > MeterTypes.TEMP_MONITOR_35_GPU)
+                if (retVal > MeterTypes.Reserved_Temp_QST_LAST)
                 {
                     throw new Exception("Currently no non-QST Temperature usages are supported");
                 }
                   
                 return retVal;
             }
-            else if ((int)itemId >= 185 && (int)itemId <= 204)
+            else if (itemId >= ItemId.RESERVED_MONITOR_VOLT_START && itemId <= ItemId.RESERVED_MONITOR_VOLT_END)
             {
-                // Position within the voltage monitor block 185 to 204. For example, 190 gives
-                // offset 5 and maps to VOLT_RAIL_MONITOR_POS_12_VOLT + 5.
-                byte offset = (byte)((int)itemId - 185);
-                MeterTypes retVal = MeterTypes.VOLT_RAIL_MONITOR_POS_12_VOLT + offset;
-                // Only the first 16 positions, 185 to 200, map by offset. Ids above that are
+                // Position within the voltage monitor block. For example, offset 5
+                // (NEG_5_VOLT_RAIL_MONITOR) maps to Voltage_UNKNOWN_OTHER + 5, Voltage_NEG_5.
+                byte offset = (byte)((int)itemId - (int)ItemId.RESERVED_MONITOR_VOLT_START);
+                MeterTypes retVal = MeterTypes.Voltage_UNKNOWN_OTHER + offset;
+                // Only the first 16 positions map by offset. Ids above that are
                 // looked up by name in the switch below. Any other id in that part of the block
                 // throws.
-                if (retVal > MeterTypes.VOLT_RAIL_MONITOR_POS_12_VOLT + 15)
+                if (retVal > MeterTypes.Reserved_Voltage_QST_LAST)
                 {
                     switch (itemId)
                     {

@@ -24,5 +24,25 @@ namespace Intel.PerfTune.CommonDefs
         /// @None
         /// </summary>
         None,
+
+        /// <summary>
+        /// @Immediate
+        /// </summary>
+        Immediate,
+
+        /// <summary>
+        /// @Deferred: a Continuous setting whose value is applied later.
+        /// </summary>
+        Deferred,
+
+        /// <summary>
+        /// @Delayed: a Discrete setting whose value is applied later.
+        /// </summary>
+        Delayed,
+
+        /// <summary>
+        /// @NoPverifyNoRestore
+        /// </summary>
+        NoPverifyNoRestore,
     }
 }
