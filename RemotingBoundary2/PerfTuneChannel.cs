@@ -78,7 +78,7 @@ namespace Intel.PerfTune.RemotingBoundary2
         {
             IChannel channel = CreateChannel(ServerChannelName, Port);
             ChannelServices.RegisterChannel(channel, false);
-            RemotingServices.Marshal(service, ServiceUri, typeof(IService));
+            RemotingServices.Marshal(service, ServiceUri);
             return channel;
         }
 
