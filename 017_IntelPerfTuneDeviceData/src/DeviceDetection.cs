@@ -299,7 +299,7 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// Returns false and leaves the outputs as ItemId_Invalid, 0 and 0 when no derivation
+        /// Returns false and leaves the outputs as RESERVED_ITEM_DEPENDENCY_UNKNOWN, 0 and 0 when no derivation
         /// applies. Callers must check the return value before using the ratio.
         /// </summary>
         public bool GetDerivedClockData(ItemId item, out ItemId derivingItem, out float ratio, out int precision)

@@ -142,7 +142,7 @@ namespace Intel.PerfTune.DeviceData
                                 throw new Exception(IdOfItem + " is not handled for non-OnSemi Heceta parts");
                             }
                             break;
-                    // This reads the same register as VOLTAGE_USAGE_15.
+                    // This reads the same register as MCH_VOLTAGE_MONITOR.
                     case ItemId.IOH_VOLTAGE_MONITOR:
                             sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                                 0x20, hwResponse, exceptionContext));

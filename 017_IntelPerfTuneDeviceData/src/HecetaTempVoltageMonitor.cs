@@ -28,7 +28,7 @@ namespace Intel.PerfTune.DeviceData
         {
             if ((ItemId.UNKNOWN_OTHER_TEMPERATURE_MONITOR <= IdOfItem) && (IdOfItem <= ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR))
             {
-                // TEMP_USAGE_001 and TEMP_USAGE_002 are converted with the flag set, and every
+                // CPU_CORE_TEMPERATURE_MONITOR and CPU_DIE_TEMPERATURE_MONITOR are converted with the flag set, and every
                 // other temperature item is converted with it clear.
                 return HecetaInfo.ConvertTemperatureByteToFloat((byte)hardwareData, (IdOfItem == ItemId.CPU_DIE_TEMPERATURE_MONITOR) || (IdOfItem == ItemId.CPU_CORE_TEMPERATURE_MONITOR));
             }

@@ -266,7 +266,7 @@ namespace Intel.PerfTune.DeviceData
 
                 try
                 {
-                    // For example, ACPI_ThermalVoltage_BEGIN+1 gives usage id 1.
+                    // For example, RESERVED_MONITOR_VOLT_START+1 gives usage id 1.
                     UsageId = (UInt32)IdOfItem - (UInt32)Intel.PerfTune.CommonDefs.ItemId.RESERVED_MONITOR_VOLT_START;
                     // usageidToQuery = 0 for ACPI GUID: 5BC24C02-045C-11DC-8AE3-FF1355D89593
                     acpidev.GetVoltageDeviceData(UsageId, out devs);

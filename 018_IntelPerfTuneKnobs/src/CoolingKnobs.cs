@@ -86,8 +86,8 @@ namespace Intel.PerfTune.Knobs
             }
 
             // Each branch tests an inclusive ItemId range, so the enum values within each family
-            // must stay contiguous. Manual duty and auto-off cover 00 to 07; the other families
-            // cover 00 to 15.
+            // must stay contiguous. Manual duty and auto-off cover 00 to 07, auto duty the min and
+            // max blocks (00 to 15), and each zone family one entry per temperature sensor.
             if (ItemId.THERMAL_MODE == itemId)
             {
                 var knob = new CoolingModeKnob(config);

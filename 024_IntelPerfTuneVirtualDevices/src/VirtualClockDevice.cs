@@ -21,7 +21,7 @@ namespace Intel.PerfTune.VirtualDevices
         //  value downstream expected to be in Ghz.
         private const int Mhz2GhzRatio = 1000;
         /// <summary>
-        /// Multiplier applied to HOST_CLOCK_FREQUENCY to produce SBS_CLOCK; for a host clock of 100
+        /// Multiplier applied to HOST_CLOCK_FREQUENCY to produce SYSTEM_BUS_SPEED_MONITOR; for a host clock of 100
         /// the system bus speed is 400.
         /// </summary>
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1504:ReviewMisleadingFieldNames")]
@@ -32,7 +32,7 @@ namespace Intel.PerfTune.VirtualDevices
 
         /// <summary>
         /// Filled once in InitializeDerivedItems; _CalculateDerivedValue reads it to choose a
-        /// MEMORY_CLOCK formula, so it must be populated before any derived read runs.
+        /// MEMORY_FREQUENCY_MONITOR formula, so it must be populated before any derived read runs.
         /// </summary>
         protected Dictionary<ItemId, bool> m_ItemPresenceDictionary;
 
@@ -113,8 +113,8 @@ namespace Intel.PerfTune.VirtualDevices
                 ExceptionHandling.Log(EventLogEntryType.Information, string.Format("INIT DERIVED ITEMS: ITEM_PRESENCE[{0}]={1}", curId, m_ItemPresenceDictionary[curId]), null);
             }
 
-            // PCI_CLOCK is registered only when device detection supplies a source item, a ratio
-            // and a rounding precision; the three out fields are used later by the PCI_CLOCK
+            // PCI_FREQUENCY_MONITOR is registered only when device detection supplies a source item, a ratio
+            // and a rounding precision; the three out fields are used later by the PCI_FREQUENCY_MONITOR
             // calculation.
             if (m_DeviceDetection.GetDerivedClockData(ItemId.PCI_FREQUENCY_MONITOR, out m_DerivedPciClockSource, out m_DerivedPciClockRatio, out m_DerivedPciClockPrecision))
             {
@@ -146,7 +146,7 @@ namespace Intel.PerfTune.VirtualDevices
                 _AddDerivedItemDependency(ItemId.UNCORE_SPEED_MONITOR, ItemId.UNCORE_MULTIPLIER);
             }
 
-            // MAX_RATIO requires cores 0 to 3; cores 4 and 5 are added as extra dependencies only
+            // MAX_TURBO_SPEED_MONITOR requires cores 0 to 3; cores 4 and 5 are added as extra dependencies only
             // when both are present.
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] &&
                 m_ItemPresenceDictionary[ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO] &&
@@ -162,8 +162,8 @@ namespace Intel.PerfTune.VirtualDevices
                 _AddDerivedItemDependency(ItemId.MAX_TURBO_SPEED_MONITOR, ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO);
             }
 
-            // This block only adds dependencies and never registers MAX_RATIO itself. When cores 0
-            // to 3 are absent, MAX_RATIO still has no handler.
+            // This block only adds dependencies and never registers MAX_TURBO_SPEED_MONITOR itself. When cores 0
+            // to 3 are absent, MAX_TURBO_SPEED_MONITOR still has no handler.
             if (m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY] &&
                 m_ItemPresenceDictionary[ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO] &&
                 m_ItemPresenceDictionary[ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO])
@@ -210,7 +210,7 @@ namespace Intel.PerfTune.VirtualDevices
             }
 
             // Logs every derived item with its dependency list, for example
-            // "CPU_CLOCK=(HOST_CLOCK_FREQUENCY, MAX_NON_TURBO_RATIO)".
+            // "CPU_SPEED_MONITOR=(HOST_CLOCK_FREQUENCY, MAX_NON_TURBO_RATIO)".
             foreach (ItemId curId in m_ItemsToDerived.Keys)
             {
                 StringBuilder sb = new StringBuilder();

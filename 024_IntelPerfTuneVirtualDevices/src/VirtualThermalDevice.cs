@@ -33,22 +33,22 @@ namespace Intel.PerfTune.VirtualDevices
             ovHandlers.GetItemDataTcm = m_DeviceDetection.GetThermalTcm;
 
 
-            //45-76
+            //102-141
             for (ItemId id = ItemId.RESERVED_ITEM_FANCONTROLLER_START; id <= ItemId.RESERVED_ITEM_FANCONTROLLER_END; id++)
                 m_Overrides.Add(id, ovHandlers);
 
-            //77-127
+            //142-192
             for (ItemId id = ItemId.RESERVED_ITEM_TEMP_START; id <= ItemId.RESERVED_ITEM_TEMP_END; id++)
                 m_Overrides.Add(id, ovHandlers);
 
-            //44
+            //101
             m_Overrides.Add(ItemId.THERMAL_MODE, ovHandlers);
 
-            //136-149
+            //203-216
             for (ItemId id = ItemId.RESERVED_MONITOR_FAN_SPEED_START; id <= ItemId.RESERVED_MONITOR_FAN_SPEED_END; id++)
                 m_Overrides.Add(id, ovHandlers);
             
-            //150-184
+            //217-281
             for (ItemId id = ItemId.RESERVED_MONITOR_TEMPERATURE_START; id <= ItemId.RESERVED_MONITOR_TEMPERATURE_END; id++)
                 m_Overrides.Add(id, ovHandlers);
 

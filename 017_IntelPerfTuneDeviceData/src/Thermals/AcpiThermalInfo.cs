@@ -313,7 +313,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     // non-null. Otherwise the default maximum applies. The range is always 0..max.
                     ushort max = (m_Config.MaxFanSpeeds.ContainsKey(tempUsage) && m_Config.MaxFanSpeeds[tempUsage] != null)
                                  ? m_Config.MaxFanSpeeds[tempUsage].Value : m_Config.DefaultFanSpeedMax;
-                    // The item id is FAN_1_RPM offset by the usage number. FAN_1_RPM..FAN_14_RPM
+                    // The item id is RESERVED_MONITOR_FAN_SPEED_START offset by the usage number. RESERVED_MONITOR_FAN_SPEED_START..RESERVED_MONITOR_FAN_SPEED_END
                     // are the bounds passed to _AddRange.
                     _AddRange((ItemId)(ItemId.RESERVED_MONITOR_FAN_SPEED_START + i), new MonitorRange<ushort>(0, max),
                               ItemId.RESERVED_MONITOR_FAN_SPEED_START, ItemId.RESERVED_MONITOR_FAN_SPEED_END);
@@ -427,7 +427,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                 IsPresent = _IsDevicePresent(TemperatureType, AcpiThermalDeviceEnumeration.ENUM_ACPI_THERMAL_TEMPERATURE_DEVICES, index);
                 IsPresent = true;
 
-                // Items whose id is past TEMPERATURE_DIMM3_ON_BOARD get no range, even if the
+                // Items whose id is past MEM4_TEMPERATURE_MONITOR get no range, even if the
                 // switch maps them.
                 if (IsPresent && (ItemId.RESERVED_MONITOR_TEMPERATURE_START + i) <= ItemId.MEM4_TEMPERATURE_MONITOR)
                 {
@@ -752,8 +752,8 @@ namespace Intel.PerfTune.DeviceData.Thermals
                                        out float nmin, out float nmax,
                                        out float wlow, out float whigh)
         {
-            // The item is VOLTAGE_THERMAL_MONITOR_1 + i. It must lie between VOLTAGE_MONITOR_12V
-            // and VOLTAGE_MONITOR_1_5VacDimmDdr3, or ArgumentException is thrown.
+            // The item is RESERVED_MONITOR_VOLT_START + i. It must lie between POS_12_VOLT_RAIL_MONITOR
+            // and MEMORY_VOLTAGE_MONITOR, or ArgumentException is thrown.
             ItemId id = (ItemId)(ItemId.RESERVED_MONITOR_VOLT_START + i);
             if (id < ItemId.POS_12_VOLT_RAIL_MONITOR ||
                 id > ItemId.MEMORY_VOLTAGE_MONITOR)
@@ -874,7 +874,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                                       out RangeMin, out RangeMax,
                                       out NominalMin, out NominalMax,
                                       out LowDangerWarningThreshold, out HighDangerWarningThreshold);
-                    // VOLTAGE_THERMAL_MONITOR_1..VOLTAGE_MONITOR_1_8V are the bounds passed to
+                    // RESERVED_MONITOR_VOLT_START..RESERVED_MONITOR_VOLT_END are the bounds passed to
                     // _AddRange for voltage items.
                     _AddRange((ItemId)(ItemId.RESERVED_MONITOR_VOLT_START + i),
                               new MonitorRange<float>(RangeMin, RangeMax,

@@ -610,7 +610,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
             // fans
             byte tempFanUsage = 0;
             // Tachometers are numbered 1 to 4. The usage reported for tach i becomes the offset
-            // from ROTATION_1_READING for its range item.
+            // from RESERVED_MONITOR_FAN_SPEED_START for its range item.
             for (byte i = 1; i <= (byte)Constants.MaxFanTachometerCount; ++i)
             {
                 bool fanLookupSuccess = true;
@@ -927,7 +927,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     }
 
                     // The reading and STP minimum items share one range. Their ItemIds are
-                    // TEMPERATURE_1_READING or TEMPERATURE_1_STP_MIN plus the usage byte, not the
+                    // RESERVED_MONITOR_TEMPERATURE_START or RESERVED_ITEM_TEMP_HCTA_MIN_START plus the usage byte, not the
                     // zone index.
                     _AddRange((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_MONITOR_TEMPERATURE_START, ItemId.RESERVED_MONITOR_TEMPERATURE_END);
                     _AddRange((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START, ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_END);
