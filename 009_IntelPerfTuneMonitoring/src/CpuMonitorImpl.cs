@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Intel.PerfTune.RemotingBoundary2;
 using Intel.PerfTune.Instrumentation;
 using Intel.Utilities;
+using LoggerCore = Intel.PerfTune.Instrumentation.Core.Logger;
 
 namespace Intel.PerfTune.Monitoring
 {

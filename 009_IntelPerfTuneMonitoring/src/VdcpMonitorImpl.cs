@@ -8,6 +8,7 @@ using Intel.Utilities;
 using Intel.PerfTune.Instrumentation;
 using Intel.PerfTune.ServerUtilities;
 using IMonitor = Intel.PerfTune.RemotingBoundary2.IMonitor;
+using LoggerCore = Intel.PerfTune.Instrumentation.Core.Logger;
 
 namespace Intel.PerfTune.Monitoring
 {

@@ -255,7 +255,7 @@ namespace Intel.PerfTune.Knobs
 
             // A non-NONE status from the device sets no ActivationError, so Activate treats it as
             // success once the event fires.
-            if (myStatus == ErrorTypes.NONE)
+            if (myStatus == ErrorTypes.NoError)
             {
                 // Determine whether the ReturnValue in the VD Response is a cast-able bool
 

@@ -261,7 +261,7 @@ namespace Intel.PerfTune.Plugins
                     // init status unchanged.
                     m_Knobs.Add(k.Data.Configuration.ID, k);
 
-                    if(status != ErrorTypes.None)
+                    if(status != ErrorTypes.NoError)
                     {
                         LoggerBase<Logger>.TraceError("_InitializationResponse {0} error for ItemId {1}", status.ToString(), IdOfItem.ToString());
                         foreach (Exception ex in ErrorInfo)
