@@ -17,7 +17,7 @@ namespace Intel.PerfTune.VirtualDevices
         {
             // Only derived items may be calculated; any other item type fails at construction, so
             // no such command ever reaches the queue.
-            if (ItemIdUtil.GetItemType(item) != ItemType.PntDerivedType)
+            if (ItemIdUtil.GetItemType(item) != ItemType.DERIVED_SETTING_TYPE)
                 throw new VirtualDeviceException("Attempting to create a VirtualDeviceCalculateDerivedValueCommand for an ItemId that isn't derived!");
 
             // a set of dependency values, i.e. [ItemId, Value]
