@@ -929,7 +929,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     // The reading and STP minimum items share one range. Their ItemIds are
                     // RESERVED_MONITOR_TEMPERATURE_START or RESERVED_ITEM_TEMP_HCTA_MIN_START plus the usage byte, not the
                     // zone index.
-                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_MONITOR_TEMPERATURE_START, ItemId.RESERVED_MONITOR_TEMPERATURE_END);
+                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_MONITOR_TEMPERATURE_START, ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR);
                     _AddRange((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START, ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_END);
 
                     // The relative flag equals the isCpu decision, so readings for CPU zones are
