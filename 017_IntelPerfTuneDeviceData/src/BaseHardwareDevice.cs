@@ -59,7 +59,10 @@ namespace Intel.PerfTune.DeviceData
     {
         HOST,
         PCI_EXPRESS,
-        PCI
+        PCI,
+        ClockImplementationType_BCLK1 = HOST,
+        ClockImplementationType_PCIE = PCI_EXPRESS,
+        ClockImplementationType_BCLK2 = 3
     }
 
     public enum BiosDataType : byte
@@ -120,22 +123,67 @@ namespace Intel.PerfTune.DeviceData
         TFAW_LATENCY,
         EIST_ENABLE,
         TURBO_MODE_FIVE_CORE_MAX_RATIO,
-        TURBO_MODE_SIX_CORE_MAX_RATIO
+        TURBO_MODE_SIX_CORE_MAX_RATIO,
+        // the firmware's names for the settings above
+        BiosImplementationType_VCC = CPU_VOLTAGE,
+        BiosImplementationType_VDDQ_TX_IO = MEMORY_VOLTAGE,
+        BiosImplementationType_VCCQPI = QPI_VOLTAGE,
+        BiosImplementationType_BusSpeed = HOST_CLOCK_FREQUENCY,
+        BiosImplementationType_MaxTurboFrequency1 = TURBO_MODE_ONE_CORE_MAX_RATIO,
+        BiosImplementationType_MaxTurboFrequency2 = TURBO_MODE_TWO_CORE_MAX_RATIO,
+        BiosImplementationType_MaxTurboFrequency3 = TURBO_MODE_THREE_CORE_MAX_RATIO,
+        BiosImplementationType_MaxTurboFrequency4 = TURBO_MODE_FOUR_CORE_MAX_RATIO,
+        BiosImplementationType_MaxTurboFrequency5 = TURBO_MODE_FIVE_CORE_MAX_RATIO,
+        BiosImplementationType_MaxTurboFrequency6 = TURBO_MODE_SIX_CORE_MAX_RATIO,
+        BiosImplementationType_TDP = TURBO_MODE_POWER_MAX,
+        BiosImplementationType_Turbo = TURBO_MODE_ENABLE,
+        // settings of later boards
+        BiosImplementationType_VCCDDR = 44,
+        BiosImplementationType_VCCIO,
+        BiosImplementationType_PciClockRatio,
+        BiosImplementationType_BusSpeedClk2,
+        BiosImplementationType_MaxTurboFrequency,
+        BiosImplementationType_PowerLimit1,
+        BiosImplementationType_PowerLimit2,
+        BiosImplementationType_PowerLimitTime1,
+        BiosImplementationType_PowerLimit2Time,
+        BiosImplementationType_Tau,
+        BiosImplementationType_Tau2,
+        BiosImplementationType_CstateVoltageMinimum,
+        BiosImplementationType_CstateVoltageMaximum,
+        BiosImplementationType_CstateVoltagePll,
+        BiosImplementationType_CstateVoltagePllNoPmbus,
+        BiosImplementationType_CoreDynamicL1,
+        BiosImplementationType_LPEnable,
+        BiosImplementationType_ImrTempEnable,
+        BiosImplementationType_PcieVC1Enable,
+        BiosImplementationType_MemoryGTRefreshRate,
+        BiosImplementationType_MemoryExtRefreshRange,
+        BiosImplementationType_ImrOperatingMode,
+        BiosImplementationType_HitMe,
+        BiosImplementationType_MemoryAllocPolicy,
+        BiosImplementationType_MemoryAllocSize,
+        BiosImplementationType_MemoryAllocGranularity,
+        BiosImplementationType_MemoryAllocMode,
+        BiosImplementationType_SncEnable,
+        BiosImplementationType_TurboRatioLimiYSelect,
+        BiosImplementationType_PstateDomains,
+        BiosImplementationType_HyperThreading
     }
 
     /// <summary>
-    /// The bounds are exposed as object, so ushort fan ranges and float temperature or voltage
-    /// ranges can share this interface. Callers must unbox to the matching type.
+    /// The bounds are exposed as float, so ushort fan ranges and float temperature or voltage
+    /// ranges can share this interface. Callers cast to the matching type.
     /// </summary>
     public interface IRange
     {
-        object Minimum { get; }
-        object Maximum { get; }
+        float Minimum { get; }
+        float Maximum { get; }
 
-        object NormalMin { get; }
-        object NormalMax { get; }
+        float NormalMin { get; }
+        float NormalMax { get; }
 
-        object LowDangerWarningThreshold { get; }
-        object HighDangerWarningThreshold { get; }
+        float LowDangerWarningThreshold { get; }
+        float HighDangerWarningThreshold { get; }
     }
 }

@@ -13,7 +13,7 @@ namespace Intel.PerfTune.DeviceData
     /// <summary>
     /// Base class that does most of the Item data
     /// </summary>
-    internal abstract class BaseItemData<T> : 
+    public abstract class BaseItemData<T> : 
         IItemData<T>, IInitializedSetting<T> where T : struct, IComparable
     {
         /// <summary>

@@ -5,7 +5,6 @@ using Intel.PerfTune.CommonDefs;
 using Intel.PerfTune.HardwareAbstraction;
 using Intel.PerfTune.DeviceData.Thermals;
 using EnumerationHelper = Intel.Utilities.EnumerationHelper;
-using Intel.PerfTune.DeviceData.StaticHardwareValues;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Intel.PerfTune.DeviceData

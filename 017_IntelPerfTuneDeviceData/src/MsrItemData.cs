@@ -7,7 +7,6 @@ namespace Intel.PerfTune.DeviceData
     using Intel.GenericParameters;
     using Intel.PerfTune.CommonDefs;
     using Intel.PerfTune.HardwareAbstraction;
-    using Intel.PerfTune.Utilities;
 
     /// <summary>
     /// Setting item backed by processor registers: applies values with read-modify-write commands

@@ -7,7 +7,6 @@ namespace Intel.PerfTune.DeviceData
     using Intel.PerfTune.CommonDefs;
     using Intel.PerfTune.HardwareAbstraction;
     using System.Xml.Serialization;
-    using Intel.PerfTune.Utilities;
 
     /// <summary>
     /// Base for SMBus-backed items; the device counts as ready once both an address and a command

@@ -63,7 +63,7 @@ namespace BiosAccessLib
 
     /// <summary>
     /// A clock generator on the SMBus: each setting entry is a frequency with the block bytes
-    /// (index, and-mask, or-mask, verify flag) that select it.
+    /// (index, and-mask of the bits written, their values, ignore-on-read flag) that select it.
     /// </summary>
     public class SmbusClockDevice
     {
@@ -105,7 +105,7 @@ namespace BiosAccessLib
             settingBytes = BoardData.Bytes(e, "index");
             maskBytes = BoardData.Bytes(e, "and");
             valueBytes = BoardData.Bytes(e, "or");
-            verifyBytes = BoardData.Bytes(e, "verify").Select(b => (int)b).ToArray();
+            verifyBytes = BoardData.Bytes(e, "ignoreOnRead").Select(b => (int)b).ToArray();
         }
     }
 

@@ -37,13 +37,16 @@ namespace ChipsetAccessLib
             }
         }
 
+        /// <summary>
+        /// Replaces the bits set in andMask with those of orMask; the other bits stay.
+        /// </summary>
         public void MsrReadModifyWrite(uint code, ulong andMask, ulong orMask)
         {
             lock (m_Board.Lock)
             {
                 ulong value;
                 MsrRead(code, out value);
-                m_Board.Msr[code] = (value & andMask) | orMask;
+                m_Board.Msr[code] = (value & ~andMask) | (orMask & andMask);
             }
         }
     }
@@ -203,7 +206,8 @@ namespace ChipsetAccessLib
 
     /// <summary>
     /// IO ports, including index/data port pairs (a write of the index to the index port selects
-    /// the register behind the data port).
+    /// the register behind the data port). A read-modify-write replaces the bits set in andMask
+    /// with those of orMask.
     /// </summary>
     public class IoControlClass
     {
@@ -243,7 +247,7 @@ namespace ChipsetAccessLib
                 uint value;
                 m_Board.IoPorts.TryGetValue(port, out value);
                 uint mask = Mask(widthBytes);
-                m_Board.IoPorts[port] = (value & ~mask) | (((value & andMask) | orMask) & mask);
+                m_Board.IoPorts[port] = (value & ~(andMask & mask)) | (orMask & andMask & mask);
             }
         }
 

@@ -28,12 +28,15 @@ namespace SmbusAccessLib
             }
         }
 
+        /// <summary>
+        /// Replaces the bits set in andMask with those of orMask; the other bits stay.
+        /// </summary>
         public void ByteReadModifyWrite(byte address, byte register, byte andMask, byte orMask)
         {
             lock (m_Board.Lock)
             {
                 byte[] regs = m_Board.SmbusDevice(address);
-                regs[register] = (byte)((regs[register] & andMask) | orMask);
+                regs[register] = (byte)((regs[register] & ~andMask) | (orMask & andMask));
             }
         }
     }

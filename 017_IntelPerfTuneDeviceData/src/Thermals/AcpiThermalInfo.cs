@@ -25,6 +25,40 @@ namespace Intel.PerfTune.DeviceData.Thermals
             ENUM_ACPI_THERMAL_FAN_DEVICES = 0x2,
         }
 
+        /// <summary>
+        /// ACPI temperature usage ids of the special sensors.
+        /// </summary>
+        public enum AcpiThermalSpecialIndex : uint
+        {
+            AMBIENT_PCH = 1,        // DIMM / PCH sensors
+            CPU_TDP = 6,            // processor sensors
+            SPECIAL_PURPOSE = 7,    // ambient air, exhaust air, zone trigger
+            MEMORY = 8,             // DIMM channel sensors
+        }
+
+        /// <summary>
+        /// The device index of a special sensor among the devices of its usage id.
+        /// </summary>
+        public enum AcpiThermalTempSubIndex
+        {
+            TEMPERATURE_PCH = 0,
+            TEMPERATURE_AMBIENT_AIR_SETPOINT = 0,
+            TEMPERATURE_EXHAUST_AIR = 1,
+            TEMPERATURE_ZONE = 2,
+            TEMPERATURE_CPU_TDP = 0,
+            TEMPERATURE_CPU_TDP_1 = 1,
+            TEMPERATURE_CPU_TDP_2 = 2,
+            TEMPERATURE_CPU_TDP_3 = 3,
+            TEMPERATURE_MEMORY_CH_0 = 0,
+            TEMPERATURE_MEMORY_CH_1 = 1,
+            TEMPERATURE_MEMORY_CH_2 = 2,
+            TEMPERATURE_MEMORY_CH_3 = 3,
+            TEMPERATURE_MEMORY_CH_4 = 4,
+            TEMPERATURE_MEMORY_CH_5 = 5,
+            TEMPERATURE_MEMORY_CH_6 = 6,
+            TEMPERATURE_MEMORY_CH_7 = 7,
+        }
+
         public enum Constants : byte
         {
             MaxHecetaPwmCount = 0x03,                       // Max number of PWM zones

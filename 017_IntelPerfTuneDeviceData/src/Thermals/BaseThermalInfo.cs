@@ -5,7 +5,6 @@ namespace Intel.PerfTune.DeviceData.Thermals
     using System.Diagnostics.CodeAnalysis;
     using System.Collections.Generic;
     using System;
-    using Intel.PerfTune.Utilities;
 
     class BaseThermalInfo
     {
@@ -66,8 +65,8 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     else
                     {
                         var limits_for_fan = m_Config.FanControllerLimits[i];
-                        min = limits_for_fan.ContainsKey(HardwareConfiguration.Limits.relative_min) ? limits_for_fan[HardwareConfiguration.Limits.relative_min] : m_Config.DefaultFanControllerDutyCycleMin;
-                        max = limits_for_fan.ContainsKey(HardwareConfiguration.Limits.relative_max) ? limits_for_fan[HardwareConfiguration.Limits.relative_max] : m_Config.DefaultFanControllerDutyCycleMax;
+                        min = limits_for_fan.ContainsKey(HardwareConfiguration.Limits.Thermals_FanController_DutyCycle_Min) ? limits_for_fan[HardwareConfiguration.Limits.Thermals_FanController_DutyCycle_Min] : m_Config.DefaultFanControllerDutyCycleMin;
+                        max = limits_for_fan.ContainsKey(HardwareConfiguration.Limits.Thermals_FanController_DutyCycle_Max) ? limits_for_fan[HardwareConfiguration.Limits.Thermals_FanController_DutyCycle_Max] : m_Config.DefaultFanControllerDutyCycleMax;
                     }
                     // Both start at 0, so a negative minimum never lowers overall_min below 0.
                     overall_min = (min.Value > overall_min) ? min.Value : overall_min;

@@ -141,6 +141,20 @@ namespace Intel.PerfTune.DeviceData.Thermals
             ANDIGILOG = 4,
         }
 
+        /// <summary>
+        /// The min/off mode bits of register 62h: a set bit keeps the fan of PWM 1, 2 or 3 at its
+        /// minimum duty cycle below the zone's minimum temperature, a clear bit lets it stop.
+        /// </summary>
+        public enum HecetaMinDutyCycleMode : byte
+        {
+            FAN2_MINIMUM_DUTY_CYCLE_MASK = 0x20,
+            FAN2_MINIMUM_DUTY_CYCLE_ALLOWED_OFF_MINIMUM = 0x20,
+            FAN3_MINIMUM_DUTY_CYCLE_MASK = 0x40,
+            FAN3_MINIMUM_DUTY_CYCLE_ALLOWED_OFF_MINIMUM = 0x40,
+            FAN4_MINIMUM_DUTY_CYCLE_MASK = 0x80,
+            FAN4_MINIMUM_DUTY_CYCLE_ALLOWED_OFF_MINIMUM = 0x80,
+        }
+
         public const byte Pwm1 = 1;
         public const byte Pwm2 = 2;
         public const byte Pwm3 = 3;
