@@ -206,7 +206,7 @@ namespace Intel.PerfTune.DeviceData
             {
                 // Unset returns null rather than default(T), so callers can tell "no default
                 // known" from a zero default.
-                return m_SystemDefaultValue.HasValue ? m_SystemDefaultValue.Value : null;
+                return m_SystemDefaultValue.HasValue ? (IComparable)m_SystemDefaultValue.Value : null;
             }
             set
             {
@@ -222,7 +222,7 @@ namespace Intel.PerfTune.DeviceData
         {
             get
             {
-                return m_ValueOnBoot.HasValue ? m_ValueOnBoot.Value : null;
+                return m_ValueOnBoot.HasValue ? (IComparable)m_ValueOnBoot.Value : null;
             }
             set
             {

@@ -65,7 +65,7 @@ namespace Intel.PerfTune.DeviceData
                 // A table entry of 0 wraps to 255 in the byte cast.
                 var usage = (byte) (HecetaInfo.TheHeceta.MappingFanUsageToFanIndex[(byte) (IdOfItem -
                                                                                             ItemId
-                                                                                                .FAN_1_SPEED_MONITOR)]
+                                                                                                .RESERVED_MONITOR_FAN_SPEED_START)]
                                     - 1);
 
                 // Each fan has two consecutive tach registers starting at Fan1TachLower. With

@@ -50,6 +50,19 @@ namespace Intel.PerfTune.DeviceData
         /// <summary> Platform Controller Hub</summary>
         PCH,
 
+        // the firmware's names for the regulators above
+        VoltageImplementationType_VCC = CPU,
+        VoltageImplementationType_VCCDDR = MEMORY,
+        VoltageImplementationType_VCCQPI = QPI,
+        VoltageImplementationType_VCCSA = UNCORE,
+
+        // regulators of later boards
+        VoltageImplementationType_VCCP = 10,
+        VoltageImplementationType_CStateVoltageNoPmbus,
+        VoltageImplementationType_CStateVoltagePmbus,
+        VoltageImplementationType_CStateVoltagePllPmbus,
+        VoltageImplementationType_VccCstatePllNoPmBus
+
 
     }
 

@@ -45,7 +45,7 @@ namespace Board
                         string path = AppDomain.CurrentDomain.GetData("Board.DataFile") as string;
                         if (path == null)
                         {
-                            path = Path.Combine(Path.GetDirectoryName(typeof(BoardData).Assembly.Location), "board.xml");
+                            path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(BoardData).Assembly.CodeBase).LocalPath), "board.xml");
                         }
                         s_Board = new BoardData(XDocument.Load(path).Root);
                     }

@@ -37,7 +37,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
         /// <summary>The SMBus address of the sensor of a DIMM channel item.</summary>
         internal static byte SensorAddress(ItemId item)
         {
-            int channel = (item == ItemId.ItemId_Thermal_DimmMaxTempCh0) ? 0 : (item - ItemId.ItemId_Thermal_DimmMaxTempCh1) + 1;
+            int channel = (item == ItemId.MEM_TEMPERATURE_MONITOR) ? 0 : (item - ItemId.MEM2_TEMPERATURE_MONITOR) + 1;
             return (byte)(FirstSensorAddress + channel);
         }
 

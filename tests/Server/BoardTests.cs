@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Intel.PerfTune.CommonDefs;
+using Intel.PerfTune.Config;
+using Intel.PerfTune.DeviceData;
+using Intel.PerfTune.HardwareAbstraction;
+using Intel.PerfTune.ServerUtilities.ProcessorDetails;
+using Intel.PerfTune.ServerUtilities.XMP;
+using Xunit;
+
+namespace Intel.SELRITIA.Tests.Server
+{
+    /// <summary>
+    /// The hardware layer (017, 022) on the stand-in board of stubs/Board/board.xml.
+    /// </summary>
+    public class BoardTests
+    {
+        private static readonly HardwareCommandProcessor Hw = new HardwareCommandProcessor();
+        private static readonly Lazy<DeviceDetection> Detection = new Lazy<DeviceDetection>(() => new DeviceDetection(new PerfTuneConfig()));
+
+        /// <summary>Sends an item's messages and waits for the answers, as the virtual devices do.</summary>
+        internal static object Run(Func<HardwareCommandResponse, List<IHardwareCommandMessage>> build)
+        {
+            var answers = new Dictionary<IHardwareCommandMessage, object>();
+            CountdownEvent left = null;
+            var messages = build((sender, status, value, error) =>
+            {
+                lock (answers) { answers[sender] = error ?? value; }
+                left.Signal();
+            });
+            left = new CountdownEvent(messages.Count);
+            Assert.True(Hw.SendMessages(messages));
+            Assert.True(left.Wait(5000));
+            var values = messages.Select(m => answers[m]).ToArray();
+            var failure = values.OfType<Exception>().FirstOrDefault();
+            if (failure != null) throw failure;
+            return values.Length == 1 ? values[0] : values;
+        }
+
+        private static T Read<T>(IItemData<T> item)
+        {
+            return item.GetValueFromData(Run(r => item.GetReadMessage(r, null)));
+        }
+
+        [Fact]
+        public void DetectionFindsTheItemsTheBoardDescribes()
+        {
+            IItemData<float> clock, pcie, voltage, derived;
+            IItemData<bool> bios;
+            IItemData<ushort> fan;
+            Detection.Value.GetClockData(ItemId.HOST_CLOCK_FREQUENCY, out clock);
+            Detection.Value.GetClockData(ItemId.PCIE_FREQUENCY, out pcie);
+            Detection.Value.GetVoltageData(ItemId.CPU_VOLTAGE, out voltage);
+            Detection.Value.GetBiosData(ItemId.ItemId_Core_DynamicL1, out bios);
+            Detection.Value.GetThermalDataFanSpeed(ItemId.CPU_FAN_SPEED_MONITOR, out fan);
+            Detection.Value.GetClockData(ItemId.SYSTEM_BUS_SPEED_MONITOR, out derived);
+
+            Assert.Null(pcie);
+            Assert.Equal(133.33f, Read(clock));
+            Assert.Equal(1.20f, Read(voltage));
+            Assert.False(Read(bios));
+            Assert.Equal((IComparable)true, bios.SystemDefaultValue);
+            Assert.NotNull(fan);
+            Assert.Empty(derived.GetReadMessage(null, null));
+            ItemId derivingItem; float ratio; int precision;
+            Assert.True(Detection.Value.GetDerivedClockData(ItemId.PCI_FREQUENCY, out derivingItem, out ratio, out precision));
+            Assert.Equal(0.75f, ratio);
+        }
+
+        [Fact]
+        public void HecetaMonitorsReadTheChipsRegisters()
+        {
+            IItemData<ushort> fan, stoppedFan;
+            IItemData<float> temperature;
+            Detection.Value.GetThermalDataFanSpeed(ItemId.CPU_FAN_SPEED_MONITOR, out fan);
+            Detection.Value.GetThermalDataFanSpeed(ItemId.MCH_FAN_SPEED_MONITOR, out stoppedFan);
+            Detection.Value.GetThermalFloat(ItemId.MCH_TEMPERATURE_MONITOR, out temperature);
+
+            Assert.Equal(1500, Read(fan));             // tach count 0E10h
+            Assert.Equal(0, Read(stoppedFan));         // tach FFFFh: not turning
+            Assert.Equal(38f, Read(temperature));      // zone 3 register 27h
+        }
+
+        [Fact]
+        public void AnAppliedSettingReadsBackChanged()
+        {
+            IItemData<float> clock;
+            Detection.Value.GetClockData(ItemId.HOST_CLOCK_FREQUENCY, out clock);
+            var setting = (ISettingItemData<float>)clock;
+
+            Run(r => setting.GetApplyMessage(150f, r, null));
+            Assert.Equal(150f, Read(clock));
+            Run(r => setting.GetApplyMessage(133.33f, r, null));
+            Assert.Equal(133.33f, Read(clock));
+            Assert.Throws<ArgumentOutOfRangeException>(() => setting.GetApplyMessage(145f, null, null));
+        }
+
+        [Fact]
+        public void ProcessorDetailsComeFromCpuidAndMsrs()
+        {
+            Assert.Equal("Bloomfield", ProcessorDetails.Codename);
+            Assert.Equal(0x1A, ProcessorDetails.Model);
+            Assert.Equal(4, ProcessorDetails.CoreCount);
+            Assert.Equal(8, ProcessorDetails.ThreadCount);
+            Assert.True(ProcessorDetails.IsTurboModeSupported());
+            Assert.True(ProcessorDetails.IsTurboModeRatioProgrammable());
+            Assert.Equal(100, ProcessorDetails.TemperatureSensorBase);
+            Assert.StartsWith("Intel(R) Core(TM) i7 CPU", ProcessorDetails.GetProcessorBrandString());
+            Assert.Equal(16f, ProcessorDetails.GetMinimumUncoreMultiplier(8));
+        }
+
+        [Fact]
+        public void XmpProfileTimingsComeFromTheSpd()
+        {
+            var xmp = new XmpSupport(false);
+            xmp.Init();
+
+            Assert.Equal(XmpStatus.XmpMemoryFound | XmpStatus.Profile1, xmp.Status);
+            Func<XmpProfileSettings, float> profile = s => (float)xmp.Profiles[XmpSelection.Profile1].ProfileSettings[s].Profile.Value;
+            Assert.Equal(1.25f, profile(XmpProfileSettings.tCKmin));
+            Assert.Equal(10f, profile(XmpProfileSettings.tAA));
+            Assert.Equal(30f, profile(XmpProfileSettings.tRASmin));
+            Assert.Equal(1.65f, profile(XmpProfileSettings.MemoryVoltage), 3);
+            Assert.False(xmp.Profiles.ContainsKey(XmpSelection.Profile2));
+        }
+
+        /// <summary>Runs in a domain of its own, on the board of other-board.xml.</summary>
+        public class OtherBoard : MarshalByRefObject
+        {
+            public string UncoreMultiplierRefusal()
+            {
+                try
+                {
+                    ProcessorDetails.GetMinimumUncoreMultiplier(8);
+                    return null;
+                }
+                catch (Exception e)
+                {
+                    return e.Message;
+                }
+            }
+
+            public float[] AcpiReadings()
+            {
+                var detection = new DeviceDetection(null);
+                IItemData<float> temperature, voltage;
+                IItemData<ushort> fan;
+                detection.GetThermalFloat(ItemId.ICH_TEMPERATURE_MONITOR, out temperature);
+                detection.GetVoltageData(ItemId.RESERVED_MONITOR_VOLT_START + 1, out voltage);
+                detection.GetThermalDataFanSpeed(ItemId.CPU_FAN_SPEED_MONITOR, out fan);
+                return new[] { Read(temperature), Read(voltage), Read(fan) };
+            }
+        }
+
+        [Fact]
+        public void ABoardWithoutHecetaOrASupportedProcessor()
+        {
+            string dir = Path.GetDirectoryName(new Uri(typeof(BoardTests).Assembly.CodeBase).LocalPath);
+            var domain = AppDomain.CreateDomain("other board", null, new AppDomainSetup { ApplicationBase = dir });
+            try
+            {
+                domain.SetData("Board.DataFile", Path.Combine(dir, "Server", "other-board.xml"));
+                var other = (OtherBoard)domain.CreateInstanceAndUnwrap(typeof(OtherBoard).Assembly.FullName, typeof(OtherBoard).FullName);
+
+                Assert.Equal("GetMinimumUncoreMultiplier method is not supported on non-Nehalem processors", other.UncoreMultiplierRefusal());
+                Assert.Equal(new[] { 47.5f, 11.9f, 2100f }, other.AcpiReadings());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+    }
+}
