@@ -1,9 +1,9 @@
-namespace Intel.SELRITIA.Properties {
+namespace Intel.SELRITIA.Preferences {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "9.0.0.0")]
-    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+    public sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
         
         private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
         
@@ -274,6 +274,33 @@ namespace Intel.SELRITIA.Properties {
         public string Global_SharpsbergProductCode {
             get {
                 return ((string)(this["Global_SharpsbergProductCode"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("Intel\\PerfTune\\Profiles")]
+        public string XTUProfilePath {
+            get {
+                return ((string)(this["XTUProfilePath"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("CustomUserProfile{0}")]
+        public string ProfileRegKeyName {
+            get {
+                return ((string)(this["ProfileRegKeyName"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("Profile{0}.xml")]
+        public string ProfileName {
+            get {
+                return ((string)(this["ProfileName"]));
             }
         }
 
