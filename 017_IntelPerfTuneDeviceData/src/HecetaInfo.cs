@@ -638,7 +638,7 @@ namespace Intel.PerfTune.DeviceData
             return GetApplyMessage((float)appliedSetting, hwResponse, exceptionContext);
         }
 
-        public List<IHardwareCommandMessage> GetApplyMessage(float appliedSetting, HardwareCommandResponse hwResponse, Object exceptionContext)
+        public override List<IHardwareCommandMessage> GetApplyMessage(float appliedSetting, HardwareCommandResponse hwResponse, Object exceptionContext)
         {
             List<IHardwareCommandMessage> sets = new List<IHardwareCommandMessage>();
 
