@@ -316,7 +316,7 @@ namespace Intel.PerfTune.Watchdog
             {
                 LoggerBase<Logger>.TraceError("ERROR attempting to get the watchdog timeout and ping interval");
                 LoggerBase<Logger>.TraceError(LogTools.ExceptionDump(ex));
-                status = WatchdogStatus.NotSupported;
+                status |= WatchdogStatus.NotSupported;
                 return;
             }
 
@@ -377,7 +377,7 @@ namespace Intel.PerfTune.Watchdog
             {
                 LoggerBase<Logger>.TraceError("Error attempting to subscribe to power management events. The watchdog timer cannot be supported without the ability to receive power management events.");
                 LoggerBase<Logger>.TraceError(ex.ToString());
-                status = WatchdogStatus.NotSupported;
+                status |= WatchdogStatus.NotSupported;
                 return;
             }
 

@@ -105,7 +105,9 @@ namespace ChipsetAccessLib
 
     /// <summary>
     /// The chipset watchdog timer: started with a timeout, counted down from the last ping, stopped
-    /// on request. The timer is the board's, shared by every control object.
+    /// on request. The timer is the board's, shared by every control object. Left unpinged past its
+    /// timeout it expires: it stops and the board records the timeout, as the real one does across
+    /// the reset it causes.
     /// </summary>
     public class ChipsetWDTControlClass : IChipsetWDTControl
     {
@@ -125,6 +127,7 @@ namespace ChipsetAccessLib
         {
             lock (m_Board.Lock)
             {
+                Expire();
                 occurred = (int)BoardData.U(m_Board.Watchdog, "timeoutOccurred");
                 if (clear != 0)
                 {
@@ -149,6 +152,7 @@ namespace ChipsetAccessLib
         {
             lock (m_Board.Lock)
             {
+                Expire();
                 running = s_Running ? 1 : 0;
                 currentTimeout = s_Timeout;
                 long left = s_Timeout - s_SinceLastPing.ElapsedMilliseconds;
@@ -181,6 +185,7 @@ namespace ChipsetAccessLib
         {
             lock (m_Board.Lock)
             {
+                Expire();
                 if (!s_Running)
                 {
                     throw new InvalidOperationException("The watchdog timer is not running");
@@ -201,6 +206,17 @@ namespace ChipsetAccessLib
         public void RequestBiosToOsWdt(uint seconds)
         {
             s_BootSeconds = seconds;
+        }
+
+        /// <summary>Caller holds the board's lock.</summary>
+        private void Expire()
+        {
+            if (s_Running && s_SinceLastPing.ElapsedMilliseconds > s_Timeout)
+            {
+                s_Running = false;
+                s_SinceLastPing.Reset();
+                m_Board.Watchdog.SetAttributeValue("timeoutOccurred", 1);
+            }
         }
     }
 
