@@ -384,7 +384,7 @@ namespace Intel.SELRITIA
                     TaskSchedulerHelper.RemoveAutoTuneShortcut();
                 }
                 else if (tuningStatus.AutoTuneStatusEnum == AutoTuneStatusEnum.Successful ||
-                         AutoTuneStatusEnum.Aborted == tuningStatus.AutoTuneStatusEnum)
+                         AutoTuneStatusEnum.Canceled == tuningStatus.AutoTuneStatusEnum)
                 {
                     LoggingManager.Post(AlertType.Verbose, "Auto tuning complete", "Launching Auto Tune Summary");
                     CloseSplashScreen(true);

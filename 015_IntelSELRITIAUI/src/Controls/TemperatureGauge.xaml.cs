@@ -319,7 +319,7 @@ namespace Intel.SELRITIA.UI.Controls
             }
             //convert to celsius and append C suffix
             else if ("°F" == displayUnits
-                && Preferences.Preferences.TemperatureUnit == TemperatureUnit.Celcius)
+                && Preferences.Preferences.TemperatureUnit == TemperatureUnit.Celsius)
             {
                 // (212 - 32) × 5 / 9 = 100. The result is rounded to a whole number.
                 temperature = Convert.ToInt32((temperature - 32) * 5 / 9);

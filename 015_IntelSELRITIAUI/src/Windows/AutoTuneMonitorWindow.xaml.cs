@@ -215,7 +215,7 @@ namespace Intel.SELRITIA.UI.Windows
 				WriteAutoTuneLog(status);
 
 				// If the AC did not end successfully, inform the user and exit the progress monitor.
-				if (AutoTuneStatusEnum.EndedFail == status.AutoTuneStatusEnum)
+				if (AutoTuneStatusEnum.Failed == status.AutoTuneStatusEnum)
 				{
 					// A failed session closes the window without marking it as aborted.
 					new AlertWindow("   Your last auto-tune session failed.") { Owner = this, ShowWarning = false }.ShowDialog();
@@ -256,14 +256,14 @@ namespace Intel.SELRITIA.UI.Windows
 						TaskSchedulerHelper.RemoveAutoTuneShortcut();
 					}
 				}
-				else if(AutoTuneStatusEnum.EndedSuccess == status.AutoTuneStatusEnum)
+				else if(AutoTuneStatusEnum.Successful == status.AutoTuneStatusEnum)
 				{
 					StopTuningButton.Content = "Close";
 					StopTuningButton.IsEnabled = true;
 
 					CloseAutoTuneMonitor();
 				}
-				else if(status.AutoTuneStatusEnum == AutoTuneStatusEnum.Undefined) 
+				else if(status.AutoTuneStatusEnum == AutoTuneStatusEnum.Unknown) 
 				{
 					this.WasAborted = false;
 					this.Close();

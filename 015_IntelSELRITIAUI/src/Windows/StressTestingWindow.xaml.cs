@@ -190,7 +190,7 @@ namespace Intel.SELRITIA.UI.Windows
         {
             // Closing the window stops only a test that is still in progress. A finished run needs
             // no stop.
-            if (_IsRuningFlag && _TestState != null && _TestState.Status == TestStatusEnum.InProgress)
+            if (_IsRuningFlag && _TestState != null && _TestState.Status == TestStatusEnum.Running)
             {
                 _TestingManager.Stop(this, _TestState.UserState);
             }
@@ -213,7 +213,7 @@ namespace Intel.SELRITIA.UI.Windows
                     {
                         // A test starts only when there is no state yet or the last one passed.
                         // After a failure the loop waits again without restarting that test.
-                        if (_TestState == null || _TestState.Status == TestStatusEnum.Pass)
+                        if (_TestState == null || _TestState.Status == TestStatusEnum.Passed)
                         {
                             _StartDateTime = DateTime.Now;
                             _EndDateTime = DateTime.Now + _TestDuration;
@@ -276,7 +276,7 @@ namespace Intel.SELRITIA.UI.Windows
             // same button closes the window.
             if (_IsRuningFlag)
             {
-                if (_TestState != null && _TestState.Status == TestStatusEnum.InProgress)
+                if (_TestState != null && _TestState.Status == TestStatusEnum.Running)
                 {
                     _TestingManager.Stop(this, _TestState.UserState);
                 }
@@ -334,7 +334,7 @@ namespace Intel.SELRITIA.UI.Windows
 
             switch (_TestState.Status)
             {
-                case TestStatusEnum.Cancel:
+                case TestStatusEnum.Cancelled:
                     {
                         // A cancel stops the whole run, not just one test. This call blocks the
                         // notifying thread until the manager thread has exited.
@@ -342,12 +342,12 @@ namespace Intel.SELRITIA.UI.Windows
                         result = string.Format("{0} ({1:F0}%)", "Cancelled", progressTest);
                     }
                     break;
-                case TestStatusEnum.Fail:
+                case TestStatusEnum.Failed:
                     {
                         result = string.Format("{0} ({1:F0}%)", "Failed", progressTest);
                     }
                     break;
-                case TestStatusEnum.Pass:
+                case TestStatusEnum.Passed:
                     {
                         // The queue is locked while it is dequeued and peeked, so the current ID
                         // and the count stay consistent with each other.
@@ -379,7 +379,7 @@ namespace Intel.SELRITIA.UI.Windows
                         }
                     }
                     break;
-                case TestStatusEnum.InProgress:
+                case TestStatusEnum.Running:
                     {
                         result = string.Format("{0} ({1:F0}%)", "In Progress", progressTest);
                     }
@@ -393,7 +393,7 @@ namespace Intel.SELRITIA.UI.Windows
 
             // Fail, Cancel and Unknown all end the run from the user's side, so the button becomes
             // Close.
-            if (_TestState.Status != TestStatusEnum.InProgress && _TestState.Status != TestStatusEnum.Pass)
+            if (_TestState.Status != TestStatusEnum.Running && _TestState.Status != TestStatusEnum.Passed)
             {
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, del, "Close");
             }

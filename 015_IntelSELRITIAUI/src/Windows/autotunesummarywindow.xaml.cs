@@ -63,7 +63,7 @@ namespace Intel.SELRITIA.UI.Windows
 
               // Runs still in progress or never started have no final values, so only SUCCESS and
               // FAILED get past this check.
-              if (_AutoTuneStatus == null || (_AutoTuneStatus.AutoTuneStatusEnum != AutoTuneStatusEnum.SUCCESS && AutoTuneStatusEnum.FAILED != _AutoTuneStatus.AutoTuneStatusEnum))
+              if (_AutoTuneStatus == null || (_AutoTuneStatus.AutoTuneStatusEnum != AutoTuneStatusEnum.Successful && AutoTuneStatusEnum.Failed != _AutoTuneStatus.AutoTuneStatusEnum))
               {
                   LoggingManager.Post(AlertType.Information,
                                       "Auto Tune Summary",
@@ -74,7 +74,7 @@ namespace Intel.SELRITIA.UI.Windows
 
               // The label defaults to the completed text, so only the failed case has to overwrite
               // it.
-              if (AutoTuneStatusEnum.FAILED == _AutoTuneStatus.AutoTuneStatusEnum)
+              if (AutoTuneStatusEnum.Failed == _AutoTuneStatus.AutoTuneStatusEnum)
               {
                   SummaryText.Content = "Auto tuning failed!";
               }
