@@ -2,6 +2,7 @@ namespace Intel.PerfTune.DeviceData
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using Intel.GenericParameters.ReadOnly;
     using Intel.PerfTune.CommonDefs;
     using Intel.PerfTune.HardwareAbstraction;
@@ -26,7 +27,7 @@ namespace Intel.PerfTune.DeviceData
     /// Base of the setting items whose values come from a firmware table: each supported value
     /// has the hardware data (S) that selects it, and an optional auto-mode entry.
     /// </summary>
-    public abstract class GenericSettingItemData<S, T> : BaseItemData<T>, ISettingItemData<T> where T : struct, IComparable
+    public abstract class GenericSettingItemData<S, T> : BaseItemData<T>, ISettingItemData<T>, IInitializedDiscreteSetting where T : struct, IComparable
     {
         protected List<GenericSetting<S, T>> m_Settings = new List<GenericSetting<S, T>>();
         protected GenericSetting<S, T> m_AutoModeSetting = null;
@@ -74,6 +75,24 @@ namespace Intel.PerfTune.DeviceData
         public IList<T> SupportedValues
         {
             get { return m_Settings.ConvertAll(s => s.Value); }
+        }
+
+        ReadOnlyCollection<IComparable> IInitializedDiscreteSetting.SupportedValues
+        {
+            get { return m_Settings.ConvertAll(s => (IComparable)s.Value).AsReadOnly(); }
+        }
+
+        ReadOnlyCollection<IComparable> IParameterReaderDiscrete.SupportedValues
+        {
+            get { return ((IInitializedDiscreteSetting)this).SupportedValues; }
+        }
+
+        // the table is read once: its values never change
+        event DelegatePropertyChanged<IParameterReaderDiscrete, ReadOnlyCollection<IComparable>> IParameterReaderDiscrete.OnSupportedValuesChanged { add { } remove { } }
+
+        void IInitializedDiscreteSetting.UnionSupportedValues(ReadOnlyCollection<IComparable> values)
+        {
+            throw new NotSupportedException("The values of a firmware table come with their hardware data");
         }
 
         public abstract List<IHardwareCommandMessage> GetApplyMessage(T appliedSetting, HardwareCommandResponse hwResponse, object exceptionContext);

@@ -6,6 +6,7 @@ using Intel.PerfTune.Instrumentation;
 using Intel.PerfTune.RemotingBoundary2;
 using Intel.PerfTune.ServerUtilities;
 using Intel.Utilities;
+using IMonitor = Intel.PerfTune.RemotingBoundary2.IMonitor;
 
 namespace Intel.PerfTune.Knobs
 {

@@ -3,7 +3,6 @@ namespace Intel.PerfTune.Knobs
 	using CD = Intel.PerfTune.CommonDefs;
 	using RB = Intel.PerfTune.RemotingBoundary2;
 	using Inst = Intel.PerfTune.Instrumentation;
-	using AS = Intel.PerfTune.AutomationSupport;
 	using Svr = Intel.PerfTune.ServerUtilities;
 
 	public class ZoneMinTempKnob : ZoneKnob

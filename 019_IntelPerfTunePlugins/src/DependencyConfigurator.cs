@@ -16,7 +16,7 @@ namespace Intel.PerfTune.Plugins
         /// <summary>
         ///   The resolvers.
         /// </summary>
-        static Dictionary<KnobID, DependencyResolver> resolvers = new Dictionary<KnobID, DependencyResolver>
+        static Dictionary<KnobID, Knob.DependencyResolver> resolvers = new Dictionary<KnobID, Knob.DependencyResolver>
             {
                 { new KnobID("TurboModeEnable"), ResolveTurboModeEnable },
                 { new KnobID("MaxTurboRatio1Core"), ResolveMaxTurboRatios },

@@ -7,7 +7,6 @@ using Intel.PerfTune.Instrumentation;
 using Intel.PerfTune.Instrumentation.Core;
 using Intel.GenericParameters.ReadOnly;
 using Intel.GenericParameters.FullControl;
-using Intel.PerfTune.PLugins;
 
 namespace Intel.PerfTune.Plugins
 {
@@ -152,7 +151,7 @@ namespace Intel.PerfTune.Plugins
             // the send loop is not lost.
             m_VdCommandProcessor.OnItemNotSupported += _UnsupportedItemResponse;
 
-            foreach(ItemId item in m_ItemInitList.Keys)
+            foreach(ItemId item in new List<ItemId>(m_ItemInitList.Keys))
             {
                 cmdUnsupported = new VirtualDeviceInitCommand(item, _InitializationResponse);
                 m_VdCommandProcessor.AddErrorInfo(cmdUnsupported.IdOfEvent);

@@ -4,7 +4,7 @@ using System.Linq;
 using Intel.PerfTune.Knobs;
 using Intel.PerfTune.CommonDefs;
 using Intel.PerfTune.VirtualDevices;
-using PTMonitor;
+using ProcessorDetails = Intel.PerfTune.ServerUtilities.ProcessorDetails;
 using Intel.Utilities;
 using Intel.PerfTune.Monitoring;
 using Intel.PerfTune.Instrumentation.Core;

@@ -1,9 +1,6 @@
 using System;
-using GenericParameters;
-using Intel.PerfTune.DeviceConfiguration;
 using Intel.PerfTune.ItemPrioritization;
 using Intel.PerfTune.HardwareAbstraction;
-using PerfTuneHardwareAbstraction;
 using Intel.PerfTune.CommonDefs;
 
 namespace Intel.PerfTune.VirtualDevices

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Intel.PerfTune.VirtualDevices.Service;
-using Intel.PerfTune.DeviceConfiguration;
-using GenericParameters;
 using Intel.PerfTune.DeviceData;
 using Intel.PerfTune.ItemPrioritization;
 using Intel.PerfTune.CommonDefs;
 using Intel.PerfTune.HardwareAbstraction;
-using PerfTuneHardwareAbstraction;
 
 namespace Intel.PerfTune.VirtualDevices
 {

@@ -1,8 +1,5 @@
-using Intel.PerfTune.DeviceConfiguration;
 using Intel.PerfTune.CommonDefs;
 using Intel.PerfTune.HardwareAbstraction;
-using PerfTuneHardwareAbstraction;
-using Intel.PerfTune.CommonUtilities;
 
 namespace Intel.PerfTune.VirtualDevices
 {
