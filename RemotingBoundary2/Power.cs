@@ -37,9 +37,8 @@ namespace Intel.PerfTune.RemotingBoundary2
     }
 
     /// <summary>
-    /// Power events: the EventType codes of Win32_PowerManagementEvent. The monitors' names for
-    /// the ones the power manager forwards are the platform's thermal trip (an OEM event) and the
-    /// starts from sleep (S3) and from an automatic wake.
+    /// Power events: the first four are the EventType codes of Win32_PowerManagementEvent; the
+    /// others are the thermal trip and sleep-state starts.
     /// </summary>
     public enum PowerManagementEvent
     {
@@ -47,9 +46,9 @@ namespace Intel.PerfTune.RemotingBoundary2
         ResumeFromSuspend = 7,
         OEMEvent = 11,
         ResumeAutomatic = 18,
-        OS_Thermal_Trip = OEMEvent,
-        S3_Start = ResumeFromSuspend,
-        S5_Start = ResumeAutomatic
+        OS_Thermal_Trip = 256,
+        S3_Start,
+        S5_Start
     }
 
     [Serializable]

@@ -44,7 +44,7 @@ namespace Intel.PerfTune.DeviceData
 
             bool writable = (code != MsrAddressCodeEnum.MaxNonTurboRatio) && ProcessorDetails.IsTurboModeRatioProgrammable();
             itemData = new MsrItemData<float>(item, writable, false, SettingModes.Discrete);
-            ulong first = writable ? maxNonTurbo : (code == MsrAddressCodeEnum.MaxNonTurboRatio ? maxNonTurbo : _Read(code) & andMask);
+            ulong first = (writable || code == MsrAddressCodeEnum.MaxNonTurboRatio) ? maxNonTurbo : (_Read(code) & andMask);
             ulong last = writable ? MaxRatio : first;
             for (ulong ratio = first; ratio <= last; ratio++)
             {

@@ -96,6 +96,12 @@ namespace Intel.SELRITIA.Tests.Server
             Run(r => setting.GetApplyMessage(133.33f, r, null));
             Assert.Equal(133.33f, Read(clock));
             Assert.Throws<ArgumentOutOfRangeException>(() => setting.GetApplyMessage(145f, null, null));
+
+            IItemData<float> ratio;
+            Detection.Value.GetProcessorData(ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO, out ratio);
+            Assert.Equal(22f, Read(ratio));
+            Run(r => ((ISettingItemData<float>)ratio).GetApplyMessage(24f, r, null));
+            Assert.Equal(24f, Read(ratio));
         }
 
         [Fact]
