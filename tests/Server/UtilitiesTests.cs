@@ -41,14 +41,14 @@ namespace Intel.SELRITIA.Tests.Server
         [Fact]
         public void ConvertNumericIComparableConvertsBetweenKnobValueTypes()
         {
-            Assert.Equal((byte)3, TypeHelperFunctions.ConvertNumericIComparable(typeof(byte), 3.0));
+            Assert.Equal((byte)3, TypeHelperFunctions.ConvertNumericIComparable(typeof(byte), 3m));
             Assert.Equal((ushort)1200, TypeHelperFunctions.ConvertNumericIComparable(typeof(ushort), 1200f));
             Assert.Equal(133.5f, TypeHelperFunctions.ConvertNumericIComparable(typeof(float), 133.5));
-            Assert.Equal(true, TypeHelperFunctions.ConvertNumericIComparable(typeof(bool), 1u));
-            Assert.Equal(ThermalControlMode.HecetaTemperature, TypeHelperFunctions.ConvertNumericIComparable(typeof(ThermalControlMode), (int)ThermalControlMode.HecetaTemperature));
+            Assert.Equal(true, TypeHelperFunctions.ConvertNumericIComparable(typeof(bool), 1m));
+            Assert.Equal(ThermalControlMode.HecetaTemperature, TypeHelperFunctions.ConvertNumericIComparable(typeof(ThermalControlMode), (decimal)ThermalControlMode.HecetaTemperature));
             Assert.Equal((int)ThermalControlMode.HecetaTemperature, TypeHelperFunctions.ConvertNumericIComparable(typeof(int), ThermalControlMode.HecetaTemperature));
             Assert.Null(TypeHelperFunctions.ConvertNumericIComparable(typeof(int), null));
-            Assert.Throws<OverflowException>(() => TypeHelperFunctions.ConvertNumericIComparable(typeof(byte), 300));
+            Assert.Throws<OverflowException>(() => TypeHelperFunctions.ConvertNumericIComparable(typeof(byte), 300m));
         }
 
         public class Subscriber : MarshalByRefObject
