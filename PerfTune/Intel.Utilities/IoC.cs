@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Practices.Unity;
 
 namespace Intel.Utilities
@@ -13,12 +14,23 @@ namespace Intel.Utilities
         private static readonly IUnityContainer m_Container = new UnityContainer();
 
         /// <summary>
+        /// The registered types, guarded by their own lock: Unity's registrations may not be read
+        /// while another thread registers. Building (Resolve) stays outside the lock, since an
+        /// [InjectionMethod] may itself resolve from other threads.
+        /// </summary>
+        private static readonly HashSet<Type> m_Registered = new HashSet<Type>();
+
+        /// <summary>
         /// Registers TTo as the one instance of TFrom. It is built, and its [InjectionMethod]
         /// methods run, on the first Resolve.
         /// </summary>
         public static void RegisterType<TFrom, TTo>() where TTo : TFrom
         {
-            m_Container.RegisterType<TFrom, TTo>(new ContainerControlledLifetimeManager());
+            lock (m_Registered)
+            {
+                m_Container.RegisterType<TFrom, TTo>(new ContainerControlledLifetimeManager());
+                m_Registered.Add(typeof(TFrom));
+            }
         }
 
         /// <summary>
@@ -26,7 +38,11 @@ namespace Intel.Utilities
         /// </summary>
         public static void RegisterInstance<T>(T instance)
         {
-            m_Container.RegisterInstance<T>(instance);
+            lock (m_Registered)
+            {
+                m_Container.RegisterInstance<T>(instance);
+                m_Registered.Add(typeof(T));
+            }
         }
 
         /// <summary>
@@ -34,9 +50,12 @@ namespace Intel.Utilities
         /// </summary>
         public static T Resolve<T>()
         {
-            if (!m_Container.IsRegistered<T>())
+            lock (m_Registered)
             {
-                return default(T);
+                if (!m_Registered.Contains(typeof(T)))
+                {
+                    return default(T);
+                }
             }
             return m_Container.Resolve<T>();
         }
