@@ -334,11 +334,12 @@ namespace Intel.PerfTune.Plugins
         {
             Knob k = null;
 
-            // Deferred settings are accepted only for the cooling device and the fan RPM and
-            // duty-cycle ranges; anything else throws.
+            // Deferred settings are accepted only for the cooling device, the fan RPM and
+            // duty-cycle ranges and the zone temperatures; anything else throws.
             if (ItemId.THERMAL_MODE == itemId || 
                 (itemId >= ItemId.RESERVED_MONITOR_FAN_SPEED_START && itemId <= ItemId.RESERVED_MONITOR_FAN_SPEED_END) ||
-                (itemId >= ItemId.RESERVED_ITEM_FANCONTROLLER_START && itemId <= ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_END))
+                (itemId >= ItemId.RESERVED_ITEM_FANCONTROLLER_START && itemId <= ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_END) ||
+                (itemId >= ItemId.RESERVED_ITEM_TEMP_START && itemId <= ItemId.RESERVED_ITEM_TEMP_END))
             {
                 // Cooling knobs are deferred for more specific type
                 k = CoolingKnobs.Create(itemId, initset);

@@ -56,6 +56,12 @@ namespace Intel.SELRITIA.Tests.Server
             Assert.Equal(new[] { "None", "Profile 1" }, Knob("XMP").Data.SupportedValues.Select(v => v.Display));
             Assert.Contains(Plugins.Value.Monitors.SelectMany(m => m.AvailableMonitors.Keys), m => m.ID.Equals(new MonitorID("CPU_FAN_SPEED_MONITOR")));
             Assert.Equal(new ItemId?(ItemId.CPU_VOLTAGE), (voltage as VanillaKnob).ID);
+
+            // cooling: fan controllers matched to their zones and fans, and back
+            var controller = Knob("FANCONTROLLER_01_DC_MIN").Data.Configuration.Properties;
+            Assert.Equal("CoolingPalette/CPU_DIE", controller["Zones"]);
+            Assert.Equal("CPU Fan Speed", controller["Fans"]);
+            Assert.Equal("CoolingPalette/FanController01", Knob("TEMP_CPU_DIE_ALLON").Data.Configuration.Properties["FanControllers"]);
         }
 
         [Fact]
