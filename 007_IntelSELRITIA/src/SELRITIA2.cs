@@ -237,7 +237,7 @@ namespace Intel.SELRITIA
                     // If the key itself is missing it returns null, and ToString then throws. That
                     // exception is swallowed, and the empty string counts as not auto tuning. The
                     // comparison below ignores case.
-                    bIsAutoTuning = Registry.GetValue(Intel.SELRITIA.Preferences.Settings.FullPrefRegistryPath, "AutoTuning", "Disabled").ToString();
+                    bIsAutoTuning = Registry.GetValue(Intel.SELRITIA.Preferences.Settings.Default.FullPrefRegistryPath, "AutoTuning", "Disabled").ToString();
                 }
                 catch
                 {
