@@ -1383,7 +1383,7 @@ namespace Intel.SELRITIA
             // The revert prompt appears only when the service reports InvalidSettings and no auto
             // tuning run is active. An auto tuning run can leave the settings in this state on
             // purpose between reboots.
-            if ((srvInitErrors == Intel.SELRITIA.ServiceFactory.SrvInitErrors.InvalidSettings) && (!bifAutoTuning))
+            if ((srvInitErrors == Intel.SELRITIA.ServiceFactory.SrvInitErrors.WatchdogTimeout) && (!bifAutoTuning))
             {
                 TwoButtonMessage objRevertOptions = new TwoButtonMessage("Invalid settings crashed your system", "Back to last settings", "Revert to defaults", 110, 340, true);
                 objRevertOptions.ShowDialog();

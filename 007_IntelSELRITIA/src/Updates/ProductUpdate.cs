@@ -438,19 +438,19 @@ namespace Intel.SELRITIA.Updates {
 
 			switch (strType.ToLower()) {
 				case "bios": {
-					eCategory = IntelDownloadCategoryEnum.Bios;
+					eCategory = IntelDownloadCategoryEnum.BIOS;
 					break;
 				}
 				case "drivers": {
-					eCategory = IntelDownloadCategoryEnum.Drivers;
+					eCategory = IntelDownloadCategoryEnum.Driver;
 					break;
 				}
 				case "software applications": {
-					eCategory = IntelDownloadCategoryEnum.Applications;
+					eCategory = IntelDownloadCategoryEnum.SoftwareApplications;
 					break;
 				}
 				default: {
-					eCategory = IntelDownloadCategoryEnum.Other;
+					eCategory = IntelDownloadCategoryEnum.other;
 					break;
 				}
 			}
@@ -464,11 +464,11 @@ namespace Intel.SELRITIA.Updates {
 
 			switch (strType.ToLower()) {
 				case "dnld": {
-					eTypeCode = IntelFileTypeCode.Dnld;
+					eTypeCode = IntelFileTypeCode.DownloadFileAttachment;
 					break;
 				}
 				case "rm": {
-					eTypeCode = IntelFileTypeCode.ReadMe;
+					eTypeCode = IntelFileTypeCode.Readme;
 					break;
 				}
 				case "rn": {
@@ -476,7 +476,7 @@ namespace Intel.SELRITIA.Updates {
 					break;
 				}
 				case "url": {
-					eTypeCode = IntelFileTypeCode.Url;
+					eTypeCode = IntelFileTypeCode.DriverUrl;
 					break;
 				}
 				default: {

@@ -3,7 +3,6 @@ using Intel.SELRITIA.Logging;
 using Intel.SELRITIA.SystemInformation;
 using Intel.SELRITIA.Tuning;
 using Intel.SELRITIA.ServiceFactory;
-using Intel.SELRITIA.Common;
 
 namespace Intel.SELRITIA.Monitoring
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Management;
 using System.Threading;
 using Intel.SELRITIA.Communication;
-using Intel.SELRITIA.Enumerations;
 using Intel.SELRITIA.Logging;
 using Intel.SELRITIA.SystemInformation;
 

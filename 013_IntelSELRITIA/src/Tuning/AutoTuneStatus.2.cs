@@ -12,7 +12,8 @@ namespace Intel.SELRITIA.Tuning
         Failed,
         Canceled,
         Running,
-        Unknown
+        Unknown,
+        Stopping
 
     }
 

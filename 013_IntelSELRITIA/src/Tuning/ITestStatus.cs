@@ -11,7 +11,8 @@ namespace Intel.SELRITIA.Tuning
         Running,
         Failed,
         Passed,
-        Unknown
+        Unknown,
+        Completed
     }
 
     /// <summary>

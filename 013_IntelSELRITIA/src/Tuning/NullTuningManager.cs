@@ -4,9 +4,6 @@ using Intel.SELRITIA.SystemInformation;
 using Intel.SELRITIA.Monitoring;
 using Intel.PerfTune.RemotingBoundary2;
 using System.Security.Cryptography.X509Certificates;
-using Intel.SELRITIA.Enumerations;
-using Intel.SELRITIA.Common;
-using Intel.SELRITIA.Interfaces;
 using Intel.SELRITIA.ServiceFactory;
 using Intel.SELRITIA.Logging;
 
