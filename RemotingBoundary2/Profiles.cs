@@ -8,7 +8,7 @@ namespace Intel.PerfTune.RemotingBoundary2
 {
     /// <summary>
     /// A named set of knob values. It reaches the client by copy; its XML is
-    /// &lt;profile id="…" name="…"&gt;&lt;values&gt;&lt;value Name="knob" Value="value"/&gt;…&lt;/values&gt;&lt;/profile&gt;.
+    /// &lt;profile id="…" name="…"&gt;&lt;values&gt;&lt;value name="knob" value="value"/&gt;…&lt;/values&gt;&lt;/profile&gt;.
     /// </summary>
     [Serializable]
     public class Profile : IProfile
@@ -41,7 +41,7 @@ namespace Intel.PerfTune.RemotingBoundary2
                     new XAttribute("id", ID),
                     Name == null ? null : new XAttribute("name", Name),
                     new XElement("values",
-                        Values.Select(v => new XElement("value", new XAttribute("Name", v.Key), new XAttribute("Value", v.Value))))));
+                        Values.Select(v => new XElement("value", new XAttribute("name", v.Key), new XAttribute("value", v.Value))))));
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Intel.PerfTune.RemotingBoundary2
             var values = new Dictionary<KnobID, ValueID>();
             foreach (XElement value in root.Elements("values").Elements("value"))
             {
-                values[new KnobID((string)value.Attribute("Name"))] = new ValueID((string)value.Attribute("Value"));
+                values[new KnobID((string)value.Attribute("name"))] = new ValueID((string)value.Attribute("value"));
             }
             return new Profile(new ProfileID((string)root.Attribute("id")), (string)root.Attribute("name"), values);
         }
