@@ -320,7 +320,7 @@ namespace Intel.PerfTune.ServerConsole
                         {
                             ExceptionHandling.Log(EventLogEntryType.Information, "Attempting to start XTU Server.", null, null, ExceptionHandling.DefaultFileName);
 
-                            instance.m_PerfTuneServer = new PerfTuneServer();
+                            instance.m_PerfTuneServer = new PerfTuneServer(instance.m_ConfigPath);
                             instance.m_PerfTuneServer.Start(instance.m_ClientType);
                             success = true;
 
