@@ -1,3 +1,4 @@
+using System.IO;
 using System.Xml.Linq;
 
 namespace Intel.PerfTune.Config
@@ -17,9 +18,21 @@ namespace Intel.PerfTune.Config
         public PerfTuneConfig(string configPath)
         {
             ConfigPath = configPath;
-            XElement manualTune = XDocument.Load(configPath).Root.Element("ManualTune");
+            XElement root = XDocument.Load(configPath).Root;
+            XElement manualTune = root.Element("ManualTune");
             ManualTune = (manualTune == null) ? new ManualTuneConfig(false) : new ManualTuneConfig(manualTune);
+            XElement profileStore = root.Element("ProfileStore");
+            if (profileStore != null)
+            {
+                ProfileStorePath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(configPath)), (string)profileStore.Attribute("path"));
+            }
         }
+
+        /// <summary>
+        /// The folder of the profile store (one Profile{ID}.xml per profile): the ProfileStore
+        /// element's path, relative to this file's folder; null when the file names none.
+        /// </summary>
+        public string ProfileStorePath { get; private set; }
 
         /// <summary>
         /// The file this configuration was read from; null for the defaults.

@@ -8,10 +8,12 @@ using Intel.PerfTune.Metadata;
 using Intel.PerfTune.Monitoring;
 using Intel.PerfTune.Plugins;
 using Intel.PerfTune.Power;
+using Intel.PerfTune.Profiles;
 using Intel.PerfTune.RemotingBoundary2;
 using Intel.PerfTune.ServerUtilities;
 using Intel.PerfTune.ServerUtilities.XMP;
 using Intel.PerfTune.SysInfo;
+using Intel.PerfTune.Testing;
 using Intel.PerfTune.VirtualDevices;
 using Intel.PerfTune.Watchdog;
 using Intel.PlatformDetection;
@@ -103,6 +105,21 @@ namespace Intel.PerfTune.Server
             m_Watchdog.RegisterWatchdogTimerObject(m_Vdcp, (sender, obj) => !((IVirtualDeviceCommandProcessor)obj).FatalError);
 
             service.Monitoring = new MonitoringService(plugins.Monitors);
+
+            IoC.RegisterInstance<IProfileManager>(new ProfileManager());
+            if (config.ProfileStorePath != null)
+            {
+                ProfileStore store = new ProfileStore(config.ProfileStorePath, true);
+                IoC.RegisterInstance<IProfileStore>(store);
+                m_Disposables.Add(store);
+                service.ProfileStore = store;
+            }
+            Agent agent = new Agent();
+            m_Disposables.Add(agent);
+
+            TestManager testManager = new TestManager();
+            IoC.RegisterInstance<ITesting>(testManager);
+            service.Testing = testManager;
 
             // Built on its first Resolve: it reads the system's components through WMI.
             IoC.RegisterType<IPlatformInfo, PlatformInfo>();
