@@ -53,6 +53,8 @@ namespace Intel.SELRITIA.Tests.Server
         {
             string folder = NewFolder();
             var values = new Dictionary<KnobID, ValueID> { { Turbo, new ValueID(1) }, { Voltage, new ValueID(1.25m) } };
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "ProfileNotes.xml"), "<notes/>");
             using (var store = new ProfileStore(folder))
             using (var watching = new ProfileStore(folder, true))
             {
@@ -63,7 +65,8 @@ namespace Intel.SELRITIA.Tests.Server
                 string file = Path.Combine(folder, "Profile" + saved.ID + ".xml");
                 Assert.True(File.Exists(file));
                 Assert.True(changed.WaitOne(5000));
-                Assert.Equal(values, watching.Profiles[new ProfileID(saved.ID.ToString())].Values);
+                Assert.Equal(values, Assert.Single(watching.Profiles).Value.Values);
+                Assert.True(watching.Profiles.ContainsKey(new ProfileID(saved.ID.ToString())));
                 Assert.NotEqual(saved.ID, store.Save(new Profile(values)).ID);
 
                 store.Delete(saved);
