@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
+using System.Xml.Linq;
+using Intel.SELRITIA.Logging;
 using Intel.PerfTune.Profiles;
 using Intel.PerfTune.RemotingBoundary2;
 using Intel.Utilities;
@@ -75,6 +78,16 @@ namespace Intel.SELRITIA.Tests.Server
                 Assert.True(changed.WaitOne(5000));
                 Assert.False(watching.Profiles.ContainsKey(saved.ID));
             }
+        }
+
+        [Fact]
+        public void ClientPreTuneStageReadsTheValuesOfAProfilesXml()
+        {
+            XDocument doc = new Profile(new Dictionary<KnobID, ValueID> { { Turbo, new ValueID(true) } }).ToXml();
+            Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "logs");
+            string file = "PreTune" + Guid.NewGuid().ToString("N") + ".xml";
+            AutoTuningHelper.WritePreAutoTuneStage(file, doc.Descendants("values").First().ToString());
+            Assert.Equal("True", AutoTuningHelper.ReadPreAutoTuneStage(file)["turbomodeenable"].Value);
         }
 
         [Fact]
