@@ -46,6 +46,32 @@ namespace Intel.SELRITIA.Tests.Server
         private static readonly KnobID Turbo = new KnobID("TurboModeEnable");
         private static readonly KnobID Voltage = new KnobID("CPUCoreVoltage");
 
+        /// <summary>
+        /// Registers instance as T until disposed; then the one registered before (by a server
+        /// another test started) comes back.
+        /// </summary>
+        private static IDisposable Register<T>(T instance) where T : class
+        {
+            T previous = IoC.Resolve<T>();
+            IoC.RegisterInstance(instance);
+            return new Restore(() => { if (previous != null) IoC.RegisterInstance(previous); });
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action m_Action;
+
+            public Restore(Action action)
+            {
+                m_Action = action;
+            }
+
+            public void Dispose()
+            {
+                m_Action();
+            }
+        }
+
         private static string NewFolder()
         {
             return Path.Combine(Path.GetTempPath(), "Profiles" + Guid.NewGuid().ToString("N"));
@@ -95,7 +121,7 @@ namespace Intel.SELRITIA.Tests.Server
         {
             var knob = new KnobData { Configuration = new KnobConfiguration { ID = Turbo }, Default = new KnobValue(typeof(bool), true) };
             IState state = Fake<IState>.Of((name, args) => new Dictionary<KnobID, IKnob> { { Turbo, knob } });
-            IoC.RegisterInstance(Fake<ITuning>.Of((name, args) => state));
+            using (Register(Fake<ITuning>.Of((name, args) => state)))
             using (var store = new ProfileStore(NewFolder()))
             {
                 IProfile defaults = store.DefaultsProfile;
@@ -109,24 +135,23 @@ namespace Intel.SELRITIA.Tests.Server
         {
             EventHandler<PowerModeChangeEventArgs> powerModeChanged = null;
             PowerModeInfo mode = PowerModeInfo.AC;
-            IoC.RegisterInstance(Fake<IPowerManager>.Of((name, args) =>
+            var proposed = new List<IProfile>();
+            IState state = Fake<IState>.Of((name, args) => new Profile(new Dictionary<KnobID, ValueID>()));
+            var manager = new ProfileManager();
+            using (var store = new ProfileStore(NewFolder()))
+            using (Register(Fake<IPowerManager>.Of((name, args) =>
             {
                 if (name == "add_PowerModeChanged") powerModeChanged += (EventHandler<PowerModeChangeEventArgs>)args[0];
                 return name == "get_PowerMode" ? (object)mode : name == "get_BatteryState" ? (object)BatteryStateInfo.High : null;
-            }));
-            var proposed = new List<IProfile>();
-            IState state = Fake<IState>.Of((name, args) => new Profile(new Dictionary<KnobID, ValueID>()));
-            IoC.RegisterInstance(Fake<ITuning>.Of((name, args) =>
+            })))
+            using (Register(Fake<ITuning>.Of((name, args) =>
             {
                 if (name == "Propose") { proposed.Add((IProfile)args[0]); args[1] = state; return true; }
                 return name == "get_CurrentState" ? state : null;
-            }));
-            var manager = new ProfileManager();
-            IoC.RegisterInstance<IProfileManager>(manager);
-
-            using (var store = new ProfileStore(NewFolder()))
+            })))
+            using (Register<IProfileManager>(manager))
+            using (Register<IProfileStore>(store))
             {
-                IoC.RegisterInstance<IProfileStore>(store);
                 IProfile battery = store.Save(new Profile(new ProfileID("Battery"), "Battery", new Dictionary<KnobID, ValueID> { { Turbo, new ValueID(0) } }));
                 var agent = new Agent();
                 var rule = new ProfileRule(battery.ID);
