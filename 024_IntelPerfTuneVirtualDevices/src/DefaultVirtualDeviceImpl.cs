@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using Intel.PerfTune.CommonDefs;
 using Intel.PerfTune.DeviceData;
@@ -201,20 +202,31 @@ namespace Intel.PerfTune.VirtualDevices
 
         /// <summary>
         /// Applies a setting in steps of at most stepInfo from its current value to the one asked
-        /// for, so the hardware never jumps by more than one step.
+        /// for, so the hardware never jumps by more than one step; a setting with a table of values
+        /// steps through the table's values in between.
         /// </summary>
         protected void _ProcessApplySteppedItem(IVirtualDeviceCommandProcessing cmdMsg, IComparable stepInfo)
         {
             VirtualDeviceApplyCommand apply = (VirtualDeviceApplyCommand)cmdMsg;
             ISettingItemData data = _Setting(cmdMsg);
+            IInitializedDiscreteSetting table = data as IInitializedDiscreteSetting;
             float target = Convert.ToSingle(apply.Value);
             float step = Math.Abs(Convert.ToSingle(stepInfo));
-            float current = Convert.ToSingle(((IInitializedSetting)data).Value);
-            while (step > 0 && Math.Abs(target - current) > step)
+            float last = Convert.ToSingle(((IInitializedSetting)data).Value);
+            while (Math.Abs(target - last) > step)
             {
-                current += (target > current) ? step : -step;
-                float next = current;
+                int direction = Math.Sign(target - last);
+                float from = last, next = last + direction * step;
+                if (table != null)
+                {
+                    List<float> between = table.SupportedValues.Select(v => Convert.ToSingle(v)).Where(v => (v - from) * direction > 0 && (target - v) * direction > 0).ToList();
+                    if (between.Count == 0)
+                        break;
+                    List<float> within = between.Where(v => Math.Abs(v - from) <= step).ToList();
+                    next = within.Count > 0 ? within.OrderBy(v => Math.Abs(target - v)).First() : between.OrderBy(v => Math.Abs(v - from)).First();
+                }
                 _RunHardwareCommands((r, c) => data.GetApplyMessage(TypeHelperFunctions.ConvertNumericIComparable(data.DataType, next), r, c));
+                last = next;
             }
             _RunHardwareCommands((r, c) => data.GetApplyMessage(apply.Value, r, c));
             ((IInitializedSetting)data).Value = (IComparable)apply.Value;
