@@ -171,6 +171,7 @@ namespace Intel.PerfTune.VirtualDevices
                 Monitor.PulseAll(m_Lock);
             }
             m_Thread.Join();
+            m_HwCommandProcessor.Shutdown();
         }
         #endregion IVirtualDeviceCommandProcessor
 
