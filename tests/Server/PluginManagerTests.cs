@@ -118,6 +118,24 @@ namespace Intel.SELRITIA.Tests.Server
         }
 
         [Fact]
+        public void XmpProfileProposesTheMemoryKnobsItNeeds()
+        {
+            Knob xmp = Knob("XMP");
+            State state = StateOf(Plugins.Value.Knobs);
+            foreach (var data in new[] { Ratio("tCL", 9f, 6f, 7f, 8f, 9f), Ratio("MemoryVoltage", 1.5f, 1.5f, 1.6f, 1.65f, 1.7f), Ratio("MemoryMultiplier", 8f, 8f, 10f, 12f, 14f) })
+                state.Knobs.Add(data.Configuration.ID, data);
+
+            xmp.Propose(xmp.Data.SupportedValues.Last().ID);
+            xmp.ResolveDependencies(ref state);
+            xmp.Data.Proposed = null;
+
+            // DDR3-1600 8-8-8-24 at 1.65 V, over a 133 MHz reference clock
+            Assert.Equal(8f, state.Knobs[new KnobID("tCL")].Proposed.FloatValue);
+            Assert.Equal(1.65f, state.Knobs[new KnobID("MemoryVoltage")].Proposed.FloatValue);
+            Assert.Equal(12f, state.Knobs[new KnobID("MemoryMultiplier")].Proposed.FloatValue);
+        }
+
+        [Fact]
         public void DependencyRulesMendOrRefuseAProposal()
         {
             var memory = Ratio("MemoryMultiplier", 8f, 6f, 8f, 10f);
