@@ -33,6 +33,8 @@ namespace Intel.SELRITIA.Tests.Server
             ITest cpu = testing.Tests.Single(t => t.ID == new TestID("CpuStressTest"));
             Assert.Equal("Processor Stress Test", cpu.Metadata["Name"]);
 
+            // A run refused at configuration frees its user state and its test again.
+            Assert.Throws<InvalidOperationException>(() => testing.TestAsync(cpu.ID, "cpu", TimeSpan.Zero, null));
             ITestStatus status = testing.TestAsync(cpu.ID, "cpu", TimeSpan.FromSeconds(6), null);
             Assert.Equal(new[] { "cpu" }, testing.RunningTestInstances);
             Assert.True(completed.WaitOne(20000));
