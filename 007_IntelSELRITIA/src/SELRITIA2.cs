@@ -2447,7 +2447,7 @@ namespace Intel.SELRITIA
         {
             if (Preferences.Preferences.WarningsEnabled) 
             {
-                new AlertWindow()
+                new AlertWindow(true)
                 {
                     Owner = this
                 }.ShowDialog();
