@@ -74,7 +74,7 @@ namespace Intel.PerfTune.DeviceData
                 or_mask = HecetaInfo.ConvertFloatToByte(appliedSetting);
                 // The offset from the first fan item gives a zero-based fan index. Only 0 to 2 are
                 // accepted, so fan 2 writes register 49.
-                data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MANUAL);
+                data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_01_DC_MANUAL);
                 if (data_cache_idx >= 3)
                 {
                     throw new Exception("Invalid Fan Controller");
@@ -93,7 +93,7 @@ namespace Intel.PerfTune.DeviceData
                     // Handle the HF-01...
                     and_mask = 0xff;
                     or_mask = HecetaInfo.ConvertFloatToByte(appliedSetting);
-                    data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MIN);
+                    data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_01_DC_MIN);
                     if (data_cache_idx >= 3)
                     {
                         throw new Exception("Invalid Fan Controller");
@@ -108,7 +108,7 @@ namespace Intel.PerfTune.DeviceData
                         // Handle the HF-01...
                         and_mask = 0xff;
                         or_mask = HecetaInfo.ConvertFloatToByte(appliedSetting);
-                        data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MAX);
+                        data_cache_idx = (byte)(IdOfItem - ItemId.FANCONTROLLER_01_DC_MAX);
                         if (data_cache_idx >= 3)
                         {
                             throw new Exception("Invalid Fan Controller");
@@ -421,8 +421,8 @@ namespace Intel.PerfTune.DeviceData
             if (GetType() == typeof(HecetaFanControllerSetting))
             {
                 // only a few item ids are valid for an instance of this class
-                if ((item_id < ItemId.FANCONTROLLER_00_DC_MANUAL) ||
-                    (item_id > ItemId.FANCONTROLLER_02_DC_MANUAL))
+                if ((item_id < ItemId.FANCONTROLLER_01_DC_MANUAL) ||
+                    (item_id > ItemId.FANCONTROLLER_03_DC_MANUAL))
                 {
                     throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
                 }
@@ -484,10 +484,10 @@ namespace Intel.PerfTune.DeviceData
             if (GetType() == typeof(HecetaAutoFanControllerSetting))
             {
                 // only a few item ids are valid for an instance of this class
-                if (!(((item_id >= ItemId.FANCONTROLLER_00_DC_MIN) &&
-                    (item_id <= ItemId.FANCONTROLLER_02_DC_MIN)) ||
-                    ((item_id >= ItemId.FANCONTROLLER_00_DC_MAX) &&
-                    (item_id <= ItemId.FANCONTROLLER_02_DC_MAX))))
+                if (!(((item_id >= ItemId.FANCONTROLLER_01_DC_MIN) &&
+                    (item_id <= ItemId.FANCONTROLLER_03_DC_MIN)) ||
+                    ((item_id >= ItemId.FANCONTROLLER_01_DC_MAX) &&
+                    (item_id <= ItemId.FANCONTROLLER_03_DC_MAX))))
                 {
                     throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
                 }

@@ -249,7 +249,7 @@ namespace Intel.PerfTune.DeviceData
             // base plus the computed index. The id ranges depend on the declaration order of
             // ItemId.
             if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MANUAL
-                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MANUAL)
+                && IdOfItem <= ItemId.FANCONTROLLER_03_DC_MANUAL)
             {
                 fan_loc = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MANUAL - 1); // 0, then 1, then 2 (index into array)
                 if (fan_loc >= 3)
@@ -257,7 +257,7 @@ namespace Intel.PerfTune.DeviceData
                 dest = (byte)(48 + fan_loc);
             }
             else if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MIN
-                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MIN)
+                && IdOfItem <= ItemId.FANCONTROLLER_03_DC_MIN)
             {
                 fan_loc = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MIN - 1); // 0, then 1, then 2 (index into array)
                 if (fan_loc >= 3)
@@ -265,7 +265,7 @@ namespace Intel.PerfTune.DeviceData
                 dest = (byte)(100 + fan_loc);
             }
             else if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MAX
-                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MAX)
+                && IdOfItem <= ItemId.FANCONTROLLER_03_DC_MAX)
             {
                 fan_loc = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MAX - 1); // 0, then 1, then 2 (index into array)
                 if (fan_loc >= 3)
@@ -325,16 +325,16 @@ namespace Intel.PerfTune.DeviceData
         {
             float ret;
             if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MANUAL
-                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MANUAL)
+                && IdOfItem <= ItemId.FANCONTROLLER_03_DC_MANUAL)
             {
                 // The percent and RPM branches use the same byte conversion; they are kept as
                 // separate id checks.
                 ret = Thermals.HecetaInfo.ConvertByteToFloat((byte)hardwareData);
             }
             else if ((IdOfItem >= ItemId.FANCONTROLLER_00_DC_MIN
-                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MIN)
+                && IdOfItem <= ItemId.FANCONTROLLER_03_DC_MIN)
                 ||(IdOfItem >= ItemId.FANCONTROLLER_00_DC_MAX
-                && IdOfItem <= ItemId.FANCONTROLLER_02_DC_MAX))
+                && IdOfItem <= ItemId.FANCONTROLLER_03_DC_MAX))
             {
                 ret = Thermals.HecetaInfo.ConvertByteToFloat((byte)hardwareData);
             }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Intel.PerfTune.CommonDefs;
+using Intel.PerfTune.Config;
+using Intel.PerfTune.DeviceData;
 using Xunit;
 
 namespace Intel.SELRITIA.Tests.Server
@@ -79,6 +82,37 @@ namespace Intel.SELRITIA.Tests.Server
             Assert.Equal("Fan Controller 03 Minimum Duty Cycle", ItemIdUtil.GetLocalizedItemIdString(ItemId.FANCONTROLLER_03_DC_MIN));
             Assert.Equal("Processor 2 Voltage", ItemIdUtil.GetLocalizedItemIdString(ItemId.PROC2_VOLTAGE_MONITOR));
             Assert.Equal("CPU Core All-On Temperature", ItemIdUtil.GetLocalizedItemIdString(ItemId.TEMP_CPU_CORE_ALLON));
+        }
+
+        // The Heceta item constructors check that an id lies in their own family's range; the
+        // device layer hands them the ids of the cooling knobs' blocks.
+        [Fact]
+        public void HecetaItemsAcceptTheIdsDetectionGivesThem()
+        {
+            var detection = new DeviceDetection(new PerfTuneConfig());
+            var made = new List<ItemId>();
+            Action<ItemId, ItemId, Func<ItemId, object>> each = (first, last, get) =>
+            {
+                for (ItemId id = first; id <= last; id++)
+                    if (get(id) != null)
+                        made.Add(id);
+            };
+            IItemData<float> f; IItemData<bool> b; IItemData<ushort> u; IItemData<ThermalControlMode> m;
+            each(ItemId.RESERVED_ITEM_FANCONTROLLER_MANUAL_START, ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MAX_END, id => { detection.GetThermalFloat(id, out f); return f; });
+            each(ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_START, ItemId.RESERVED_ITEM_FANCONTROLLER_OFFMODE_END, id => { detection.GetThermalBool(id, out b); return b; });
+            each(ItemId.RESERVED_ITEM_TEMP_START, ItemId.RESERVED_ITEM_TEMP_END, id => { detection.GetThermalFloat(id, out f); return f; });
+            each(ItemId.RESERVED_MONITOR_FAN_SPEED_START, ItemId.RESERVED_MONITOR_FAN_SPEED_END, id => { detection.GetThermalDataFanSpeed(id, out u); return u; });
+            each(ItemId.RESERVED_MONITOR_TEMPERATURE_START, ItemId.RESERVED_MONITOR_TEMPERATURE_END, id => { detection.GetThermalFloat(id, out f); return f; });
+            each(ItemId.RESERVED_MONITOR_VOLT_START, ItemId.RESERVED_MONITOR_VOLT_END, id => { detection.GetVoltageData(id, out f); return f; });
+            detection.GetThermalTcm(ItemId.THERMAL_MODE, out m);
+
+            Assert.NotNull(m);
+            Assert.Contains(ItemId.FANCONTROLLER_01_DC_MANUAL, made);
+            Assert.Contains(ItemId.FANCONTROLLER_01_DC_MAX, made);
+            Assert.Contains(ItemId.FANCONTROLLER_01_OFFMODE, made);
+            Assert.Contains(ItemId.TEMP_CPU_CORE_HCTA_MIN, made);
+            Assert.Contains(ItemId.CPU_FAN_SPEED_MONITOR, made);
+            Assert.Contains(ItemId.POS_12_VOLT_RAIL_MONITOR, made);
         }
     }
 }

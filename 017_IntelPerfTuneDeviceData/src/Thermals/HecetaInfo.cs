@@ -941,17 +941,17 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     }
 
                     // The reading and STP minimum items share one range. Their ItemIds are
-                    // RESERVED_MONITOR_TEMPERATURE_START or RESERVED_ITEM_TEMP_HCTA_MIN_START plus the usage byte, not the
+                    // RESERVED_ITEM_TEMP_HCTA_MIN_START or RESERVED_MONITOR_TEMPERATURE_START plus the usage byte, not the
                     // zone index.
-                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_MONITOR_TEMPERATURE_START, ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR);
                     _AddRange((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START, ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_END);
+                    _AddRange((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), new MonitorRange<float>(rmin, rmax, nmin, nmax, rmin, hwt), ItemId.RESERVED_MONITOR_TEMPERATURE_START, ItemId.SYS_AMBIENT4_TEMPERATURE_MONITOR);
 
                     // The relative flag equals the isCpu decision, so readings for CPU zones are
                     // interpreted as offsets from the sensor base.
-                    this.RelativeTemperatureItems.Add((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), isCpu);
                     this.RelativeTemperatureItems.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), isCpu);
-                    this.RebootRequired.Add((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), false);
-                    this.IsWritable.Add((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), true);
+                    this.RelativeTemperatureItems.Add((ItemId)(ItemId.RESERVED_MONITOR_TEMPERATURE_START + tempUsage), isCpu);
+                    this.RebootRequired.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), false);
+                    this.IsWritable.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_MIN_START + tempUsage), true);
 
                     this.RebootRequired.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_RANGE_START + tempUsage), false);
                     this.IsWritable.Add((ItemId)(ItemId.RESERVED_ITEM_TEMP_HCTA_RANGE_START + tempUsage), true);
