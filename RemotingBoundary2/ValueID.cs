@@ -11,7 +11,9 @@ namespace Intel.PerfTune.RemotingBoundary2
     [Serializable]
     public sealed class ValueID : IEquatable<ValueID>
     {
-        private readonly IComparable m_Value;
+        // Held as object: Mono's BinaryFormatter cannot read back a boxed number that was written
+        // from a field of an interface type (IComparable), so such a value would not cross the wire.
+        private readonly object m_Value;
 
         public ValueID(IComparable value)
         {

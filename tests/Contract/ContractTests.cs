@@ -11,16 +11,16 @@ namespace Intel.SELRITIA.Tests.Contract
         [Fact]
         public void IdsFindTheirEntriesWithFreshInstancesAfterCrossingTheWire()
         {
-            var knobs = new Dictionary<KnobID, string> { { new KnobID("TurboModeEnable"), "on" } };
+            var knobs = new Dictionary<KnobID, ValueID> { { new KnobID("TurboModeEnable"), new ValueID(1.25m) } };
             var monitors = new SortedDictionary<MonitorID, int> { { new MonitorID("B"), 2 }, { new MonitorID("A"), 1 } };
 
             var formatter = new BinaryFormatter();
             var stream = new MemoryStream();
             formatter.Serialize(stream, knobs);
             stream.Position = 0;
-            var received = (Dictionary<KnobID, string>)formatter.Deserialize(stream);
+            var received = (Dictionary<KnobID, ValueID>)formatter.Deserialize(stream);
 
-            Assert.Equal("on", received[new KnobID("TurboModeEnable")]);
+            Assert.Equal(new ValueID(1.25m), received[new KnobID("TurboModeEnable")]);
             Assert.False(received.ContainsKey(new KnobID("turbomodeenable")));
             Assert.True(new Dictionary<ProfileID, int> { { new ProfileID("Preset"), 1 } }.ContainsKey(new ProfileID("Preset")));
             Assert.Equal(new[] { 1, 2 }, monitors.Values);
