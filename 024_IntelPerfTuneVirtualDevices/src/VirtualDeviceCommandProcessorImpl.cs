@@ -236,8 +236,17 @@ namespace Intel.PerfTune.VirtualDevices
                     m_ErrorInfo.Remove(msg.IdOfEvent);
                 }
             }
-            if (msg.ResponseHandler != null)
+            if (msg.ResponseHandler == null)
+                return;
+            try
+            {
                 msg.ResponseHandler(msg, msg.IdOfEvent, msg.IdOfItem, status, value, errors);
+            }
+            catch (Exception e)
+            {
+                // the sender's failure is its own: the command has been answered
+                ExceptionHandling.Log(EventLogEntryType.Error, "VDCP: the response handler of " + msg.IdOfItem + " threw", e);
+            }
         }
         #endregion Internal Methods
 
@@ -297,9 +306,10 @@ namespace Intel.PerfTune.VirtualDevices
                 if (device == null)
                 {
                     // no device has data for it: the board lacks the item
-                    ReportItemNotSupported(item);
-                    if (cmd.MessageCommandType != VirtualDeviceCommandType.INITIALIZE_ITEM)
-                        Respond(cmd, ErrorTypes.GeneralHardwareError, null);
+                    if (cmd.MessageCommandType == VirtualDeviceCommandType.INITIALIZE_ITEM)
+                        ReportItemNotSupported(item);
+                    else
+                        Respond(cmd, ErrorTypes.HardwareDeviceNotReady, null);
                     return;
                 }
                 cmd.ProcessCommand = device.GetProcessor(cmd);
