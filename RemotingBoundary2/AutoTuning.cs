@@ -124,4 +124,112 @@ namespace Intel.PerfTune.RemotingBoundary2
 
         public DateTime AutoTuneStarted { get; set; }
     }
+
+    // The auto-tune data the client receives by copy.
+
+    [Serializable]
+    public class AutoTune : IAutoTune
+    {
+        public AutoTune(AutoTuneID id, IDictionary<string, string> metadata, IList<ITuningTime> tuningTimes, IList<IVoltageSpecification> voltageSpecifications)
+        {
+            ID = id;
+            Metadata = metadata;
+            TuningTimes = tuningTimes;
+            VoltageSpecifications = voltageSpecifications;
+        }
+
+        public AutoTuneID ID { get; private set; }
+
+        public IDictionary<string, string> Metadata { get; private set; }
+
+        public IList<ITuningTime> TuningTimes { get; private set; }
+
+        public IList<IVoltageSpecification> VoltageSpecifications { get; private set; }
+    }
+
+    [Serializable]
+    public class TuningTime : ITuningTime
+    {
+        public TuningTime(TuningTimeID id, TimeSpan lowEstimate, TimeSpan highEstimate, IDictionary<string, string> metadata)
+        {
+            ID = id;
+            LowEstimate = lowEstimate;
+            HighEstimate = highEstimate;
+            Metadata = metadata;
+        }
+
+        public TuningTimeID ID { get; private set; }
+
+        public TimeSpan LowEstimate { get; private set; }
+
+        public TimeSpan HighEstimate { get; private set; }
+
+        public IDictionary<string, string> Metadata { get; private set; }
+    }
+
+    [Serializable]
+    public class VoltageSpecification : IVoltageSpecification
+    {
+        public VoltageSpecification(VoltageSpecID id, IDictionary<string, string> metadata)
+        {
+            ID = id;
+            Metadata = metadata;
+        }
+
+        public VoltageSpecID ID { get; private set; }
+
+        public IDictionary<string, string> Metadata { get; private set; }
+    }
+
+    [Serializable]
+    public class AutoTuneInput : IAutoTuneInput
+    {
+        public AutoTuneInput(AutoTuneID script, TuningTimeID tuningTime, VoltageSpecID voltageSpec)
+        {
+            ScriptIdentifier = script;
+            TuningTimeSpecification = tuningTime;
+            VoltageSpecification = voltageSpec;
+        }
+
+        public AutoTuneID ScriptIdentifier { get; private set; }
+
+        public TuningTimeID TuningTimeSpecification { get; private set; }
+
+        public VoltageSpecID VoltageSpecification { get; private set; }
+    }
+
+    /// <summary>
+    /// One line of an auto-tune log; Author holds the stage and step numbers (1-based) it is
+    /// about, empty for the session itself.
+    /// </summary>
+    [Serializable]
+    public class AutoTuneLogItem : IAutoTuneLogItem
+    {
+        public AutoTuneLogItem(IList<uint> author, string text)
+        {
+            Author = author;
+            Text = text;
+            TimeStamp = DateTime.Now;
+        }
+
+        public IList<uint> Author { get; private set; }
+
+        public string Text { get; private set; }
+
+        public DateTime TimeStamp { get; private set; }
+    }
+
+    [Serializable]
+    public class AutoTunePreview : IAutoTunePreview
+    {
+        public AutoTunePreview(IDictionary<KnobID, IValue> voltageLimits, IList<string> stages)
+        {
+            VoltageLimits = voltageLimits;
+            Stages = stages;
+        }
+
+        public IDictionary<KnobID, IValue> VoltageLimits { get; private set; }
+
+        public IList<string> Stages { get; private set; }
+    }
 }

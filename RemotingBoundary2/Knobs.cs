@@ -161,7 +161,7 @@ namespace Intel.PerfTune.RemotingBoundary2
     /// whether it is valid and the error of each knob that is not.
     /// </summary>
     [Serializable]
-    public class State
+    public class State : IState
     {
         public State()
         {
@@ -178,6 +178,33 @@ namespace Intel.PerfTune.RemotingBoundary2
         public bool Valid { get; set; }
 
         public IDictionary<KnobID, string> Errors { get; set; }
+
+        /// <summary>
+        /// True while a knob that needs a reboot has a proposed or committed value other than its
+        /// active one.
+        /// </summary>
+        public bool RebootRequired
+        {
+            get
+            {
+                return Knobs.Values.Any(k => k.RebootRequired && (k.Proposed ?? k.Committed) != null && !(k.Proposed ?? k.Committed).ID.Equals(k.Active.ID));
+            }
+        }
+
+        IDictionary<KnobID, IKnob> IState.Knobs
+        {
+            get { return Knobs.ToDictionary(k => k.Key, k => (IKnob)k.Value); }
+        }
+
+        /// <summary>
+        /// A new profile of every settable knob's value: the proposed one, else the committed one,
+        /// else the active one.
+        /// </summary>
+        public IProfile ToProfile()
+        {
+            return new Profile(Knobs.Where(k => k.Value.Settable && (k.Value.Proposed ?? k.Value.Committed ?? k.Value.Active) != null)
+                                    .ToDictionary(k => k.Key, k => (k.Value.Proposed ?? k.Value.Committed ?? k.Value.Active).ID));
+        }
     }
 
     /// <summary>
