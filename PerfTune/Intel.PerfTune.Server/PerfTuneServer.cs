@@ -14,6 +14,7 @@ using Intel.PerfTune.ServerUtilities;
 using Intel.PerfTune.ServerUtilities.XMP;
 using Intel.PerfTune.SysInfo;
 using Intel.PerfTune.Testing;
+using Intel.PerfTune.Tuning;
 using Intel.PerfTune.VirtualDevices;
 using Intel.PerfTune.Watchdog;
 using Intel.PlatformDetection;
@@ -34,6 +35,7 @@ namespace Intel.PerfTune.Server
         private readonly List<IDisposable> m_Disposables = new List<IDisposable>();
         private VirtualDeviceCommandProcessor m_Vdcp;
         private IWatchdog m_Watchdog;
+        private TransactionManager m_Tuning;
         private IChannel m_Channel;
 
         public PerfTuneServer()
@@ -106,6 +108,14 @@ namespace Intel.PerfTune.Server
 
             service.Monitoring = new MonitoringService(plugins.Monitors);
 
+            IoC.RegisterInstance<IWatchdog>(m_Watchdog);
+            m_Tuning = new TransactionManager();
+            IoC.RegisterInstance<ITuning>(m_Tuning);
+            IoC.RegisterInstance<ITuningInternal>(m_Tuning);
+            IoC.RegisterInstance<ITransactionManager>(m_Tuning);
+            m_Tuning.Init();
+            service.Tuning = m_Tuning;
+
             IoC.RegisterInstance<IProfileManager>(new ProfileManager());
             if (config.ProfileStorePath != null)
             {
@@ -144,6 +154,10 @@ namespace Intel.PerfTune.Server
             {
                 ChannelServices.UnregisterChannel(m_Channel);
                 m_Channel = null;
+            }
+            if (m_Tuning != null)
+            {
+                m_Tuning.Shutdown();
             }
             for (int i = m_Disposables.Count - 1; i >= 0; i--)
             {

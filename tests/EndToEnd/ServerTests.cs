@@ -62,5 +62,29 @@ namespace Intel.SELRITIA.Tests.EndToEnd
                 testing.TestCompleted -= proxy.ServerDelegate;
             }
         }
+
+        [Fact]
+        public void ClientTunesOverTheChannelAndHearsTheChange()
+        {
+            ITuning tuning = ServerFixture.Service.Tuning;
+            var changed = new ManualResetEvent(false);
+            IState heard = null;
+            var proxy = new EventProxy<ActiveStateChangedEventArgs>((s, e) => { heard = e.CurrentState; changed.Set(); });
+            tuning.ActiveStateChanged += proxy.ServerDelegate;
+            try
+            {
+                IState state;
+                Assert.True(tuning.Propose(new Dictionary<KnobID, ValueID> { { new KnobID("CPUCoreVoltage"), new ValueID(1.225m) } }, out state));
+                tuning.Activate();
+                Assert.True(changed.WaitOne(10000));
+                Assert.Equal(1.225m, heard.Knobs[new KnobID("CPUCoreVoltage")].Values.Active.ID.Normalized);
+                Assert.True(tuning.Propose(new Dictionary<KnobID, ValueID> { { new KnobID("CPUCoreVoltage"), new ValueID(1.2m) } }, out state));
+                tuning.Activate();
+            }
+            finally
+            {
+                tuning.ActiveStateChanged -= proxy.ServerDelegate;
+            }
+        }
     }
 }
