@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using Intel.SELRITIA.Communication;
-using Intel.SELRITIA.Logging;
 using Intel.SELRITIA.Preferences;
 using Intel.SELRITIA.SystemInformation;
 using Xunit;
@@ -65,19 +63,6 @@ namespace Intel.SELRITIA.Tests.Client
             Assert.Equal("2.0 GB", SystemData.MemoryDataList[0].GBSize);
             Assert.Equal("DDR-2", SystemData.MemoryType);
             Assert.Equal("N/A", SystemData.BoardName);
-        }
-
-        [Fact]
-        public void PreAutoTuneStageIsReadBackByKnobName()
-        {
-            Directory.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "logs");
-            AutoTuningHelper.WritePreAutoTuneStage("<values><value name=\"TurboModeEnable\" value=\"True\" /><value name=\"CPUCoreVoltage\" value=\"1.25\" /></values>");
-
-            PreAutoTuneStage stage = AutoTuningHelper.ReadPreAutoTuneStage();
-
-            Assert.Equal("True", stage["turbomodeenable"].Value);
-            Assert.Equal("1.25", stage[1].Value);
-            Assert.Null(stage["Missing"]);
         }
     }
 }

@@ -289,6 +289,8 @@ namespace Intel.SELRITIA.Monitoring
 
 						Thread.Sleep(0);
 					}
+
+					Thread.Sleep(_POLLINTERVAL);
 				}
 				catch (ThreadAbortException)
 				{
