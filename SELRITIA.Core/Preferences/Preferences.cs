@@ -175,11 +175,14 @@ namespace Intel.SELRITIA.Preferences
         }
 
         /// <summary>
-        /// True when the SMBus driver library (COM) is registered on this machine.
+        /// True when the SMBus driver library's COM class is registered on this machine.
         /// </summary>
         public static bool CheckSMBusDriver()
         {
-            return Type.GetTypeFromProgID("SmbusAccessLib.SmbusControl") != null;
+            using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("SmbusAccessLib.SmbusControl\\CLSID"))
+            {
+                return key != null;
+            }
         }
 
         #endregion
