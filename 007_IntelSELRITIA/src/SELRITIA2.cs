@@ -1346,7 +1346,7 @@ namespace Intel.SELRITIA
                 }
             }
 
-            // The errors value is filled by Connect and is then checked for InvalidSettings.
+            // The errors value is filled by Connect and is then checked for WatchdogTimeout.
             bIsConnected = ServiceFactory.ServiceFactory.Connect(ref errors);
 
             if (!bIsConnected)
@@ -1358,7 +1358,7 @@ namespace Intel.SELRITIA
             // This runs inside ConnectService, before InitializeServiceConnection replaces
             // _observableTuner. CheckToValidSettings therefore sees whatever the placeholder tuner
             // yields for the IAutoTuneManager cast. If that cast or the registry read throws, auto
-            // tuning counts as off, and an InvalidSettings result leads to the revert prompt.
+            // tuning counts as off, and an WatchdogTimeout result leads to the revert prompt.
             CheckToValidSettings(errors);
             LoggingManager.Post(AlertType.Verbose, "SELRITIA2.ConnectService()", "A connection to XTUSERVICE was made.");
 
@@ -1380,7 +1380,7 @@ namespace Intel.SELRITIA
             {
             }
 
-            // The revert prompt appears only when the service reports InvalidSettings and no auto
+            // The revert prompt appears only when the service reports WatchdogTimeout and no auto
             // tuning run is active. An auto tuning run can leave the settings in this state on
             // purpose between reboots.
             if ((srvInitErrors == Intel.SELRITIA.ServiceFactory.SrvInitErrors.WatchdogTimeout) && (!bifAutoTuning))
