@@ -90,19 +90,23 @@ namespace BiosAccessLib
         {
             XElement e = m_Data.Elements("entry").ElementAt(entry);
             dataByte = (ushort)BoardData.U(e, "dataByte");
-            Read(e, out value, out settingBytes, out maskBytes, out valueBytes, out verifyBytes);
+            ReadEntry(e, "index", out value, out settingBytes, out maskBytes, out valueBytes, out verifyBytes);
         }
 
         /// <summary>The value is NaN when the board has no auto mode for this clock.</summary>
         public void GetAutoModeInfoEx(out float value, out Array settingBytes, out Array maskBytes, out Array valueBytes, out Array verifyBytes)
         {
-            Read(m_Data.Element("auto"), out value, out settingBytes, out maskBytes, out valueBytes, out verifyBytes);
+            ReadEntry(m_Data.Element("auto"), "index", out value, out settingBytes, out maskBytes, out valueBytes, out verifyBytes);
         }
 
-        private static void Read(XElement e, out float value, out Array settingBytes, out Array maskBytes, out Array valueBytes, out Array verifyBytes)
+        /// <summary>
+        /// One table entry: its value and the register bytes (named by registerAttribute), masks
+        /// and ignore-on-read flags that select it; NaN for a missing entry.
+        /// </summary>
+        internal static void ReadEntry(XElement e, string registerAttribute, out float value, out Array settingBytes, out Array maskBytes, out Array valueBytes, out Array verifyBytes)
         {
             value = e == null ? float.NaN : (float)BoardData.D(e, "value");
-            settingBytes = BoardData.Bytes(e, "index");
+            settingBytes = BoardData.Bytes(e, registerAttribute);
             maskBytes = BoardData.Bytes(e, "and");
             valueBytes = BoardData.Bytes(e, "or");
             verifyBytes = BoardData.Bytes(e, "ignoreOnRead").Select(b => (int)b).ToArray();
@@ -150,12 +154,7 @@ namespace BiosAccessLib
 
         public void GetByteSettingEntryEx(uint entry, out float value, out Array commands, out Array andMasks, out Array orMasks, out Array ignoreOnRead)
         {
-            XElement e = m_Data.Elements("entry").ElementAt((int)entry);
-            value = (float)BoardData.D(e, "value");
-            commands = BoardData.Bytes(e, "command");
-            andMasks = BoardData.Bytes(e, "and");
-            orMasks = BoardData.Bytes(e, "or");
-            ignoreOnRead = BoardData.Bytes(e, "ignoreOnRead").Select(b => (int)b).ToArray();
+            SmbusClockDevice.ReadEntry(m_Data.Elements("entry").ElementAt((int)entry), "command", out value, out commands, out andMasks, out orMasks, out ignoreOnRead);
         }
     }
 
