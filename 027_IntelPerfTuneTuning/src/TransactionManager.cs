@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Permissions;
 using System.Threading;
 using System.Xml.Linq;
@@ -22,7 +24,9 @@ namespace Intel.PerfTune.Tuning
     /// activation order; proposals add up until Activate or Discard. An invalid proposal leaves
     /// the earlier ones as they were. The auto-tune scripts come from the metadata
     /// (autoTuneConfiguration): each stage raises one knob a supported value at a time and checks
-    /// each step with a stress test, stepping back when it fails.
+    /// each step with a stress test, stepping back when it fails. A step of a knob that needs a
+    /// reboot is committed, and the auto-tune waits for the reboot: its session is kept in
+    /// SessionFile, and Init after the reboot resumes it.
     /// </summary>
     public sealed class TransactionManager : MarshalByRefObject, ITuningInternal, ITransactionManager
     {
@@ -30,6 +34,11 @@ namespace Intel.PerfTune.Tuning
         /// Dependency resolution stops after this many passes even if the knobs keep changing.
         /// </summary>
         private const int MAX_RESOLVE_PASSES = 10;
+
+        /// <summary>
+        /// The auto-tune session waiting for a reboot.
+        /// </summary>
+        private static readonly string SessionFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoTuneSession.bin");
 
         private SafeRemotingEventingHandler<ActiveStateChangedEventArgs> ActiveStateChangedEventHandler
                         = new SafeRemotingEventingHandler<ActiveStateChangedEventArgs>();
@@ -58,6 +67,7 @@ namespace Intel.PerfTune.Tuning
         private AutoTuneID m_RunningAutoTune;
         private List<AutoTuneProgressChangedEventArgs> m_AutoTuneProgress = new List<AutoTuneProgressChangedEventArgs>();
         private AutoTuneCompletedEventArgs m_AutoTuneCompletion;
+        private Session m_WaitingSession;
         private volatile bool m_CancelRequested;
         private ITesting m_Testing;
         private string m_RunningTest;
@@ -75,7 +85,8 @@ namespace Intel.PerfTune.Tuning
 
         /// <summary>
         /// Takes the knobs of the IPluginManager and the auto-tune scripts of the IMetadataManager
-        /// registered with IoC; a second call does nothing.
+        /// registered with IoC, and resumes the auto-tune that waited for this boot; a second call
+        /// does nothing.
         /// </summary>
         public void Init()
         {
@@ -90,6 +101,10 @@ namespace Intel.PerfTune.Tuning
                 ResolveWithoutProposal();
                 LoadScripts(IoC.Resolve<IMetadataManager>());
                 Logger.Trace("TransactionManager initialized with {0} knobs and {1} auto-tune scripts.", m_Knobs.Count, m_Scripts.Count);
+            }
+            if (File.Exists(SessionFile))
+            {
+                ResumeAutoTune();
             }
         }
 
@@ -386,17 +401,17 @@ namespace Intel.PerfTune.Tuning
         {
             XElement time, spec;
             List<XElement> stages = Stages(Find(script, tuningTime, voltageSpec, out time, out spec));
-            IDictionary<KnobID, IValue> limits;
-            lock (m_Lock)
-            {
-                limits = VoltageLimits(stages, spec);
-            }
             Session session = new Session
             {
                 Input = new AutoTuneInput(script, tuningTime, voltageSpec),
                 HighEstimate = Span(time, "high"),
-                StressTime = Span(time, "stressTime")
+                StressTime = Span(time, "stressTime"),
+                Config = config
             };
+            lock (m_Lock)
+            {
+                session.Limits = VoltageLimits(stages, spec);
+            }
             ITesting testing = IoC.Resolve<ITesting>();
             if (testing == null)
             {
@@ -404,37 +419,42 @@ namespace Intel.PerfTune.Tuning
             }
             lock (m_AutoTuneLock)
             {
-                if (m_AutoTuneThread != null)
+                if (m_RunningAutoTune != null)
                 {
                     throw new InvalidOperationException("An auto-tune is running already.");
                 }
-                m_Testing = testing;
-                m_RunningAutoTune = script;
-                m_AutoTuneProgress = new List<AutoTuneProgressChangedEventArgs>();
-                m_AutoTuneCompletion = null;
-                m_CancelRequested = false;
-                m_AutoTuneThread = new Thread(() => RunAutoTune(session, stages, limits, config)) { IsBackground = true, Name = "AutoTune" };
-                m_AutoTuneThread.Start();
+                StartAutoTune(session, stages, testing);
             }
         }
 
         /// <summary>
         /// Asks the running auto-tune to stop; the stress test running is cancelled, the step it
-        /// checked is taken back and the auto-tune completes as cancelled.
+        /// checked (or waits for a reboot to check) is taken back and the auto-tune completes as
+        /// cancelled.
         /// </summary>
         public void CancelAutoTuneAsync()
         {
             string test;
+            Session waiting;
             lock (m_AutoTuneLock)
             {
-                if (m_AutoTuneThread == null)
+                waiting = m_WaitingSession;
+                m_WaitingSession = null;
+                if (waiting == null && m_AutoTuneThread == null)
                 {
                     return;
                 }
                 m_CancelRequested = true;
                 test = m_RunningTest;
             }
-            CancelTest(test);
+            if (waiting == null)
+            {
+                CancelTest(test);
+                return;
+            }
+            Apply(m_Knobs[waiting.Knob], waiting.Good);
+            Log(waiting, new uint[0], "Cancelled; {0} back to {1}", waiting.Knob, Show(waiting.Good));
+            Complete(waiting, AutoTuneResultStatus.Cancelled);
         }
 
         public event EventHandler<AutoTuneProgressChangedEventArgs> AutoTuneProgressChanged
@@ -454,17 +474,64 @@ namespace Intel.PerfTune.Tuning
         #region Auto-tune
 
         /// <summary>
-        /// A running auto-tune: what it was asked for, since when, and its log.
+        /// A running auto-tune: what it was asked for, since when, and its log; while it waits for a
+        /// reboot, also the stage and step, the knob and its last good and its committed value.
         /// </summary>
+        [Serializable]
         private sealed class Session
         {
-            public IAutoTuneInput Input;
+            public AutoTuneInput Input;
             public string Id = Guid.NewGuid().ToString();
             public DateTime Started = DateTime.Now;
             public TimeSpan HighEstimate;
             public TimeSpan StressTime;
             public string Stage;
             public List<IAutoTuneLogItem> Log = new List<IAutoTuneLogItem>();
+            public IDictionary<KnobID, IValue> Limits;
+            public IDictionary<ParamID, ValueID> Config;
+            public int StageIndex;
+            public uint Step;
+            public KnobID Knob;
+            public KnobValue Good;
+            public KnobValue Tried;
+            public KnobValue Voltage;
+        }
+
+        private void StartAutoTune(Session session, List<XElement> stages, ITesting testing)
+        {
+            m_Testing = testing;
+            m_RunningAutoTune = session.Input.ScriptIdentifier;
+            m_AutoTuneProgress = new List<AutoTuneProgressChangedEventArgs>();
+            m_AutoTuneCompletion = null;
+            m_CancelRequested = false;
+            m_AutoTuneThread = new Thread(() => RunAutoTune(session, stages)) { IsBackground = true, Name = "AutoTune" };
+            m_AutoTuneThread.Start();
+        }
+
+        /// <summary>
+        /// Runs on the session kept in SessionFile, from the step that waited for this boot.
+        /// </summary>
+        private void ResumeAutoTune()
+        {
+            try
+            {
+                Session session;
+                using (Stream stream = File.OpenRead(SessionFile))
+                {
+                    session = (Session)new BinaryFormatter().Deserialize(stream);
+                }
+                XElement time, spec;
+                List<XElement> stages = Stages(Find(session.Input.ScriptIdentifier, session.Input.TuningTimeSpecification, session.Input.VoltageSpecification, out time, out spec));
+                lock (m_AutoTuneLock)
+                {
+                    StartAutoTune(session, stages, IoC.Resolve<ITesting>() ?? throw new InvalidOperationException("The server has no stress tests."));
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.TraceError("The auto-tune that waited for this boot can not resume: {0}", LogTools.ExceptionDump(ex));
+                File.Delete(SessionFile);
+            }
         }
 
         /// <summary>
@@ -511,7 +578,7 @@ namespace Intel.PerfTune.Tuning
         }
 
         /// <summary>
-        /// The stages of a script whose knob this board has, can set, and applies without a reboot.
+        /// The stages of a script whose knob this board has and can set.
         /// </summary>
         private List<XElement> Stages(XElement script)
         {
@@ -520,7 +587,7 @@ namespace Intel.PerfTune.Tuning
                 return script.Elements(script.Name.Namespace + "stage").Where(s =>
                 {
                     Knob knob;
-                    return m_Knobs.TryGetValue(new KnobID((string)s.Attribute("knob")), out knob) && knob.Data.Settable && !knob.Data.RebootRequired;
+                    return m_Knobs.TryGetValue(new KnobID((string)s.Attribute("knob")), out knob) && knob.Data.Settable;
                 }).ToList();
             }
         }
@@ -547,17 +614,21 @@ namespace Intel.PerfTune.Tuning
             return limits;
         }
 
-        private void RunAutoTune(Session session, List<XElement> stages, IDictionary<KnobID, IValue> limits, IDictionary<ParamID, ValueID> config)
+        private void RunAutoTune(Session session, List<XElement> stages)
         {
-            AutoTuneResultStatus status = AutoTuneResultStatus.Succeeded;
+            AutoTuneResultStatus? status = AutoTuneResultStatus.Succeeded;
             m_Testing.TestCompleted += OnTestCompleted;
             try
             {
-                Log(session, new uint[0], "Auto-tune {0} started: tuning time {1}, voltage {2}", session.Input.ScriptIdentifier, session.Input.TuningTimeSpecification, session.Input.VoltageSpecification);
-                Progress(session, "Starting", TimeSpan.Zero);
-                for (int i = 0; i < stages.Count && status == AutoTuneResultStatus.Succeeded; i++)
+                if (session.Tried == null)
                 {
-                    status = RunStage(session, (uint)(i + 1), stages[i], limits, config);
+                    Log(session, new uint[0], "Auto-tune {0} started: tuning time {1}, voltage {2}", session.Input.ScriptIdentifier, session.Input.TuningTimeSpecification, session.Input.VoltageSpecification);
+                }
+                Progress(session, session.Tried == null ? "Starting" : "Resuming after the reboot", TimeSpan.Zero);
+                for (int i = session.StageIndex; i < stages.Count && status == AutoTuneResultStatus.Succeeded; i++)
+                {
+                    session.StageIndex = i;
+                    status = RunStage(session, (uint)(i + 1), stages[i]);
                 }
             }
             catch (Exception ex)
@@ -571,7 +642,22 @@ namespace Intel.PerfTune.Tuning
                 m_Testing.TestCompleted -= OnTestCompleted;
             }
 
+            if (status == null)
+            {
+                lock (m_AutoTuneLock)
+                {
+                    m_WaitingSession = session;
+                    m_AutoTuneThread = null;
+                }
+                return;
+            }
+            Complete(session, status.Value);
+        }
+
+        private void Complete(Session session, AutoTuneResultStatus status)
+        {
             Log(session, new uint[0], "Auto-tune {0}", status);
+            File.Delete(SessionFile);
             var completed = new AutoTuneCompletedEventArgs
             {
                 Status = status,
@@ -592,9 +678,11 @@ namespace Intel.PerfTune.Tuning
         /// <summary>
         /// Raises the stage's knob one supported value at a time while the stress test passes.
         /// After a failure the knob steps back to the last value that passed, and the stage's
-        /// voltage knob, while under its limit, is raised one value for another try.
+        /// voltage knob, while under its limit, is raised one value for another try. A step that
+        /// needs a reboot is kept in SessionFile and null returned; after the reboot the step is
+        /// tested when the knob booted at its value, and failed when not.
         /// </summary>
-        private AutoTuneResultStatus RunStage(Session session, uint stage, XElement element, IDictionary<KnobID, IValue> limits, IDictionary<ParamID, ValueID> config)
+        private AutoTuneResultStatus? RunStage(Session session, uint stage, XElement element)
         {
             Knob knob = m_Knobs[new KnobID((string)element.Attribute("knob"))];
             Knob voltage = null;
@@ -605,45 +693,77 @@ namespace Intel.PerfTune.Tuning
             TestID test = new TestID((string)element.Attribute("test"));
             KnobID id = knob.Data.Configuration.ID;
             session.Stage = (string)element.Attribute("name");
-            Log(session, new[] { stage }, "Stage {0}: {1}", stage, session.Stage);
 
-            KnobValue good = knob.Data.Active;
-            for (uint step = 1; ; step++)
+            bool resumed = session.Tried != null;
+            KnobValue good = resumed ? session.Good : knob.Data.Active;
+            KnobValue next = session.Tried;
+            uint first = resumed ? session.Step : 1;
+            if (!resumed)
+            {
+                Log(session, new[] { stage }, "Stage {0}: {1}", stage, session.Stage);
+            }
+            else if (voltage != null && session.Voltage != null)
+            {
+                // the voltage raised before the reboot
+                Apply(voltage, session.Voltage);
+            }
+            session.Tried = null;
+            for (uint step = first; ; step++)
             {
                 uint[] author = { stage, step };
-                KnobValue next = knob.Data.SupportedValues.Where(v => v > good).DefaultIfEmpty().Min();
                 if (next == null)
                 {
-                    Log(session, author, "{0} is at its highest value, {1}", id, Show(good));
-                    return AutoTuneResultStatus.Succeeded;
-                }
-                if (m_CancelRequested)
-                {
-                    return AutoTuneResultStatus.Cancelled;
+                    next = knob.Data.SupportedValues.Where(v => v > good).DefaultIfEmpty().Min();
+                    if (next == null)
+                    {
+                        Log(session, author, "{0} is at its highest value, {1}", id, Show(good));
+                        return AutoTuneResultStatus.Succeeded;
+                    }
+                    if (m_CancelRequested)
+                    {
+                        return AutoTuneResultStatus.Cancelled;
+                    }
+
+                    Apply(knob, next);
+                    Log(session, author, "{0} raised to {1}", id, Show(next));
+                    if (RebootPending)
+                    {
+                        session.Voltage = voltage == null ? null : voltage.Data.Active;
+                        WaitForReboot(session, author, id, good, next, step);
+                        return null;
+                    }
                 }
 
-                Apply(knob, next);
-                Log(session, author, "{0} raised to {1}", id, Show(next));
-                TestCompletedEventArgs result = Stress(session, test, config, LogTools.Format("Testing {0} at {1}", id, Show(next)));
-                if (result.Cancelled || m_CancelRequested)
+                TestCompletedEventArgs result = null;
+                if (!next.ID.Equals(knob.Data.Active.ID))
+                {
+                    Log(session, author, "{0} did not boot at {1}", id, Show(next));
+                }
+                else
+                {
+                    result = Stress(session, test, session.Config, LogTools.Format("Testing {0} at {1}", id, Show(next)));
+                }
+                if (result != null && (result.Cancelled || m_CancelRequested))
                 {
                     Apply(knob, good);
                     Log(session, author, "Cancelled; {0} back to {1}", id, Show(good));
                     return AutoTuneResultStatus.Cancelled;
                 }
-                if (result.Pass)
+                if (result != null && result.Pass)
                 {
                     Log(session, author, "{0} at {1} passed the {2}", id, Show(next), test);
                     good = next;
+                    next = null;
                     continue;
                 }
 
                 Apply(knob, good);
-                Log(session, author, "{0} at {1} failed the {2}; stepped back to {3}", id, Show(next), test, Show(good));
+                Log(session, author, "{0} at {1} failed{2}; stepped back to {3}", id, Show(next), result == null ? "" : " the " + test, Show(good));
+                next = null;
                 KnobValue more = null;
-                if (voltage != null && limits.ContainsKey(voltage.Data.Configuration.ID))
+                if (voltage != null && session.Limits.ContainsKey(voltage.Data.Configuration.ID))
                 {
-                    KnobValue limit = (KnobValue)limits[voltage.Data.Configuration.ID];
+                    KnobValue limit = (KnobValue)session.Limits[voltage.Data.Configuration.ID];
                     more = voltage.Data.SupportedValues.Where(v => v > voltage.Data.Active && !(v > limit)).DefaultIfEmpty().Min();
                 }
                 if (more == null)
@@ -653,6 +773,30 @@ namespace Intel.PerfTune.Tuning
                 Apply(voltage, more);
                 Log(session, author, "{0} raised to {1}", voltage.Data.Configuration.ID, Show(more));
             }
+        }
+
+        private bool RebootPending
+        {
+            get { lock (m_Lock) { return m_State.RebootRequired; } }
+        }
+
+        /// <summary>
+        /// Keeps the session in SessionFile and arms the watchdog for the reboot that brings the
+        /// committed value into effect.
+        /// </summary>
+        private void WaitForReboot(Session session, uint[] author, KnobID id, KnobValue good, KnobValue next, uint step)
+        {
+            session.Knob = id;
+            session.Good = good;
+            session.Tried = next;
+            session.Step = step;
+            Log(session, author, "Waiting for a reboot to test {0} at {1}", id, Show(next));
+            Reboot();
+            using (Stream stream = File.Create(SessionFile))
+            {
+                new BinaryFormatter().Serialize(stream, session);
+            }
+            Progress(session, "Waiting for a reboot", TimeSpan.Zero);
         }
 
         private static string Show(KnobValue value)

@@ -109,6 +109,11 @@ namespace Intel.PerfTune.Server
             service.Monitoring = new MonitoringService(plugins.Monitors);
 
             IoC.RegisterInstance<IWatchdog>(m_Watchdog);
+            // Before the tuning: an auto-tune that waited for this boot resumes with its tests.
+            TestManager testManager = new TestManager();
+            IoC.RegisterInstance<ITesting>(testManager);
+            service.Testing = testManager;
+
             m_Tuning = new TransactionManager();
             IoC.RegisterInstance<ITuning>(m_Tuning);
             IoC.RegisterInstance<ITuningInternal>(m_Tuning);
@@ -126,10 +131,6 @@ namespace Intel.PerfTune.Server
             }
             Agent agent = new Agent();
             m_Disposables.Add(agent);
-
-            TestManager testManager = new TestManager();
-            IoC.RegisterInstance<ITesting>(testManager);
-            service.Testing = testManager;
 
             // Built on its first Resolve: it reads the system's components through WMI.
             IoC.RegisterType<IPlatformInfo, PlatformInfo>();

@@ -2,6 +2,7 @@
 // devices; a COM interop library on Windows). It serves the simulated board of BoardData.cs with
 // the types and members the server calls.
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Board;
@@ -354,6 +355,7 @@ namespace BiosAccessLib
                     throw new ArgumentException("The BIOS has no setting " + settingId);
                 }
                 m_Board.BiosNextBoot[settingId] = value;
+                File.WriteAllLines(m_Board.NextBootFile, m_Board.BiosNextBoot.Select(e => e.Key + " " + e.Value));
             }
         }
 

@@ -2,6 +2,9 @@
 // libraries BiosAccessLib, SmbusAccessLib and ChipsetAccessLib. It loads one board from
 // board.xml (beside this assembly, or the file named by the AppDomain data "Board.DataFile")
 // and keeps its state for the life of the process: a write changes what later reads return.
+// The BIOS entries asked for the next boot are kept in <data file>.nextboot, as the BIOS keeps
+// them over a restart: each later process that loads the board boots with them (delete the file
+// to boot as the data file says).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +36,7 @@ namespace Board
         internal readonly Dictionary<byte, ushort> BiosNextBoot = new Dictionary<byte, ushort>();
         internal XElement Watchdog;
         internal XElement CpuMonitor;
+        internal string NextBootFile;
 
         internal static BoardData Current
         {
@@ -48,6 +52,14 @@ namespace Board
                             path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(BoardData).Assembly.CodeBase).LocalPath), "board.xml");
                         }
                         s_Board = new BoardData(XDocument.Load(path).Root);
+                        s_Board.NextBootFile = path + ".nextboot";
+                        if (File.Exists(s_Board.NextBootFile))
+                        {
+                            foreach (uint[] entry in File.ReadAllLines(s_Board.NextBootFile).Select(Numbers))
+                            {
+                                s_Board.BiosAtBoot[(byte)entry[0]] = s_Board.BiosNextBoot[(byte)entry[0]] = (ushort)entry[1];
+                            }
+                        }
                     }
                     return s_Board;
                 }

@@ -177,5 +177,48 @@ namespace Intel.SELRITIA.Tests.EndToEnd
             Assert.True(window.Ended.WaitOne(20000));
             Assert.DoesNotContain(started.UserState, testing.RunningTestInstances);
         }
+
+        private class AutoTuneMonitorWindow : IAutoTuneObserver
+        {
+            public IAutoTuneStatus Last;
+            public readonly ManualResetEvent Waiting = new ManualResetEvent(false);
+            public readonly ManualResetEvent Ended = new ManualResetEvent(false);
+
+            public void Notify(IObservable o, IAutoTuneStatus s)
+            {
+                Last = s;
+                if (s.CurrentTaskDescription == "Waiting for a reboot")
+                {
+                    Waiting.Set();
+                }
+                if (s.AutoTuneStatusEnum == AutoTuneStatusEnum.Canceled)
+                {
+                    Ended.Set();
+                }
+            }
+        }
+
+        [Fact]
+        public void AnAutoTuneWaitsForTheRebootOfItsFirstStepAndIsStopped()
+        {
+            IService service;
+            IAutoTuneManager autoTune = Connect(out service);
+            KnobID ratio = new KnobID("MaxTurboRatio1Core");
+            Assert.True(autoTune.IsEnabled);
+            string script = autoTune.Scripts[0].ID;
+            Assert.Equal(new[] { "1-core turbo ratio" }, autoTune.GetStageList(script, "Quick", "WithinSpec", null));
+            var window = new AutoTuneMonitorWindow();
+
+            autoTune.Start(window, script, "Quick", "WithinSpec", null);
+            Assert.True(window.Waiting.WaitOne(20000));
+            Assert.True(autoTune.IsRunning);
+            Assert.Equal(23m, service.Tuning.CurrentState.Knobs[ratio].Values.Committed.ID.Normalized);
+
+            autoTune.Stop();
+            Assert.True(window.Ended.WaitOne(20000));
+            Assert.False(autoTune.IsRunning);
+            Assert.Equal("Cancelled; MaxTurboRatio1Core back to 22x", window.Last.Log[window.Last.Log.Count - 2].Text);
+            Assert.Equal(22m, service.Tuning.CurrentState.Knobs[ratio].Values.Committed.ID.Normalized);
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace Intel.SELRITIA.Tests.Server
 {
     /// <summary>
     /// The transaction manager (027) over the plugin manager's knobs on the stand-in board, with
-    /// the auto-tune script of autotune-test.xml.
+    /// the auto-tune script of autotune-test.xml (the shipped one where a step needs a reboot).
     /// </summary>
     public class TransactionManagerTests : IDisposable
     {
@@ -169,6 +169,33 @@ namespace Intel.SELRITIA.Tests.Server
             Assert.Equal(AutoTuneResultStatus.Cancelled, m_Result.Status);
             Assert.Equal("Cancelled; CPUCoreVoltage back to 1.200 V", m_Result.Log[m_Result.Log.Count - 2].Text);
             Assert.Equal(1.2f, BoardVoltage());
+        }
+
+        [Fact]
+        public void AnAutoTuneWaitingForARebootResumesWhenTheServerStartsAgain()
+        {
+            // the shipped script: its turbo ratio stage needs a reboot
+            IoC.RegisterInstance<ITesting>(new SecondRunFails());
+            var before = new TransactionManager();
+            var waiting = new ManualResetEvent(false);
+            before.AutoTuneProgressChanged += (s, e) => { if (e.CurrentTaskDescription == "Waiting for a reboot") waiting.Set(); };
+            before.Init();
+            before.AutoTuneAsync(new AutoTuneID("PerformanceAutoTune"), new TuningTimeID("Quick"), new VoltageSpecID("WithinSpec"), null);
+            Assert.True(waiting.WaitOne(10000));
+
+            // this process's stand-in BIOS still boots at 22x: the resumed step fails to boot
+            var after = new TransactionManager();
+            after.AutoTuneCompleted += (s, e) => { m_Result = e; m_Completed.Set(); };
+            after.Init();
+            Assert.True(m_Completed.WaitOne(10000));
+
+            Assert.Equal(AutoTuneResultStatus.Succeeded, m_Result.Status);
+            Assert.Contains(m_Result.Log, l => l.Text == "MaxTurboRatio1Core at 23x failed; stepped back to 22x");
+            ushort nextBoot = 1;
+            new BiosSettingControlClass().ReadSettingForNextBoot(29, ref nextBoot);
+            Assert.Equal(0, nextBoot);
+            Assert.Null(after.RunningAutoTune);
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AutoTuneSession.bin")));
         }
     }
 }
