@@ -728,8 +728,12 @@ namespace Intel.PerfTune.Tuning
                     Log(session, author, "{0} raised to {1}", id, Show(next));
                     if (RebootPending)
                     {
+                        session.Knob = id;
+                        session.Good = good;
+                        session.Tried = next;
+                        session.Step = step;
                         session.Voltage = voltage == null ? null : voltage.Data.Active;
-                        WaitForReboot(session, author, id, good, next, step);
+                        WaitForReboot(session, author);
                         return null;
                     }
                 }
@@ -782,15 +786,11 @@ namespace Intel.PerfTune.Tuning
 
         /// <summary>
         /// Keeps the session in SessionFile and arms the watchdog for the reboot that brings the
-        /// committed value into effect.
+        /// session's tried value into effect.
         /// </summary>
-        private void WaitForReboot(Session session, uint[] author, KnobID id, KnobValue good, KnobValue next, uint step)
+        private void WaitForReboot(Session session, uint[] author)
         {
-            session.Knob = id;
-            session.Good = good;
-            session.Tried = next;
-            session.Step = step;
-            Log(session, author, "Waiting for a reboot to test {0} at {1}", id, Show(next));
+            Log(session, author, "Waiting for a reboot to test {0} at {1}", session.Knob, Show(session.Tried));
             Reboot();
             using (Stream stream = File.Create(SessionFile))
             {
