@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Management;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Permissions;
 using System.Threading;
@@ -260,8 +261,10 @@ namespace Intel.PerfTune.Tuning
         }
 
         /// <summary>
-        /// Commits the proposed values that need a reboot and asks the watchdog (IWatchdog, when
-        /// IoC has one) to guard the next boot. The restart itself is left to the operating system.
+        /// Commits the proposed values that need a reboot, asks the watchdog (IWatchdog, when IoC
+        /// has one) to guard the next boot, then asks the operating system for a restart (WMI's
+        /// Win32_OperatingSystem.Reboot, with the shutdown privilege the service holds). Where
+        /// WMI is missing, as under Mono, the request fails and is logged.
         /// </summary>
         public void Reboot()
         {
@@ -284,6 +287,21 @@ namespace Intel.PerfTune.Tuning
             catch (Exception ex)
             {
                 Logger.TraceWarn("The watchdog is not armed for the next boot: {0}", ex.Message);
+            }
+            try
+            {
+                using (ManagementClass os = new ManagementClass("Win32_OperatingSystem"))
+                {
+                    os.Scope.Options.EnablePrivileges = true;
+                    foreach (ManagementObject instance in os.GetInstances())
+                    {
+                        instance.InvokeMethod("Reboot", null);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.TraceWarn("No restart was requested: {0}", ex.Message);
             }
         }
 
@@ -785,17 +803,17 @@ namespace Intel.PerfTune.Tuning
         }
 
         /// <summary>
-        /// Keeps the session in SessionFile and arms the watchdog for the reboot that brings the
-        /// session's tried value into effect.
+        /// Keeps the session in SessionFile, then arms the watchdog and asks for the reboot that
+        /// brings the session's tried value into effect.
         /// </summary>
         private void WaitForReboot(Session session, uint[] author)
         {
             Log(session, author, "Waiting for a reboot to test {0} at {1}", session.Knob, Show(session.Tried));
-            Reboot();
             using (Stream stream = File.Create(SessionFile))
             {
                 new BinaryFormatter().Serialize(stream, session);
             }
+            Reboot();
             Progress(session, "Waiting for a reboot", TimeSpan.Zero);
         }
 

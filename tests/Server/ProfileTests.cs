@@ -50,7 +50,7 @@ namespace Intel.SELRITIA.Tests.Server
         /// Registers instance as T until disposed; then the one registered before (by a server
         /// another test started) comes back.
         /// </summary>
-        private static IDisposable Register<T>(T instance) where T : class
+        internal static IDisposable Register<T>(T instance) where T : class
         {
             T previous = IoC.Resolve<T>();
             IoC.RegisterInstance(instance);

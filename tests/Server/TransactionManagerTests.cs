@@ -11,6 +11,7 @@ using Intel.PerfTune.RemotingBoundary2;
 using Intel.PerfTune.Testing;
 using Intel.PerfTune.Tuning;
 using Intel.PerfTune.VirtualDevices;
+using Intel.PerfTune.Watchdog;
 using Intel.Utilities;
 using Xunit;
 
@@ -107,6 +108,47 @@ namespace Intel.SELRITIA.Tests.Server
             m_Tuning.Activate();
             Assert.Equal(1.225f, BoardVoltage());
             Assert.Equal(1.225m, m_Tuning.CurrentState.ToProfile().Values[Voltage].Normalized);
+        }
+
+        /// <summary>A watchdog that can be armed for the next boot; it notes the committed 1-core ratio then.</summary>
+        private sealed class BootWatchdog : IWatchdog
+        {
+            public ushort CommittedWhenArmed = ushort.MaxValue;
+
+            public WatchdogStatus Status { get { return WatchdogStatus.Initialized; } }
+
+            public bool BootSupport { get { return true; } }
+
+            public void Init() { }
+
+            public void RegisterWatchdogTimerObject(object obj, WatchDogTimerPingDelegate pingDelegate) { }
+
+            public void RegisterWatchdogTimerObject(object obj) { }
+
+            public void UnregisterWatchdogTimerObject(object obj) { }
+
+            public void ForceWatchdogTimerStop() { }
+
+            public void EnableOnNextBoot()
+            {
+                new BiosSettingControlClass().ReadSettingForNextBoot(29, ref CommittedWhenArmed);
+            }
+        }
+
+        [Fact]
+        public void RebootCommitsArmsTheWatchdogAndThenAsksForTheRestart()
+        {
+            var watchdog = new BootWatchdog();
+            using (ProfileTests.Register<IWatchdog>(watchdog))
+            {
+                IState state;
+                Assert.True(m_Tuning.Propose(new Dictionary<KnobID, ValueID> { { Ratio, new ValueID(23m) } }, out state));
+
+                // the restart request comes last; under Mono (no WMI) it fails and is only logged
+                m_Tuning.Reboot();
+                Assert.Equal(1, watchdog.CommittedWhenArmed);
+                Assert.Equal(23m, m_Tuning.CurrentState.Knobs[Ratio].Values.Committed.ID.Normalized);
+            }
         }
 
         /// <summary>Stress tests that end at once, passing but for the second run.</summary>

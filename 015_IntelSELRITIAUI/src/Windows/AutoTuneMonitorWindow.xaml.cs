@@ -256,7 +256,7 @@ namespace Intel.SELRITIA.UI.Windows
 						TaskSchedulerHelper.RemoveAutoTuneShortcut();
 					}
 				}
-				else if(AutoTuneStatusEnum.Successful == status.AutoTuneStatusEnum)
+				else if(AutoTuneStatusEnum.Successful == status.AutoTuneStatusEnum || AutoTuneStatusEnum.Canceled == status.AutoTuneStatusEnum)
 				{
 					StopTuningButton.Content = "Close";
 					StopTuningButton.IsEnabled = true;

@@ -235,8 +235,13 @@ namespace Intel.SELRITIA.UI.Windows
             {
                 LoggingManager.Post(AlertType.Error, UI.Properties.Resources.Error, e);
 
-                var errWin = new ErrorWindow("Error in Intel(R) Stress Test helper thread.", e);
-                errWin.ShowDialog();
+                // The error window is a WPF window, so it is made and shown on this window's
+                // dispatcher, not on the helper thread.
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
+                {
+                    var errWin = new ErrorWindow("Error in Intel(R) Stress Test helper thread.", e);
+                    errWin.ShowDialog();
+                }));
             }
             finally
             {
