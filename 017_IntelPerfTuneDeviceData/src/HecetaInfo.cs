@@ -318,6 +318,16 @@ namespace Intel.PerfTune.DeviceData
                 register = (byte)(98);
                 reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress, register, hwResponse, exceptionContext));
             }
+            else if (IdOfItem == ItemId.THERMAL_MODE)
+            {
+                // The operating mode reads the three fan controllers' configuration registers that
+                // its apply writes.
+                for (int i = 0; i < 3; i++)
+                {
+                    register = (byte)((byte)Fans.HecetaSmbusRegisters.FanControl1Configuration1 + i);
+                    reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress, register, hwResponse, exceptionContext));
+                }
+            }
             else
             {
                 throw new Exception("Unhandled ItemId: " + IdOfItem);

@@ -22,6 +22,9 @@ namespace Intel.PerfTune.DeviceData
             {
                 throw new ArgumentException("item_id of " + item_id + " is not valid for this class.", "item_id");
             }
+
+            // The system manages the fans by default: Restore on the cooling palette goes back to it.
+            SystemDefaultValue = ThermalControlMode.HecetaTemperature;
         }
 
         #region IHardwareCommandMessageContainer Members

@@ -27,7 +27,7 @@ namespace Intel.PerfTune.Knobs
 
             initSetting = initset;
             ID = id;
-            Data.Boot = new KnobValue(typeof(byte), (byte)initset.ValueOnBoot);                         // boot state for this element
+            Data.Boot = new KnobValue(typeof(byte), initset.ValueOnBoot);                                // boot state for this element
             Data.Default = new KnobValue(typeof(byte), (byte)initset.SystemDefaultValue);               // default value for boot parameter (e.g. NV_Default)
             Data.Active = new KnobValue(typeof(byte), (byte)((IParameterInputDiscrete<ThermalControlMode>)initset).Value);  // actively committed value (e.g. NV_Written).
             Data.Proposed = null;                                                                       // temporary proposed values

@@ -45,6 +45,12 @@ namespace Intel.PerfTune.VirtualDevices
                 m_Overrides.Add(id, override_);
             }
 
+            // the voltage monitors, read through the same GetVoltageData
+            for (ItemId id = ItemId.RESERVED_MONITOR_VOLT_START; id <= ItemId.RESERVED_MONITOR_VOLT_END; id++)
+            {
+                m_Overrides.Add(id, override_);
+            }
+
             // Initialization runs after the overrides are registered, so it can see them.
             _DefaultInit(true, false, false);
         }

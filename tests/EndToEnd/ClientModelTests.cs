@@ -27,7 +27,7 @@ namespace Intel.SELRITIA.Tests.EndToEnd
         private class Control : ITuningObserver
         {
             public string Name { get; set; }
-            public string CategoryName { get { return Palette; } }
+            public string CategoryName { get; set; } = Palette;
             public decimal? Value { get; set; }
             public void NotifyError(string s) { }
             public void Notify(IObservable o) { }
@@ -91,6 +91,49 @@ namespace Intel.SELRITIA.Tests.EndToEnd
             {
                 tuning.Unsubscribe("XMP", control);
             }
+        }
+
+        [Fact]
+        public void PaletteRestoreLeavesAKnobWithoutADefaultAsItIs()
+        {
+            IService service;
+            TuningManager tuning = Connect(out service);
+            KnobID clockID = new KnobID("HostClockFrequency");
+            var clock = new Control { Name = "HostClockFrequency", CategoryName = "ProcessorPalette", Value = 140m };
+            var voltage = new Control { Name = "CPUCoreVoltage", CategoryName = "ProcessorPalette", Value = 1.225m };
+            tuning.Subscribe("HostClockFrequency", clock);
+            tuning.Subscribe("CPUCoreVoltage", voltage);
+            try
+            {
+                tuning.Apply();
+                Assert.Equal(140m, service.Tuning.CurrentState.Knobs[clockID].Values.Proposed.ID.Normalized);
+
+                // the host clock goes back to its default; the voltage (no default) is not proposed
+                tuning.Reset("ProcessorPalette");
+                IKnobValues clockValues = service.Tuning.CurrentState.Knobs[clockID].Values;
+                Assert.Equal(133.33m, (clockValues.Proposed ?? clockValues.Active).ID.Normalized);
+                Assert.Equal(1.225m, service.Tuning.CurrentState.Knobs[new KnobID("CPUCoreVoltage")].Values.Active.ID.Normalized);
+            }
+            finally
+            {
+                voltage.Value = 1.2m;
+                tuning.Apply();
+                tuning.Unsubscribe("HostClockFrequency", clock);
+                tuning.Unsubscribe("CPUCoreVoltage", voltage);
+            }
+        }
+
+        [Fact]
+        public void GaugeMonitorsCarryTheMetadataTheGaugesRead()
+        {
+            IService service;
+            IObservable monitor = MonitorFactory.GetInstance(Connect(out service));
+
+            IValue temperature = monitor.GetValue("CPU_CORE_TEMPERATURE_MONITOR");   // a TemperatureGauge's
+            IValue voltage = monitor.GetValue("PROC1_VOLTAGE_MONITOR");              // a VoltageMeter's
+            Assert.Equal("°C", temperature.Metadata["Units"]);
+            Assert.Equal("Processor 1 Voltage", voltage.Metadata["Description"]);
+            Assert.Equal(1.2m, voltage.Value);
         }
 
         [Fact]

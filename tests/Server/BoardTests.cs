@@ -74,14 +74,20 @@ namespace Intel.SELRITIA.Tests.Server
         public void HecetaMonitorsReadTheChipsRegisters()
         {
             IItemData<ushort> fan, stoppedFan;
-            IItemData<float> temperature;
+            IItemData<float> temperature, cpuVoltage, ioh, rail12;
             Detection.Value.GetThermalDataFanSpeed(ItemId.CPU_FAN_SPEED_MONITOR, out fan);
             Detection.Value.GetThermalDataFanSpeed(ItemId.MCH_FAN_SPEED_MONITOR, out stoppedFan);
             Detection.Value.GetThermalFloat(ItemId.MCH_TEMPERATURE_MONITOR, out temperature);
+            Detection.Value.GetVoltageData(ItemId.PROC1_VOLTAGE_MONITOR, out cpuVoltage);
+            Detection.Value.GetVoltageData(ItemId.IOH_VOLTAGE_MONITOR, out ioh);
+            Detection.Value.GetVoltageData(ItemId.POS_12_VOLT_RAIL_MONITOR, out rail12);
 
             Assert.Equal(1500, Read(fan));             // tach count 0E10h
             Assert.Equal(0, Read(stoppedFan));         // tach FFFFh: not turning
             Assert.Equal(38f, Read(temperature));      // zone 3 register 27h
+            Assert.Equal(1.2f, Read(cpuVoltage), 3);   // Vccp input 21h = 66h of 3 V
+            Assert.Equal(1.11f, Read(ioh), 3);         // 2.5 V input 20h = 55h of 3.33 V (IOH: the BIOS has an IOH voltage)
+            Assert.Equal(12.11f, Read(rail12), 2);     // 12 V input 24h = C1h of 16 V
         }
 
         [Fact]

@@ -98,6 +98,26 @@ namespace Intel.SELRITIA.Tests.Server
         }
 
         [Fact]
+        public void CoolingModeKnobIsBuiltFromTheHecetaModeAndSwitchesIt()
+        {
+            Knob mode = Knob("THERMAL_MODE");
+            Assert.IsType<CoolingModeKnob>(mode);
+            Assert.Equal(new[] { 0m, 1m }, mode.Data.SupportedValues.Select(v => v.ID.Normalized));   // manual, automatic
+            Assert.Equal(1m, mode.Data.Default.ID.Normalized);
+
+            // each fan controller's configuration register (5Ch..5Eh) takes the mode
+            var smbus = new SmbusAccessLib.SmbusControlClass();
+            byte configuration;
+            foreach (decimal value in new[] { 1m, 0m })
+            {
+                mode.Propose(new ValueID(value));
+                mode.Activate(false);
+                smbus.ByteRead(0x2E, 0x5E, out configuration);
+                Assert.Equal(value == 1m, (configuration & 0xE8) == 0xC0);
+            }
+        }
+
+        [Fact]
         public void DerivedKnobFollowsItsSource()
         {
             Knob host = Knob("HostClockFrequency");

@@ -991,8 +991,8 @@ namespace Intel.SELRITIA.Tuning
         /// the knob/value map that Propose sends. Active mode compares each observer's value with
         /// the proposed value, or the active one when nothing is proposed; the map takes the
         /// observer's value. Default mode compares the knob's current proposed-or-active value with
-        /// its default; the map takes the default. At most one entry is made per knob. Knobs that
-        /// can't be resolved are logged and skipped.
+        /// its default; the map takes the default, and a knob without a default is skipped. At most
+        /// one entry is made per knob. Knobs that can't be resolved are logged and skipped.
         /// </summary>
         private IDictionary<KnobID, ValueID> BuildProposalDictionary(KnobCompareMode compareMode, string filterCategoryName)
         {
@@ -1040,6 +1040,12 @@ namespace Intel.SELRITIA.Tuning
                                 else
                                 {
                                     xtuValue = knob.Values.Default;
+                                    // A knob without a default (an empty value) is left as it
+                                    // is, as the server's profile proposal leaves it.
+                                    if (xtuValue.ID.NaturalType == typeof(object))
+                                    {
+                                        continue;
+                                    }
                                     // In Default mode, "observerValue" holds the knob's current
                                     // proposed-or-active value, not the observer's value. The
                                     // difference check below therefore compares the current value
