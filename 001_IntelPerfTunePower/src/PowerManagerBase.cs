@@ -155,8 +155,10 @@ namespace Intel.PerfTune.Power
         {
             if (explicitDisposing)
             {
-                // Only detaches the handler; the watcher itself is left as it is.
+                // Detaches the handler, then stops and releases the watcher.
                 this.powerEventWatcher.EventArrived -= PowerEventArrived;
+                this.powerEventWatcher.Stop();
+                this.powerEventWatcher.Dispose();
             }
         }
 
