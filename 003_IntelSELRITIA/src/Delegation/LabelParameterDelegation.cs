@@ -3,7 +3,7 @@
  * when constructed and again on every value change while the client is connected. The text comes
  * from the actual value or the proposed value, is parsed as a float, divided by a conversion
  * factor and passed through the format string. If parsing or formatting fails, the label falls
- * back to the proposed value's text.
+ * back to the text that was read.
  */
 namespace Intel.SELRITIA.Delegation
 {
@@ -106,9 +106,9 @@ namespace Intel.SELRITIA.Delegation
          catch (System.Exception objE)
          {
             Logging.LoggerProxy.LogException(Resource.Error, objE);
-            // The fallback shows the proposed value whichever value was read, and it is formatted
+            // The fallback shows the text that was read, and it is formatted
             // without the conversion factor.
-            UpdateLabel(m_objParameter.ProposedValue.ToString());
+            UpdateLabel(strBuffer);
          }
       }
 
