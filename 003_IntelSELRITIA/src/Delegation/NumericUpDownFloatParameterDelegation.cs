@@ -46,10 +46,9 @@ namespace Intel.SELRITIA.Delegation
       {
          try
          {
-            // Convert.ToInt32 rounds the default to a whole number and Math.Abs drops its sign, so
-            // a default of -3.6 shows as 4; a failure is only logged and leaves the spinner as it
-            // was.
-            m_objControl.Value = System.Math.Abs(System.Convert.ToInt32(((Intel.PerfTune.Public.IManualTuneReader)m_objClient.PerfTune.ManualTune).GetDefaultValue(m_objParameter)));
+            // Math.Abs drops the sign of the default, so a default of -3.6 shows as 3.6; a failure
+            // is only logged and leaves the spinner as it was.
+            m_objControl.Value = System.Math.Abs(System.Convert.ToSingle(((Intel.PerfTune.Public.IManualTuneReader)m_objClient.PerfTune.ManualTune).GetDefaultValue(m_objParameter)));
          }
          catch (System.Exception objE)
          {
