@@ -51,12 +51,24 @@ namespace Intel.SELRITIA.Delegation
         #region ResetStateAtBoot
         public override void ResetStateAtBoot()
         {
-            // IndexOf looks up the default value among the items; if it is not found, IndexOf
-            // gives -1 and the combo box ends up with no selection.
+            // The default value is looked up among the spans in the dictionary; if it is not
+            // found, the index stays -1 and the combo box ends up with no selection.
             try
             {
                 // Use default values instead of actual in this case
-                m_objControl.SelectedIndex = m_objControl.Items.IndexOf(m_objClient.PerfTune.ManualTune.GetDefaultValue(m_objParameter));
+                Object objDefaultValue = m_objClient.PerfTune.ManualTune.GetDefaultValue(m_objParameter);
+                int iDefaultIndex = -1;
+                if (m_objTimeDictionary != null)
+                {
+                    foreach (Object objDictionaryKey in m_objTimeDictionary.Keys)
+                    {
+                        if (m_objTimeDictionary[objDictionaryKey].Equals(objDefaultValue))
+                        {
+                            iDefaultIndex = m_objControl.Items.IndexOf(objDictionaryKey);
+                        }
+                    }
+                }
+                m_objControl.SelectedIndex = iDefaultIndex;
             }
             catch (Exception objException)
             {
@@ -124,8 +136,9 @@ namespace Intel.SELRITIA.Delegation
                 }
 
                 // The old index is kept even though the items were rebuilt, so the proposed-value
-                // match is used only when nothing was selected before.
-                if( -1 != iPrevSelect )
+                // match is used only when nothing was selected before or the old index is past
+                // the new items.
+                if( -1 != iPrevSelect && iPrevSelect < m_objControl.Items.Count )
                 {
                     m_objControl.SelectedIndex = iPrevSelect;
                 }
