@@ -33,7 +33,7 @@ namespace Intel.PerfTune.RemotingServer
 
         public RemotingClient(System.MarshalByRefObject client_object, bool write_enabled)
         {
-            ClientNumber = TheClientNumber = System.Threading.Interlocked.Increment(ref TheClientNumber);
+            ClientNumber = System.Threading.Interlocked.Increment(ref TheClientNumber);
             ClientObject = client_object;
             m_Disconnected = false;
             WriteEnabled = write_enabled;
