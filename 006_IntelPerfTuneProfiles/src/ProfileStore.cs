@@ -123,10 +123,28 @@ namespace Intel.PerfTune.Profiles
                 // updated.
                 TrackUpdatedFile(path); // Must be sure to " ignore" this file system change event.
                 // The dictionary is updated before the file is written; if Save throws, the
-                // in-memory profile stays and Changed is not raised.
+                // previous entry is restored and Changed is not raised.
+                IProfile previous;
+                bool hadPrevious = profiles.TryGetValue(profile.ID, out previous);
                 profiles[profile.ID] = profile;
                 
-                profile.ToXml().Save(path);
+                try
+                {
+                    profile.ToXml().Save(path);
+                }
+                catch
+                {
+                    if (hadPrevious)
+                    {
+                        profiles[profile.ID] = previous;
+                    }
+                    else
+                    {
+                        profiles.Remove(profile.ID);
+                    }
+                    IsAlreadyUpdated(path);
+                    throw;
+                }
                 OnChanged();
                 result = profile;
             }

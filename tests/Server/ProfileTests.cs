@@ -107,6 +107,19 @@ namespace Intel.SELRITIA.Tests.Server
         }
 
         [Fact]
+        public void SaveThatCannotWriteLeavesTheStoreAsItWas()
+        {
+            string folder = NewFolder();
+            using (var store = new ProfileStore(folder))
+            {
+                Directory.CreateDirectory(Path.Combine(folder, "ProfileX.xml"));
+                var profile = new Profile(new ProfileID("X"), "X", new Dictionary<KnobID, ValueID> { { Turbo, new ValueID(1) } });
+                Assert.ThrowsAny<Exception>(() => store.Save(profile));
+                Assert.False(store.Profiles.ContainsKey(new ProfileID("X")));
+            }
+        }
+
+        [Fact]
         public void ClientPreTuneStageReadsTheValuesOfAProfilesXml()
         {
             XDocument doc = new Profile(new Dictionary<KnobID, ValueID> { { Turbo, new ValueID(true) } }).ToXml();
