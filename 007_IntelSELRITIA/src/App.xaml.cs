@@ -65,8 +65,8 @@ namespace Intel.SELRITIA
             LoggingManager.Post(AlertType.Special, "SELRITIA Startup", "SELRITIA v" + Assembly.GetExecutingAssembly().GetName().Version.ToString() + " starting up");
 
             LoggingManager.Post(AlertType.Information, "SELRITIA Startup", "Checking for configuration file corruption");
-            // Any configuration error here means the corrupt file was deleted (or deletion was
-            // tried), so this instance relaunches itself from its own base directory and quits.
+            // A false result means the corrupt file was deleted, so this instance relaunches
+            // itself from its own base directory and quits.
             // The flag is kept so that Exit skips writing the feature usage log for this aborted
             // run.
             this.m_RestartOnCorruption = !VerifyConfiguration();
@@ -168,8 +168,8 @@ namespace Intel.SELRITIA
         #endregion
 
         /// <summary>
-        /// Returns false only when reading or upgrading the settings throws a configuration error.
-        /// In that case the offending file is deleted so that the next launch starts from defaults.
+        /// Returns false only when reading or upgrading the settings throws a configuration error
+        /// and the offending file is deleted so that the next launch starts from defaults.
         /// </summary>
         private bool VerifyConfiguration()
         {
@@ -186,14 +186,14 @@ namespace Intel.SELRITIA
             catch (System.Configuration.ConfigurationErrorsException confErrorEx)
             {
                 // The file name may be on the exception itself or only on its inner exception.
-                // When it is on neither, nothing is deleted, yet false is still returned and a
-                // restart follows.
+                // When it is on neither, or the file remains, true is returned and no restart
+                // follows.
                 string fileName = "";
                 if (!String.IsNullOrEmpty(confErrorEx.Filename))
                 {
                     fileName = confErrorEx.Filename;
                 }
-                else
+                else if (confErrorEx.InnerException is System.Configuration.ConfigurationErrorsException)
                 {
                     fileName = ((System.Configuration.ConfigurationErrorsException)confErrorEx.InnerException).Filename;
                 }
@@ -214,7 +214,7 @@ namespace Intel.SELRITIA
                         System.Diagnostics.EventLog.WriteEntry(SELRITIA2.Settings.Global_ApplicationName, "Configuration file was not able to be removed. Please remove this file manually. " + fileName, EventLogEntryType.Error);
                     }
                 }
-                return false;
+                return String.IsNullOrEmpty(fileName) || File.Exists(fileName);
             }
 
             return true;
