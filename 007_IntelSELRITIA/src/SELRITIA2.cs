@@ -1579,6 +1579,7 @@ namespace Intel.SELRITIA
                         }
                     }
                     LoggingManager.Post(AlertType.Verbose, "SELRITIA2.xaml::Application_SessionEnding()", "Unexpected shutdown in progress, WindowAlert return false");
+                    Closing += MainWindow_Closing;
                 }
             }
             else
@@ -2880,10 +2881,10 @@ namespace Intel.SELRITIA
             {
                 LoggingManager.Post(AlertType.Exception, Resource.ErrorManualTuneSavingProfile, ex);
                 ShowErrorWindow(Resource.ErrorManualTuneSavingProfile, ex);
+                return;
             }
 
-            // The confirmation is shown even when saving failed and the error window was already
-            // displayed.
+            // The confirmation is shown only when saving succeeded.
             OneButtonMessage window1 = new OneButtonMessage(string.Format("Preset {0} has been assigned.", iPreset));
             window1.Owner = this;
             window1.ShowDialog();
