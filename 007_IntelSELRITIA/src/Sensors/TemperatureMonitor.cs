@@ -189,7 +189,7 @@ namespace Intel.SELRITIA.Sensors
                     // Delta Temperature is reported as negative instead of having a superscript T.
                     // if you have -10 delta, it is reported as 10 deg C. using Absolute value of twice converted value to avoid
                     // -ve sign in C.
-                    short iTemp = Convert.ToInt16((Math.Abs(fValue) * 9 / 5) + 32);
+                    short iTemp = Convert.ToInt16(Math.Abs(fValue) * 9 / 5);
 
                     sTemp = iTemp.ToString() + "ΔT";
 
