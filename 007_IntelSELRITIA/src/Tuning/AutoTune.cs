@@ -266,7 +266,7 @@ namespace Intel.SELRITIA.Tuning
         /// <summary>
         /// Assigns the field directly, without the Disconnect call the helpers make on an earlier
         /// delegation. A null client returns without doing anything. Any exception while building
-        /// the delegation is swallowed, leaving the field as it was.
+        /// the delegation is logged, leaving the field as it was.
         /// </summary>
         public void ConnectTaskTime<U>(U input, ComboBox combobox, bool ApplyMode) where U : IParameterInputDiscrete<TimeSpan>
         {
@@ -277,8 +277,9 @@ namespace Intel.SELRITIA.Tuning
             {
                 m_ParameterDelegation_TaskTime = new TimespanComboBoxParameterDelegation<IParameterInputDiscrete<TimeSpan>>(m_objClient, input, combobox, ApplyMode);
             }
-            catch
+            catch (Exception e)
             {
+                LoggerProxy.LogException("Exception in ConnectTaskTime()", e);
             }
         }
 
@@ -294,7 +295,7 @@ namespace Intel.SELRITIA.Tuning
 
         /// <summary>
         /// Builds the radio-button delegation straight from IParameterInput&lt;T&gt; rather than
-        /// through Connect_Discrete, so the input need not be discrete. Any exception is swallowed
+        /// through Connect_Discrete, so the input need not be discrete. Any exception is logged
         /// and the field keeps its previous value.
         /// </summary>
         public void ConnectBeyondLimits<T,U>(T CheckValue, U input, System.Windows.Controls.RadioButton rdbutton, bool ApplyMode) where T : IComparable where U : IParameterInput<T>
@@ -305,8 +306,9 @@ namespace Intel.SELRITIA.Tuning
             {
                 m_ParameterDelegation_BeyondLimits = new RadioButtonParameterDelegation<T, IParameterInput<T>>(m_objClient, input, CheckValue, rdbutton, ApplyMode);
             }
-            catch 
+            catch (Exception e)
             {
+                LoggerProxy.LogException("Exception in ConnectBeyondLimits()", e);
             }
         }
 
@@ -321,8 +323,9 @@ namespace Intel.SELRITIA.Tuning
             {
                 m_ParameterDelegation_ExtremeLimits = new RadioButtonParameterDelegation<T, IParameterInput<T>>(m_objClient, input, CheckValue, rdbutton, ApplyMode);
             }
-            catch 
+            catch (Exception e)
             {
+                LoggerProxy.LogException("Exception in ConnectExtremeLimits()", e);
             }
         }
 
@@ -352,7 +355,7 @@ namespace Intel.SELRITIA.Tuning
 
         /// <summary>
         /// Uses the non-discrete IParameterInput&lt;bool&gt; directly, like ConnectBeyondLimits. A
-        /// null client is ignored and construction exceptions are swallowed.
+        /// null client is ignored and construction exceptions are logged.
         /// </summary>
         public void ConnectReboot<U>(U input, System.Windows.Controls.CheckBox chkbox, bool ApplyMode) where U : IParameterInput<bool>
         {
@@ -362,8 +365,9 @@ namespace Intel.SELRITIA.Tuning
             {
                 m_ParameterDelegation_Reboot = new CheckBoxParameterDelegation<IParameterInput<bool>>(m_objClient, (IParameterInput<bool>)input, chkbox, ApplyMode);
             }
-            catch
+            catch (Exception e)
             {
+                LoggerProxy.LogException("Exception in ConnectReboot()", e);
             }
         }
         #endregion
