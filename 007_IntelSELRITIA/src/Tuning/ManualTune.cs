@@ -693,12 +693,10 @@ namespace Intel.SELRITIA.Tuning
             // The result follows the field, not the helper. A control type the helper does not
             // match leaves the field null and returns false. If the helper returned early on a
             // null input, a delegation left from an earlier connect is registered and counts as
-            // success. Add rejects a repeated Name with ArgumentException after the field has
-            // already been replaced, so a name can be reused only once DisconnectCooling has
-            // cleared the dictionary.
+            // success. A repeated Name replaces the entry stored earlier under that name.
             if (tempFanDelegate != null)
             {
-                ManualFanDictionary.Add(Name, tempFanDelegate);
+                ManualFanDictionary[Name] = tempFanDelegate;
                 return true;
             }
             return false;
@@ -1284,7 +1282,8 @@ namespace Intel.SELRITIA.Tuning
 
 
         /// <summary>
-        /// Releases the processor readouts NewCpuVolt, NewMchVolt, NewCpuMulti and NewHostClkFreq.
+        /// Releases the processor readouts NewCpuVolt, NewMchVolt, NewCpuMulti, NewCpuSpeed and
+        /// NewHostClkFreq.
         /// It reports failures with its own ErrorManualImprovementDisconnection message.
         /// </summary>
         public void DisconnectManualImprovement()
@@ -1297,6 +1296,8 @@ namespace Intel.SELRITIA.Tuning
                     _parameterDelegation_NewMchVolt.Disconnect();
                 if (_parameterDelegation_NewCpuMulti != null)
                     _parameterDelegation_NewCpuMulti.Disconnect();
+                if (_parameterDelegation_NewCpuSpeed != null)
+                    _parameterDelegation_NewCpuSpeed.Disconnect();
                 if (_parameterDelegation_NewHostClkFreq != null)
                     _parameterDelegation_NewHostClkFreq.Disconnect();
 
