@@ -53,7 +53,7 @@ namespace Intel.SELRITIA.Updates {
 		}
 
 		public Collection<RssItem> GetRssItems() {
-			if (m_objProductRssChannel == null) {
+			if (m_objProductRssChannel == null || m_bUpdateChecking) {
 				if (m_bUpdateChecking) {
 					while (m_bUpdateChecking) {
 						Thread.Sleep(100);
@@ -61,6 +61,10 @@ namespace Intel.SELRITIA.Updates {
 				} else {
 					return new Collection<RssItem>();
 				}
+			}
+
+			if (m_objProductRssChannel == null) {
+				return new Collection<RssItem>();
 			}
 
 			return m_objProductRssChannel.RSSItemCollection;
@@ -73,7 +77,7 @@ namespace Intel.SELRITIA.Updates {
 			List<RssItem> oReturnItems = new List<RssItem>();
 
 			// check for null
-			if (m_objProductRssChannel == null) {
+			if (m_objProductRssChannel == null || m_bUpdateChecking) {
 				if (m_bUpdateChecking) {
 					while (m_bUpdateChecking) {
 						Thread.Sleep(100);
@@ -81,6 +85,10 @@ namespace Intel.SELRITIA.Updates {
 				} else {
 					return new List<RssItem>();
 				}
+			}
+
+			if (m_objProductRssChannel == null) {
+				return oReturnItems;
 			}
 
 			Collection<RssItem> oRssItems = m_objProductRssChannel.RSSItemCollection;
@@ -103,7 +111,7 @@ namespace Intel.SELRITIA.Updates {
 			return this.RssItemExists(strItemName, false);
 		}
 		public bool RssItemExists(string strItemName, bool bPartialMatch) {
-			if (m_objProductRssChannel == null) {
+			if (m_objProductRssChannel == null || m_bUpdateChecking) {
 				if (m_bUpdateChecking) {
 					while (m_bUpdateChecking) {
 						Thread.Sleep(100);
@@ -111,6 +119,10 @@ namespace Intel.SELRITIA.Updates {
 				} else {
 					return false;
 				}
+			}
+
+			if (m_objProductRssChannel == null) {
+				return false;
 			}
 
 			Collection<RssItem> oRssItems = m_objProductRssChannel.RSSItemCollection;
@@ -141,45 +153,49 @@ namespace Intel.SELRITIA.Updates {
 			XmlDocument oRssDocument = null;
 			String strRssFeedUrl;
 
-			// Get the RSS feed URL for this product
-			strRssFeedUrl = GetProductRssFeedUrl();
+			try {
+				// Get the RSS feed URL for this product
+				strRssFeedUrl = GetProductRssFeedUrl();
 
-			// Return if feed was empty (no internet connection or feed domain offline)
-			if (string.IsNullOrEmpty(strRssFeedUrl)) {
+				// Return if feed was empty (no internet connection or feed domain offline)
+				if (string.IsNullOrEmpty(strRssFeedUrl)) {
+					m_bUpdateChecking = false;
+					return;
+				}
+
+				// Create a web request
+				oRequest = (HttpWebRequest)WebRequest.Create(strRssFeedUrl);
+
+				// set proxy if there's one
+				if (m_bUseProxy || Preferences.ProxyEnabled) {
+					oRequest.Proxy = NetworkUtils.GetProxy(strRssFeedUrl, m_strProxyUrl);
+				}
+
+				// get the response and response stream
+				oResponse = (HttpWebResponse)oRequest.GetResponse();
+				oResponseStream = oResponse.GetResponseStream();
+
+				// create a text stream reader and use that for the xml document to get the rss feed
+				oTextStream = new XmlTextReader(oResponseStream);
+				oTextStream.XmlResolver = null;
+
+				// Load the RSS Feed
+				oRssDocument = new XmlDocument();
+				oRssDocument.XmlResolver = null;
+				oRssDocument.Load(oTextStream);
+
+				// Parse the RSS document
+				ParseRssDocument(oRssDocument);
+			} catch (Exception) {
+				// a failed check keeps what was read so far; the next check reads the feed again
+			} finally {
+				// close and release resources
+				if (oTextStream != null) oTextStream.Close();
+				if (oResponseStream != null) oResponseStream.Close();
+				if (oResponse != null) oResponse.Close();
+
 				m_bUpdateChecking = false;
-				return;
 			}
-
-			// Create a web request
-			oRequest = (HttpWebRequest)WebRequest.Create(strRssFeedUrl);
-
-			// set proxy if there's one
-			if (Preferences.ProxyEnabled) {
-				oRequest.Proxy = NetworkUtils.GetProxy(strRssFeedUrl, m_strProxyUrl);
-			}
-
-			// get the response and response stream
-			oResponse = (HttpWebResponse)oRequest.GetResponse();
-			oResponseStream = oResponse.GetResponseStream();
-
-			// create a text stream reader and use that for the xml document to get the rss feed
-			oTextStream = new XmlTextReader(oResponseStream);
-			oTextStream.XmlResolver = null;
-
-			// Load the RSS Feed
-			oRssDocument = new XmlDocument();
-			oRssDocument.XmlResolver = null;
-			oRssDocument.Load(oTextStream);
-
-			// Parse the RSS document
-			ParseRssDocument(oRssDocument);
-
-			// close and release resources
-			oTextStream.Close();
-			oResponseStream.Close();
-			oResponse.Close();
-
-			m_bUpdateChecking = false;
 		}
 
 		// this function parses the RSS document and receives a list
@@ -196,6 +212,7 @@ namespace Intel.SELRITIA.Updates {
 			// get the Xml Document namespace
 			oRssXmlNsmgr = this.GetXmlDocumentNamespace(objRssDocument);
 			m_objProductRssChannel = new RssChannel();
+			m_objProductRssChannel.RSSItemCollection = new Collection<RssItem>();
 
 			// get the description
 			this.PopulateChannelDescription(objRssDocument);
@@ -218,26 +235,26 @@ namespace Intel.SELRITIA.Updates {
 
 				// Title
 				oItemValueNode = oItemNode.SelectSingleNode("./title");
-				oRssItem.Title = oItemValueNode.InnerText;
+				oRssItem.Title = GetNodeText(oItemValueNode);
 
 				// Link
 				oItemValueNode = oItemNode.SelectSingleNode("./link");
-				oRssItem.Link = oItemValueNode.InnerText;
+				oRssItem.Link = GetNodeText(oItemValueNode);
 
 				// Description
 				oItemValueNode = oItemNode.SelectSingleNode("./description");
-				oRssItem.Description = oItemValueNode.InnerText;
+				oRssItem.Description = GetNodeText(oItemValueNode);
 
 				// PubDate
 				oItemValueNode = oItemNode.SelectSingleNode("./pubDate");
-				oRssItem.PubDate = this.ParseIntelDCDateTime(oItemValueNode.InnerText);
+				oRssItem.PubDate = this.ParseIntelDCDateTime(GetNodeText(oItemValueNode));
 
 				// Category
 				oItemValueNode = oItemNode.SelectSingleNode("./category");
-				oRssItem.Category = this.GetDownloadCategory(oItemValueNode.InnerText);
+				oRssItem.Category = this.GetDownloadCategory(GetNodeText(oItemValueNode));
 
 				// get the record information
-				XmlNode oRecordInfoNode = oItemNode.SelectSingleNode("./DC:Record", objNamespaceManager);
+				XmlNode oRecordInfoNode = (objNamespaceManager == null) ? null : oItemNode.SelectSingleNode("./DC:Record", objNamespaceManager);
 				if (oRecordInfoNode != null) {
 					oTempNode = oRecordInfoNode.SelectSingleNode("./DC:Version", objNamespaceManager);
 					oRssItem.RecordVersion = oTempNode.InnerText;
@@ -273,6 +290,10 @@ namespace Intel.SELRITIA.Updates {
 			Collection<RssAttachment> oRssAttachmentCollection = new Collection<RssAttachment>();
 			objRssItem.Attachments = oRssAttachmentCollection;
 			XmlNode oValueNode = null;
+
+			if (objAttachmentsNode == null) {
+				return;
+			}
 
 			// Populate the attachments
 			foreach (XmlNode oAttachmentNode in objAttachmentsNode.ChildNodes) {
@@ -317,19 +338,19 @@ namespace Intel.SELRITIA.Updates {
 			m_objProductRssChannel.Description = oTempNode.InnerText;
 
 			oTempNode = oDescriptionNode.SelectSingleNode("./category");
-			m_objProductRssChannel.Category = oTempNode.InnerText;
+			m_objProductRssChannel.Category = GetNodeText(oTempNode);
 
 			oTempNode = oDescriptionNode.SelectSingleNode("./copyright");
-			m_objProductRssChannel.Copyright = oTempNode.InnerText;
+			m_objProductRssChannel.Copyright = GetNodeText(oTempNode);
 
 			oTempNode = oDescriptionNode.SelectSingleNode("./language");
-			m_objProductRssChannel.Language = oTempNode.InnerText;
+			m_objProductRssChannel.Language = GetNodeText(oTempNode);
 
 			oTempNode = oDescriptionNode.SelectSingleNode("./pubDate");
-			m_objProductRssChannel.PubDate = this.ParseIntelDCDateTime(oTempNode.InnerText);
+			m_objProductRssChannel.PubDate = this.ParseIntelDCDateTime(GetNodeText(oTempNode));
 
 			oTempNode = oDescriptionNode.SelectSingleNode("./lastBuildDate");
-			m_objProductRssChannel.LastBuildDate = this.ParseIntelDCDateTime(oTempNode.InnerText);
+			m_objProductRssChannel.LastBuildDate = this.ParseIntelDCDateTime(GetNodeText(oTempNode));
 		}
 
 		// retrieve the file size
@@ -348,6 +369,11 @@ namespace Intel.SELRITIA.Updates {
 			}
 
 			return iReturnValue;
+		}
+
+		// get the text of an optional node
+		private static string GetNodeText(XmlNode objNode) {
+			return (objNode != null) ? objNode.InnerText : string.Empty;
 		}
 
 		// parse an Intel DC Date/Time string
@@ -374,30 +400,35 @@ namespace Intel.SELRITIA.Updates {
 			}
 
 			HttpWebRequest oRequest = (HttpWebRequest)WebRequest.Create(strFeedDirectory);
-			if (Preferences.ProxyEnabled) {
+			if (m_bUseProxy || Preferences.ProxyEnabled) {
 				oRequest.Proxy = NetworkUtils.GetProxy(strFeedDirectory, m_strProxyUrl);
 			}
-			HttpWebResponse oResponse = (HttpWebResponse)oRequest.GetResponse();
-			Stream oResponseStream = oResponse.GetResponseStream();
+			HttpWebResponse oResponse = null;
+			Stream oResponseStream = null;
+			XmlTextReader oFeedDirectoryReader = null;
+			try {
+				oResponse = (HttpWebResponse)oRequest.GetResponse();
+				oResponseStream = oResponse.GetResponseStream();
 
-			// read the RSS directory to find our feed
-			XmlTextReader oFeedDirectoryReader = new XmlTextReader(oResponseStream);
-			oFeedDirectoryReader.XmlResolver = null;
+				// read the RSS directory to find our feed
+				oFeedDirectoryReader = new XmlTextReader(oResponseStream);
+				oFeedDirectoryReader.XmlResolver = null;
 
-			while (oFeedDirectoryReader.Read()) {
-				if (oFeedDirectoryReader.MoveToContent() == XmlNodeType.Element && oFeedDirectoryReader.Name == "outline") {
-					if((oFeedDirectoryReader.GetAttribute("title") != null) &&
-						oFeedDirectoryReader.GetAttribute("title").Contains(m_strProductName)) {
-						strFeedUrl = oFeedDirectoryReader.GetAttribute("xmlUrl");
-						break;
+				while (oFeedDirectoryReader.Read()) {
+					if (oFeedDirectoryReader.MoveToContent() == XmlNodeType.Element && oFeedDirectoryReader.Name == "outline") {
+						if((oFeedDirectoryReader.GetAttribute("title") != null) &&
+							oFeedDirectoryReader.GetAttribute("title").Contains(m_strProductName)) {
+							strFeedUrl = oFeedDirectoryReader.GetAttribute("xmlUrl");
+							break;
+						}
 					}
 				}
+			} finally {
+				// close and release resources
+				if (oFeedDirectoryReader != null) oFeedDirectoryReader.Close();
+				if (oResponseStream != null) oResponseStream.Close();
+				if (oResponse != null) oResponse.Close();
 			}
-
-			// close and release resources
-			oFeedDirectoryReader.Close();
-			oResponseStream.Close();
-			oResponse.Close();
 
 			return strFeedUrl;
 		}
