@@ -621,8 +621,14 @@ namespace Intel.SELRITIA.Windows
       {
          IAutoTuneInput objAutoTuning = m_objPerfTuneClient.PerfTune.AutoTune;
          int count = 0;
-         // The count is read before the try, so a missing TuningTime or stage count throws out of
-         // this method instead of being logged below.
+         // The count is read before the try. Without the tuning-time inputs the lists are left as
+         // they are, just as load leaves them.
+         if ((null == objAutoTuning) || (null == objAutoTuning.TuningTime) ||
+             (null == objAutoTuning.TuningTime.NumSelectedTuningStages) ||
+             (null == objAutoTuning.TuningTime.TuningStages))
+         {
+            return;
+         }
          int limit = objAutoTuning.TuningTime.NumSelectedTuningStages.Value;
 
          // add tuning stages to list box
@@ -637,10 +643,10 @@ namespace Intel.SELRITIA.Windows
                  lbTimeframe.Items.Add(sb.ToString());
                  lbTimeframe_Copy.Items.Add(sb.ToString());
 
-                 // The post-increment compares the count before adding one, so with a limit of 2
-                 // the return comes after the third stage has been added. That early return also
+                 // The pre-increment compares the count after adding one, so with a limit of 2
+                 // the return comes after the second stage has been added. That early return also
                  // skips the debug log line.
-                 if (count++ == limit)
+                 if (++count >= limit)
                  {
                      return;
                  }
