@@ -209,7 +209,9 @@ namespace Intel.SELRITIA.Windows
 			{
                 // CreateSubKey opens the key under HKEY_LOCAL_MACHINE or creates it; the returned
                 // key is not kept, so this step only makes sure the key exists.
-                Registry.LocalMachine.CreateSubKey(m_strRegistryPath);
+                using (Registry.LocalMachine.CreateSubKey(m_strRegistryPath))
+                {
+                }
 			}
 			catch(Exception exception)
 			{
