@@ -269,6 +269,11 @@ namespace Intel.SELRITIA.Windows
                 Close();
             }
 
+            if (!bManTunedBusConnectSuccess || !bManTuneProcessorConnectSuccess)
+            {
+                return;
+            }
+
             try
             {
                 // The processor and bus inputs must be cached before the Connect calls, because
