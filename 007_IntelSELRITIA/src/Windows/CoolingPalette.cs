@@ -159,6 +159,12 @@ namespace Intel.SELRITIA.Windows
         /// </summary>
         public void Dispose()
         {
+            // Detaches the dirty-flag handler attached in OnWindowLoaded.
+            if (this.m_DirtyFlagContextSwitcher != null)
+            {
+                this.m_objPerfTuneClient.PerfTune.ManualTune.OnDirtyFlagsChanged -= this.m_DirtyFlagContextSwitcher.OnEventFired;
+                this.m_DirtyFlagContextSwitcher = null;
+            }
             // Releases the cooling bindings made through ConnectManualDuty.
             this.m_objManualTune.DisconnectCooling();
             GC.SuppressFinalize(this);
