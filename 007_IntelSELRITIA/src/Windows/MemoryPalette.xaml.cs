@@ -196,7 +196,10 @@ namespace Intel.SELRITIA.Windows
                 Reset(this.UncoreMultiplerSettingCombo.ComboBox, this.m_objManualTuneInputProcessor.UncoreMultiplier);
                 // The XMP combo is first reset to the selected profile; the index-zero rule
                 // further down can then override this selection.
-                Reset(this.XmpProfileSettingCombo.ComboBox, this.m_objManualTuneInput.XmpSupport.SelectedProfile);
+                if (null != this.m_objManualTuneInput.XmpSupport)
+                {
+                    Reset(this.XmpProfileSettingCombo.ComboBox, this.m_objManualTuneInput.XmpSupport.SelectedProfile);
+                }
 
                 // The four memory-basics values are reset next, each from the basics object
                 // checked for null at the top.
@@ -432,6 +435,7 @@ namespace Intel.SELRITIA.Windows
                 ErrorWindow objErrorWindow = new ErrorWindow(Resource.Manual_Tune_Processor, Resource.ErrorManualProcConnection);
                 objErrorWindow.ShowDialog();
                 Close();
+                return;
             }
 
             // All connectors run inside one try. Each connector also catches its own exceptions,
@@ -566,7 +570,7 @@ namespace Intel.SELRITIA.Windows
 
                 if (!bConnectMemoryFrequencyLabel)
                 {
-                    this.FrequencyStackPanel.Children.Remove(this.MemVoltageSettingCombo);
+                    this.FrequencyGrid.Visibility = Visibility.Collapsed;
                     LoggerProxy.LogDebugMessage("MemoryPalette.ConnectMemoryFrequencyLabel",
                                                 @"Failed to connect the memory frequency label to the memory frequency parameter in the XTU service.");
                     return;
@@ -1654,6 +1658,10 @@ namespace Intel.SELRITIA.Windows
                 // The non-short-circuit |= evaluates every comparison even after one has returned
                 // true; the pairs match the ones in ResetPaletteValues.
                 bChangesMade |= this.IsChanged(this.UncoreMultiplerSettingCombo, this.m_objManualTuneInputProcessor.UncoreMultiplier);
+                if (this.IsXmpSupportEnabled)
+                {
+                    bChangesMade |= this.IsChanged(this.XmpProfileSettingCombo, this.m_objManualTuneInput.XmpSupport.SelectedProfile);
+                }
                 bChangesMade |= this.IsChanged(this.DDRMultiplerSettingCombo, m_objManualTuneInputMemoryBasics.MemoryMultiplier);
                 bChangesMade |= this.IsChanged(this.MemFrequencySettingCombo, m_objManualTuneInputMemoryBasics.MemoryFrequencyMhz);
                 bChangesMade |= this.IsChanged(this.MemReferenceFrequencySettingCombo, m_objManualTuneInputMemoryBasics.ReferenceFrequencyMhz);
