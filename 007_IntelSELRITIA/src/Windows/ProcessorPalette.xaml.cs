@@ -1030,6 +1030,8 @@ namespace Intel.SELRITIA.Windows {
 
                 this.Close();
 
+                return;
+
             }
 
 
@@ -1054,6 +1056,8 @@ namespace Intel.SELRITIA.Windows {
                 objError.ShowDialog();
 
                 this.Close();
+
+                return;
 
             }
 
@@ -1851,7 +1855,9 @@ namespace Intel.SELRITIA.Windows {
 
                 (true == TurboThreeCoreMaxCombo.IsRebootRequired) ||
 
-                (true == TurboTwoCoreMaxCombo.IsRebootRequired))
+                (true == TurboTwoCoreMaxCombo.IsRebootRequired) ||
+
+                (true == EistModeCheckBox.IsRebootRequired))
 
                 rebootPanel.Visibility = Visibility.Visible;
 
