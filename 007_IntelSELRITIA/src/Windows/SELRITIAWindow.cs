@@ -33,6 +33,7 @@ namespace Intel.SELRITIA.Windows
             // A static event keeps a reference to this window for the rest of the process unless
             // the handler is removed.
             SystemEvents.SessionEnding += new SessionEndingEventHandler(SystemEvents_SessionEnding);
+            Closed += (objSender, objEventArgs) => SystemEvents.SessionEnding -= new SessionEndingEventHandler(SystemEvents_SessionEnding);
         }
 
         #endregion
@@ -121,13 +122,12 @@ namespace Intel.SELRITIA.Windows
         /// <param name="strPage">The CHM page to open</param>
         private void ShowHelpScreen(string strPage)
         {
-            // The file is checked for under the application base directory but opened by bare
-            // name, so both resolve to the same file only when the working directory is that base
-            // directory.
+            // The file is checked for and opened under the application base directory, so both
+            // resolve to the same file whatever the working directory is.
             string strHelpFileName = "Intel_(R)_Desktop_Control_Center.chm";
             if (System.IO.File.Exists(AppDomain.CurrentDomain.BaseDirectory + strHelpFileName))
             {
-                Help.ShowHelp(null, strHelpFileName, strPage);
+                Help.ShowHelp(null, AppDomain.CurrentDomain.BaseDirectory + strHelpFileName, strPage);
             }
             else
             {
