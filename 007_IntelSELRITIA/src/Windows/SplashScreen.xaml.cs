@@ -18,6 +18,7 @@ namespace Intel.SELRITIA.Windows
     {
         private double m_dMillisecondsToClose;
         private double m_dTotalMilliseconds;
+        private DateTime m_dtFadeStart;
         private System.Windows.Forms.Timer m_objTimer;
 
         public SplashScreen()
@@ -42,8 +43,8 @@ namespace Intel.SELRITIA.Windows
         }
 
         /// <summary>
-        /// Example: StartFade(1000, 3000) waits 3000 ms, then runs the fade from 1000 ms down in
-        /// steps of 2, which takes 500 ticks.
+        /// Example: StartFade(1000, 3000) waits 3000 ms, then runs the fade from 1000 ms down,
+        /// ticking every 2 ms until 1000 ms of real time have passed.
         /// </summary>
         public void StartFade(int iMillisecondsToClose, int iMillisecondsToFade)
         {
@@ -65,6 +66,7 @@ namespace Intel.SELRITIA.Windows
                 m_objTimer.Interval = 2;
                 m_objTimer.Tick -= TimerTickBeginFade;
                 m_objTimer.Tick += TimerTickFade;
+                m_dtFadeStart = DateTime.UtcNow;
                 m_objTimer.Enabled = true;
             }
             catch (Exception x)
@@ -79,11 +81,11 @@ namespace Intel.SELRITIA.Windows
             {
                 if (0.0 < m_dMillisecondsToClose)
                 {
-                    // Each tick subtracts the interval instead of measuring real elapsed time, so
-                    // the fade length depends on how often ticks actually arrive. Opacity is the
-                    // share of time remaining, for example 998/1000 after the first tick.
-                    m_dMillisecondsToClose -= m_objTimer.Interval;
-                    this.Opacity = m_dMillisecondsToClose / m_dTotalMilliseconds;
+                    // Each tick measures real elapsed time since the fade began, so the fade
+                    // length does not depend on how often ticks actually arrive. Opacity is the
+                    // share of time remaining, for example 998/1000 after 2 ms.
+                    m_dMillisecondsToClose = m_dTotalMilliseconds - (DateTime.UtcNow - m_dtFadeStart).TotalMilliseconds;
+                    this.Opacity = Math.Max(0.0, m_dMillisecondsToClose / m_dTotalMilliseconds);
                 }
                 else
                 {

@@ -31,6 +31,7 @@ namespace Intel.SELRITIA.UI.Windows
 
         private double m_dMillisecondsToClose;
         private double m_dTotalMilliseconds;
+        private DateTime m_dtFadeStart;
         private System.Windows.Forms.Timer m_objTimer;
 
         public SplashScreen()
@@ -59,13 +60,13 @@ namespace Intel.SELRITIA.UI.Windows
             try
             {
                 m_objTimer.Enabled = false;
-                // Each fade tick lowers the remaining time by the timer interval, so opacity falls
-                // linearly; for example with 500 ms to close each 2 ms tick removes 0.4 percent of
-                // opacity.
+                // Each fade tick sets the remaining time from the real time since the fade began,
+                // so opacity falls linearly over the close time whatever the tick rate.
                 m_objTimer.Interval = 2;
                 // The begin handler is detached so the switch to fading happens only once.
                 m_objTimer.Tick -= new EventHandler(TimerTickBeginFade);
                 m_objTimer.Tick += new EventHandler(TimerTickFade);
+                m_dtFadeStart = DateTime.UtcNow;
                 m_objTimer.Enabled = true;
             }
             catch (Exception e)
@@ -82,10 +83,10 @@ namespace Intel.SELRITIA.UI.Windows
                 // and disposed.
                 if (m_dMillisecondsToClose > .0)
                 {
-                    m_dMillisecondsToClose -= m_objTimer.Interval;
+                    m_dMillisecondsToClose = m_dTotalMilliseconds - (DateTime.UtcNow - m_dtFadeStart).TotalMilliseconds;
                     // A close time of zero divides zero by zero on the first tick and yields NaN
                     // opacity, but this branch is only reached while time remains.
-                    Opacity = m_dMillisecondsToClose / m_dTotalMilliseconds;
+                    Opacity = Math.Max(0.0, m_dMillisecondsToClose / m_dTotalMilliseconds);
                 }
                 else
                 {
