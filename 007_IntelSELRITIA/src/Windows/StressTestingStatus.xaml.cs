@@ -100,6 +100,7 @@ namespace Intel.SELRITIA.Windows
 
                 InitializeProgressBar();
                 _TestManagerThread = new Thread(new ThreadStart(ManagerThread));
+                _TestManagerThread.SetApartmentState(ApartmentState.STA);
                 _TestManagerThread.Start();
                 // The worker only exists after InitializeProgressBar has run, so this call must
                 // come after it.
@@ -277,7 +278,8 @@ namespace Intel.SELRITIA.Windows
                 currentTestInProgress = _TestQueue.Peek();
                 currentTestInProgress.Stop();
                 currentTestInProgress.Join();
-                Thread.ResetAbort();
+                if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0)
+                    Thread.ResetAbort();
                 LoggerProxy.LogException(Resource.Error, e);
                 ErrorWindow stressErrorWindow = new ErrorWindow("Error in Intel(R) Stress Test helper thread.", e);
                 stressErrorWindow.ShowDialog();
@@ -349,9 +351,12 @@ namespace Intel.SELRITIA.Windows
         private void UpdateStressTestStatus(StressTestWrapper.IStressTest currentStressTest, bool isTestInProgress, bool isAbortInProgress, bool isAborted)
         {
             // A test that has not been started yet has no entry, so nothing is shown for it.
-            if(!_TestStartDictionary.ContainsKey(currentStressTest))
+            lock (_TestStartDictionary)
             {
-                return;
+                if(!_TestStartDictionary.ContainsKey(currentStressTest))
+                {
+                    return;
+                }
             }
 
             DateTime currentTestTime = DateTime.Now;
