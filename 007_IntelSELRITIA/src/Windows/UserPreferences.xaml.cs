@@ -219,7 +219,7 @@ namespace Intel.SELRITIA.Windows
           Preferences.SavePreferences();
           UserPreferences_Loaded(null, null);
           // OnTempUnitChange needs a subscriber; without one the call throws and the catch below
-          // only logs it.
+          // reports it.
           OnTempUnitChange(); // always need to send temp unit changed event. the change may also be in disguise..
         }
 
@@ -227,6 +227,8 @@ namespace Intel.SELRITIA.Windows
       catch (Exception ex)
       {
         LoggerProxy.LogException(Resource.Error, ex);
+        ErrorWindow errWindow = new ErrorWindow("The preferences could not be saved.", ex);
+        errWindow.ShowDialog();
       }
     }
 
@@ -524,6 +526,12 @@ namespace Intel.SELRITIA.Windows
       // here, after the base class has handled closing.
       base.OnClosing(e);
       CheckForPendingChanges();
+    }
+
+    protected override void OnClosed(EventArgs e)
+    {
+      Settings.Default.SettingChanging -= new System.Configuration.SettingChangingEventHandler(Default_SettingChanging);
+      base.OnClosed(e);
     }
   }
 }
