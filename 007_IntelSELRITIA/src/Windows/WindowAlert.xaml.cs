@@ -36,7 +36,7 @@ namespace Intel.SELRITIA.Windows
         {
             InitializeComponent();
             // The given message replaces the whole template, so no tuning mode is filled in.
-            AlertMessage.Content = String.Format(strAlertMessage.ToString());
+            AlertMessage.Content = strAlertMessage.ToString();
         }
 
         private void OKButton_Click(object objSender, RoutedEventArgs objEventArgs)

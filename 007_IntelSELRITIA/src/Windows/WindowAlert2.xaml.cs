@@ -68,10 +68,8 @@ namespace Intel.SELRITIA.Windows
         {
             // Create the component graph
             this.InitializeComponent();
-            // The caller's message is itself used as a format string with no arguments, so literal
-            // braces in it must be doubled or Format throws FormatException; a null message throws
-            // before that.
-            AlertMessage.Content = string.Format(strAlertMessage.ToString());
+            // The caller's message is shown as given, braces included; a null message throws.
+            AlertMessage.Content = strAlertMessage.ToString();
         }
 
 
