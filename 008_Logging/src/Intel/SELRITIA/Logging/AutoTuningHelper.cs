@@ -30,7 +30,8 @@ namespace Intel.SELRITIA.Logging
 
             try
             {
-                TextReader txtReader = new StreamReader(fileName);
+                using (TextReader txtReader = new StreamReader(fileName))
+                {
                 XmlSerializer objSerializer = new XmlSerializer(typeof(PreAutoTuneStage));
                 XmlReaderSettings objSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 
@@ -38,6 +39,7 @@ namespace Intel.SELRITIA.Logging
                  // callers always get a non-null result.
                  values = (PreAutoTuneStage)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
                 txtReader.Close();
+                }
             }
             catch (Exception ex)
             {
