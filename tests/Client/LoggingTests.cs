@@ -41,6 +41,16 @@ namespace Intel.SELRITIA.Tests.Client
                 read = (FeatureUsageLog)new XmlSerializer(typeof(FeatureUsageLog)).Deserialize(reader);
             }
             Assert.Equal(3, Array.Find(read.Features, f => f.FeatureName == "Tuning").UsageCount);
+
+            // A corrupt file is read as an empty log, and the next write replaces it.
+            File.WriteAllText(written, "<FeatureUsageLog><Features>");
+            FeatureUsageLog.ReadFeatureUsageLog(name);
+            FeatureUsageLog.LogFeatureUsage("Tuning");
+            using (var reader = new StreamReader(written))
+            {
+                read = (FeatureUsageLog)new XmlSerializer(typeof(FeatureUsageLog)).Deserialize(reader);
+            }
+            Assert.Equal(1, Array.Find(read.Features, f => f.FeatureName == "Tuning").UsageCount);
         }
 
         [Fact]

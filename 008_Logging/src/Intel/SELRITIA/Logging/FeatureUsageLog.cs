@@ -154,13 +154,15 @@ namespace Intel.SELRITIA.Logging
             {
                 try
                 {
-                    TextReader txtReader = new StreamReader(strFileName);
+                    using (TextReader txtReader = new StreamReader(strFileName))
+                    {
                     XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
                     XmlReaderSettings objSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
                     s_objFeatureStaticLog = (FeatureUsageLog)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
-                    // If deserializing throws, the reader is not closed, and the file handle stays
-                    // open until finalized.
+                    // The reader is disposed even if deserializing throws, so the file handle is
+                    // released.
                     txtReader.Close();
+                    }
                 }
                 catch(Exception ex)
                 {
@@ -210,10 +212,12 @@ namespace Intel.SELRITIA.Logging
             {
                 // StreamWriter truncates the existing file, so a failure partway through
                 // serialization can leave it incomplete.
-                TextWriter txtWriter = new StreamWriter(strFileName);
+                using (TextWriter txtWriter = new StreamWriter(strFileName))
+                {
                 XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
                 objSerializer.Serialize(txtWriter, s_objFeatureStaticLog);
                 txtWriter.Close();
+                }
             }
             catch (Exception ex)
             {
