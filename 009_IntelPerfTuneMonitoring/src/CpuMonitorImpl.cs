@@ -328,6 +328,11 @@ namespace Intel.PerfTune.Monitoring
         {
             if (explicitDisposing)
             {
+                IPowerManager powerManager = IoC.Resolve<IPowerManager>();
+                if (powerManager != null)
+                {
+                    powerManager.PowerEvent -= OnPowerEvent;
+                }
                 IsEnabled = false;
             }
         }
