@@ -303,9 +303,9 @@ namespace Intel.PerfTune.Monitoring
 
         IDictionary<IMonitor, ValueID> IMonitoringImpl.AvailableMonitors
         {
-            // This returns the live dictionary without copying or locking, and its values are the
+            // This returns a copy taken under the lock, and its values are the
             // setting snapshots taken when each monitor was added.
-            get { return availableMonitors; }
+            get { lock (accessLock) { return new Dictionary<IMonitor, ValueID>(availableMonitors); } }
         }
 
         /// <summary>
