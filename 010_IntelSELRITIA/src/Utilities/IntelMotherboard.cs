@@ -19,10 +19,16 @@ namespace Intel.SELRITIA.Utilities
             // Reads the board's Product string over WMI when the class is first touched; if
             // several baseboard rows come back, the last one wins, and it stays empty when none
             // do.
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard");
-            foreach (ManagementObject item in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard"))
+            using (ManagementObjectCollection results = searcher.Get())
             {
-                m_MotherboardName = item["Product"].ToString();
+                foreach (ManagementObject item in results)
+                {
+                    using (item)
+                    {
+                        m_MotherboardName = Convert.ToString(item["Product"]);
+                    }
+                }
             }
         }
 
