@@ -19,11 +19,17 @@ namespace Intel.SELRITIA.Utilities
         {
             // If WMI returns no rows the name stays empty and no product code comparison matches.
             m_MotherboardName = "";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard");
-            foreach (ManagementObject queryObj in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_BaseBoard"))
+            using (ManagementObjectCollection results = searcher.Get())
             {
-                // With several rows, the last one found wins.
-                m_MotherboardName = queryObj["Product"].ToString();
+                foreach (ManagementObject queryObj in results)
+                {
+                    using (queryObj)
+                    {
+                        // With several rows, the last one found wins.
+                        m_MotherboardName = Convert.ToString(queryObj["Product"]);
+                    }
+                }
             }
         }
 
