@@ -141,6 +141,8 @@ namespace Intel.SELRITIA.Utilities
                     {
                         skey.SetValue(regEntryName + i.ToString(), this.m_MRUList[i]);
                     }
+
+                    skey.Close();
                 }
             }
             catch (Exception ex)
@@ -181,6 +183,8 @@ namespace Intel.SELRITIA.Utilities
 
                         this.m_MRUList.Add(strValue);
                     }
+
+                    skey.Close();
                 }
             }
             catch (Exception ex)
