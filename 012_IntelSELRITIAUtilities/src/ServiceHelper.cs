@@ -162,9 +162,9 @@ namespace Intel.SELRITIA.Utilities
                 }
 
                 // Made it this far without success..
-                LoggingManager.Post(AlertType.Information, "ServiceHelper.TryStartService()", "'" + serviceName + "' has been started.");
-                // Reaching the end of the wait without seeing Running still returns true.
-                return true;
+                LoggingManager.Post(AlertType.Information, "ServiceHelper.TryStartService()", "'" + serviceName + "' did not reach the running state.");
+                // Reaching the end of the wait without seeing Running returns false.
+                return false;
 
             }
             catch (Exception ex)
