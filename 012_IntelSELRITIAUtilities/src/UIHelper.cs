@@ -148,7 +148,7 @@ namespace Intel.SELRITIA.Utilities
             double qy1 = Math.Sin(angle);
             // Geometry is drawn in a unit space around the point (2, 2) and sized by the margin
             // below.
-            Point roundPoint = new Point(2 + qy1, 2 * qx1);
+            Point roundPoint = new Point(2 + qy1, 2 - qx1);
 
             PathGeometry newGeometry = new PathGeometry();
 
