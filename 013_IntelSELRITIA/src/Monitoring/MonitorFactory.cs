@@ -18,14 +18,17 @@ namespace Intel.SELRITIA.Monitoring
         {
             if (_CachedMonitor == null)
             {
-                // The null check is not repeated inside the lock, so concurrent first calls may
-                // each build a monitor.
+                // The null check is repeated inside the lock, so concurrent first calls
+                // build only one monitor.
                 lock (typeof(MonitorFactory))
                 {
-                    if (__XTUENABLED)
-                        _CachedMonitor = new XtuMonitor(ServiceFactory.ServiceFactory.GetInstance());
-                    else
-                        _CachedMonitor = new NullMonitor();
+                    if (_CachedMonitor == null)
+                    {
+                        if (__XTUENABLED)
+                            _CachedMonitor = new XtuMonitor(ServiceFactory.ServiceFactory.GetInstance());
+                        else
+                            _CachedMonitor = new NullMonitor();
+                    }
                 }
             }
 
@@ -42,13 +45,16 @@ namespace Intel.SELRITIA.Monitoring
             {
                 lock (typeof(MonitorFactory))
                 {
-                    if (__XTUENABLED)
+                    if (_CachedMonitor == null)
                     {
-                        _CachedMonitor = new XtuMonitor(ServiceFactory.ServiceFactory.GetInstance());
-                        ((XtuMonitor)_CachedMonitor).Attach(manager);
+                        if (__XTUENABLED)
+                        {
+                            _CachedMonitor = new XtuMonitor(ServiceFactory.ServiceFactory.GetInstance());
+                            ((XtuMonitor)_CachedMonitor).Attach(manager);
+                        }
+                        else
+                            _CachedMonitor = new NullMonitor();
                     }
-                    else
-                        _CachedMonitor = new NullMonitor();
                 }
             }
 
