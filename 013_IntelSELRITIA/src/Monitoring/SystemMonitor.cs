@@ -36,13 +36,13 @@ namespace Intel.SELRITIA.Monitoring
 
         public static SystemMonitor GetInstance()
         {
-            // The null check is not repeated inside the lock, so two callers racing here can each
-            // build an instance.
+            // The null check is repeated inside the lock, so only one instance is built.
             if (_SingletonMonitor == null)
             {
                 lock(_SingletonLock)
                 {
-                    _SingletonMonitor = new SystemMonitor();
+                    if (_SingletonMonitor == null)
+                        _SingletonMonitor = new SystemMonitor();
                 }
             }
 
@@ -102,11 +102,15 @@ namespace Intel.SELRITIA.Monitoring
                 }
             }
 
-            // The worker starts on the first subscription only. A Thread cannot be restarted, so
-            // after it ends or is aborted, later subscriptions start no new polling.
-            if (System.Threading.ThreadState.Unstarted == (_WorkerThread.ThreadState & System.Threading.ThreadState.Unstarted))
+            // The worker starts on the first subscription only, or the first after UnsubscribeAll.
+            // A Thread cannot be restarted, so after it ends on its own, later subscriptions start
+            // no new polling.
+            lock (_SingletonLock)
             {
-                StartWorkerThread();
+                if (System.Threading.ThreadState.Unstarted == (_WorkerThread.ThreadState & System.Threading.ThreadState.Unstarted))
+                {
+                    StartWorkerThread();
+                }
             }
         }
 
@@ -123,13 +127,20 @@ namespace Intel.SELRITIA.Monitoring
             { 
             }
 
-            // Throws KeyNotFoundException for a key that was never added.
-            lock (_ObserverDictionary[s])
+            // A key that was never added, or was dropped by UnsubscribeAll, is ignored.
+            IList<IObserver> observers;
+            lock (_ObserverDictionary)
+            {
+                if (_ObserverDictionary.TryGetValue(s, out observers) != true)
+                    return;
+            }
+
+            lock (observers)
             {
                 // IF observer is in list, then remove
-                if (_ObserverDictionary[s].Contains(o) == true)
+                if (observers.Contains(o) == true)
                 {
-                    _ObserverDictionary[s].Remove(o);
+                    observers.Remove(o);
                 }
             }
         }
@@ -149,6 +160,12 @@ namespace Intel.SELRITIA.Monitoring
             }
             catch
             {
+            }
+
+            lock (_SingletonLock)
+            {
+                _WorkerThread = new Thread(CoreCPUUtilization);
+                _WorkerThread.IsBackground = true;
             }
 
             lock (_ObserverDictionary)
@@ -257,12 +274,31 @@ namespace Intel.SELRITIA.Monitoring
             {
                 // GetValue is read outside the lock, so the counter and WMI reads do not block
                 // Subscribe.
-                monitorValue = GetValue(key).Value;
+                try
+                {
+                    monitorValue = GetValue(key).Value;
+                }
+                catch (ThreadAbortException)
+                {
+                    throw;
+                }
+                catch (Exception ex)
+                {
+                    LoggingManager.Post(AlertType.Warning, Resources.Error, ex);
+                    return;
+                }
+
                 lock (_ObserverDictionary)
                 {
                     if ((monitorValue != _MonitorValueDictionary[key].Value) && _ObserverDictionary.ContainsKey(key))
                     {
-                        foreach (IObserver observer in _ObserverDictionary[key])
+                        IList<IObserver> observers;
+                        lock (_ObserverDictionary[key])
+                        {
+                            observers = _ObserverDictionary[key].ToList();
+                        }
+
+                        foreach (IObserver observer in observers)
                         {
                             Notify(observer, new MonitorValue(key, null, monitorValue));
                         }
@@ -409,6 +445,7 @@ namespace Intel.SELRITIA.Monitoring
             {
                 // Other errors are logged and the method still returns true, so polling continues.
                 LoggingManager.Post(AlertType.Warning, Resources.Error, ex);
+                Thread.Sleep(950);
             }
 
             return true;
@@ -482,20 +519,25 @@ namespace Intel.SELRITIA.Monitoring
                     if ((utilValArr[i] != -1) && (Convert.ToInt64(utilValArr[i]) != _MonitorValueDictionary[Convert.ToString(i)].Value))
                     {
                         // notify all observers
-                        IList<IObserver> observersList;
+                        IList<IObserver> observersList = new List<IObserver>();
 
-                        lock (_ObserverDictionary[Convert.ToString(i)])
+                        lock (_ObserverDictionary)
                         {
-                            // The observer list is copied under its lock, so Notify runs without
-                            // holding it.
-                            observersList = _ObserverDictionary[Convert.ToString(i)].ToList();
+                            // A key dropped by UnsubscribeAll has no observers to notify.
+                            if (_ObserverDictionary.ContainsKey(Convert.ToString(i)))
+                            {
+                                lock (_ObserverDictionary[Convert.ToString(i)])
+                                {
+                                    // The observer list is copied under its lock, so Notify runs
+                                    // without holding it.
+                                    observersList = _ObserverDictionary[Convert.ToString(i)].ToList();
+                                }
+                            }
                         }
 
                         foreach (IObserver observer in observersList)
                         {
-                            IList<IValue> valueList = new List<IValue>();
-                            valueList.Add(new MonitorValue(String.Empty, null, Convert.ToInt64(utilValArr[i])));
-                            observer.Notify(this, valueList);
+                            Notify(observer, new MonitorValue(String.Empty, null, Convert.ToInt64(utilValArr[i])));
                         }
 
                         // update the '_MonitorValueDictionary' value
