@@ -336,7 +336,12 @@ namespace Intel.SELRITIA.Monitoring
         /// </summary>
         private void Notify(List<IObserver> list, IValue value)
         {
-			foreach (IObserver o in list)
+			List<IObserver> snapshot;
+			lock (list)
+			{
+				snapshot = list.ToList();
+			}
+			foreach (IObserver o in snapshot)
 			{
 				Notify(o, value);
 			}
@@ -400,11 +405,16 @@ namespace Intel.SELRITIA.Monitoring
 			}
 
 			// The thread starts on the first subscription. A Thread object cannot be restarted, so
-			// later starts after an abort would throw.
-			lock (_PollingThread)
+			// a new one is created after an abort.
+			lock (_MonitorDictionary)
 			{
 				if (!_PollingThread.IsAlive)
 				{
+					if ((_PollingThread.ThreadState & ThreadState.Unstarted) == 0)
+					{
+						_PollingThread = new Thread(new ThreadStart(Poll));
+						_PollingThread.IsBackground = true;
+					}
 					_PollingThread.Start();
 				}
 			}
@@ -447,9 +457,14 @@ namespace Intel.SELRITIA.Monitoring
 				}
 			}
 
-			// The thread stops only when no monitor keys exist at all. Removing the last observer
-			// leaves the key in place, so this seldom fires.
-			if (_ObserverDictionary.Keys.Count == 0)
+			// The thread stops only when no monitor keys exist and no supplemental observers
+			// remain. Removing the last observer leaves a monitor key in place, so this seldom fires.
+			bool supplementalEmpty;
+			lock (_SupplementalObserverDictionary)
+			{
+				supplementalEmpty = _SupplementalObserverDictionary.Values.All(l => l.Count == 0);
+			}
+			if (_ObserverDictionary.Keys.Count == 0 && supplementalEmpty)
 			{
 				_PollingThread.Abort();
 				_PollingThread.Join();
@@ -485,7 +500,13 @@ namespace Intel.SELRITIA.Monitoring
 
 			lock (_ObserverDictionary)
 			{
-				_ObserverDictionary.Clear();
+				foreach (List<IObserver> list in _ObserverDictionary.Values)
+				{
+					lock (list)
+					{
+						list.Clear();
+					}
+				}
 			}
 		}
 		#endregion
