@@ -25,9 +25,13 @@ namespace Intel.SELRITIA.Tuning
 
         private IList<IAutoTuneScript> _AutoTuneScripts;
 
+        private bool _AutoTuneHandlersAttached;
+
         private volatile IState _State;
 
         private IDictionary<string, IList<ITestingObserver>> _TestingObserverDictionary;
+
+        private readonly object _TestingObserverLock = new object();
 
         private IService ServiceReference
         {
@@ -53,7 +57,10 @@ namespace Intel.SELRITIA.Tuning
             {
                 lock (typeof (TuningManager))
                 {
-                    _TuningManagerSingleton = new TuningManager(ServiceFactory.ServiceFactory.GetInstance());
+                    if (_TuningManagerSingleton == null)
+                    {
+                        _TuningManagerSingleton = new TuningManager(ServiceFactory.ServiceFactory.GetInstance());
+                    }
                 }
             }
 
@@ -308,15 +315,15 @@ namespace Intel.SELRITIA.Tuning
                 {
                     _ObserverDictionary.Add(s, new List<IObserver>());
                 }
-            }
 
-            // Adding an observer locks only this key's list. The same observer is never added
-            // twice under one key.
-            lock (_ObserverDictionary[s])
-            {
-                if (_ObserverDictionary[s].Contains(o) == false)
+                // Adding an observer also locks this key's list. The same observer is never added
+                // twice under one key.
+                lock (_ObserverDictionary[s])
                 {
-                    _ObserverDictionary[s].Add(o);
+                    if (_ObserverDictionary[s].Contains(o) == false)
+                    {
+                        _ObserverDictionary[s].Add(o);
+                    }
                 }
             }
         }
@@ -333,33 +340,39 @@ namespace Intel.SELRITIA.Tuning
                 throw new ArgumentNullException("o");
             }
 
-            if (_ObserverDictionary.ContainsKey(s) == false)
+            lock (_ObserverDictionary)
             {
-                return;
-            }
-
-            if (_ObserverDictionary[s].Contains(o))
-            {
-                lock (_ObserverDictionary[s])
+                if (_ObserverDictionary.ContainsKey(s) == false)
                 {
-                    _ObserverDictionary[s].Remove(o);
+                    return;
                 }
-            }
 
-            // A key's entry is removed once its last observer leaves. After that the knob is no
-            // longer checked for dirty state.
-            if (_ObserverDictionary[s].Count == 0)
-            {
-                lock (_ObserverDictionary)
+                if (_ObserverDictionary[s].Contains(o))
                 {
-                    _ObserverDictionary.Remove(s);
+                    lock (_ObserverDictionary[s])
+                    {
+                        _ObserverDictionary[s].Remove(o);
+                    }
+                }
+
+                // A key's entry is removed once its last observer leaves. After that the knob is no
+                // longer checked for dirty state.
+                if (_ObserverDictionary[s].Count == 0)
+                {
+                    lock (_ObserverDictionary)
+                    {
+                        _ObserverDictionary.Remove(s);
+                    }
                 }
             }
         }
 
         public void UnsubscribeAll()
         {
-            _ObserverDictionary.Clear();
+            lock (_ObserverDictionary)
+            {
+                _ObserverDictionary.Clear();
+            }
         }
 
         #region IAutoTuneManager implementation
@@ -405,9 +418,12 @@ namespace Intel.SELRITIA.Tuning
                 if (_AutoTuneScripts == null)
                 {
                     _AutoTuneScripts = new List<IAutoTuneScript>();
-                    foreach (IAutoTune tune in _ServiceReference.Tuning.AutoTuneScripts)
+                    if (_ServiceReference.Tuning.AutoTuneScripts != null)
                     {
-                        _AutoTuneScripts.Add(new AutoTuneScript(tune));
+                        foreach (IAutoTune tune in _ServiceReference.Tuning.AutoTuneScripts)
+                        {
+                            _AutoTuneScripts.Add(new AutoTuneScript(tune));
+                        }
                     }
                 }
 
@@ -496,10 +512,14 @@ namespace Intel.SELRITIA.Tuning
 
             EventProxy<AutoTuneCompletedEventArgs> completedDelegate = new EventProxy<AutoTuneCompletedEventArgs>(Tuning_AutoTuneCompleted);
 
-            // Each call to Start adds another pair of handlers to the service events. Auto-tune
+            // The handlers are added to the service events only once. Auto-tune
             // observers are notified through the observer list, not directly.
-            _ServiceReference.Tuning.AutoTuneProgressChanged += progressDelegate.ServerDelegate;
-            _ServiceReference.Tuning.AutoTuneCompleted += completedDelegate.ServerDelegate;
+            if (!_AutoTuneHandlersAttached)
+            {
+                _ServiceReference.Tuning.AutoTuneProgressChanged += progressDelegate.ServerDelegate;
+                _ServiceReference.Tuning.AutoTuneCompleted += completedDelegate.ServerDelegate;
+                _AutoTuneHandlersAttached = true;
+            }
 
             _ServiceReference.Tuning.AutoTuneAsync(new AutoTuneID(scriptID), new TuningTimeID(durationID), new VoltageSpecID(voltageID), config);
         }
@@ -513,10 +533,10 @@ namespace Intel.SELRITIA.Tuning
             {
                 inboundStatus = AutoTuneStatusEnum.Running;
             }
-            else
+            else if (_ServiceReference.Tuning.AutoTuneCompletion != null)
             {
-                // Statuses other than the three listed stay Unknown. This path reads
-                // AutoTuneCompletion without checking it for null.
+                // Statuses other than the three listed stay Unknown, as does a missing
+                // completion result.
                 switch (_ServiceReference.Tuning.AutoTuneCompletion.Status)
                 {
                     case AutoTuneResultStatus.Succeeded:
@@ -533,8 +553,11 @@ namespace Intel.SELRITIA.Tuning
             }
 
             // Sends the latest recorded progress before subscribing, so the observer starts with
-            // the current state. This needs at least one progress entry.
-            o.Notify(this, new AutoTuneStatus(progress[progress.Count - 1], inboundStatus));
+            // the current state. Nothing is sent when no progress entry exists.
+            if ((progress != null) && (progress.Count > 0))
+            {
+                o.Notify(this, new AutoTuneStatus(progress[progress.Count - 1], inboundStatus));
+            }
 
             Subscribe(o);
 
@@ -542,8 +565,12 @@ namespace Intel.SELRITIA.Tuning
 
             EventProxy<AutoTuneCompletedEventArgs> completedDelegate = new EventProxy<AutoTuneCompletedEventArgs>(Tuning_AutoTuneCompleted);
 
-            _ServiceReference.Tuning.AutoTuneProgressChanged += progressDelegate.ServerDelegate;
-            _ServiceReference.Tuning.AutoTuneCompleted += completedDelegate.ServerDelegate;
+            if (!_AutoTuneHandlersAttached)
+            {
+                _ServiceReference.Tuning.AutoTuneProgressChanged += progressDelegate.ServerDelegate;
+                _ServiceReference.Tuning.AutoTuneCompleted += completedDelegate.ServerDelegate;
+                _AutoTuneHandlersAttached = true;
+            }
 
         }
 
@@ -682,21 +709,24 @@ namespace Intel.SELRITIA.Tuning
         {
             // Clearing the dictionary means only the observer of the most recently started test
             // receives progress and completion events.
-            if (_TestingObserverDictionary == null)
+            lock (_TestingObserverLock)
             {
-                _TestingObserverDictionary = new Dictionary<string, IList<ITestingObserver>>();
-            }
+                if (_TestingObserverDictionary == null)
+                {
+                    _TestingObserverDictionary = new Dictionary<string, IList<ITestingObserver>>();
+                }
 
-            _TestingObserverDictionary.Clear(); 
+                _TestingObserverDictionary.Clear(); 
 
-            if (_TestingObserverDictionary.ContainsKey(testID) == false)
-            {
-                _TestingObserverDictionary.Add(testID, new List<ITestingObserver>());
-            }
+                if (_TestingObserverDictionary.ContainsKey(testID) == false)
+                {
+                    _TestingObserverDictionary.Add(testID, new List<ITestingObserver>());
+                }
 
-            if (_TestingObserverDictionary[testID].Contains(o) == false)
-            {
-                _TestingObserverDictionary[testID].Add(o);
+                if (_TestingObserverDictionary[testID].Contains(o) == false)
+                {
+                    _TestingObserverDictionary[testID].Add(o);
+                }
             }
 
             IDictionary<ParamID, ValueID> config = new Dictionary<ParamID, ValueID>();
@@ -737,9 +767,18 @@ namespace Intel.SELRITIA.Tuning
         {
             ITestStatus theEvent = new TestStatus(e);
             // Events are matched to observers by the test ID string used as the key in Start.
-            if (_TestingObserverDictionary != null && _TestingObserverDictionary.ContainsKey(e.Test.ToString()))
+            IList<ITestingObserver> observers = null;
+            lock (_TestingObserverLock)
             {
-                foreach (ITestingObserver o in _TestingObserverDictionary[e.Test.ToString()])
+                if (_TestingObserverDictionary != null && _TestingObserverDictionary.ContainsKey(e.Test.ToString()))
+                {
+                    observers = _TestingObserverDictionary[e.Test.ToString()].ToList();
+                }
+            }
+
+            if (observers != null)
+            {
+                foreach (ITestingObserver o in observers)
                 {
                     o.Notify(this, theEvent);
                 }
@@ -749,9 +788,18 @@ namespace Intel.SELRITIA.Tuning
         void Testing_TestProgressChanged(object sender, TestProgressChangedEventArgs e)
         {
             ITestStatus theEvent = new TestStatus(e);
-            if (_TestingObserverDictionary != null && _TestingObserverDictionary.ContainsKey(e.Test.ToString()))
+            IList<ITestingObserver> observers = null;
+            lock (_TestingObserverLock)
             {
-                foreach (ITestingObserver o in _TestingObserverDictionary[e.Test.ToString()])
+                if (_TestingObserverDictionary != null && _TestingObserverDictionary.ContainsKey(e.Test.ToString()))
+                {
+                    observers = _TestingObserverDictionary[e.Test.ToString()].ToList();
+                }
+            }
+
+            if (observers != null)
+            {
+                foreach (ITestingObserver o in observers)
                 {
                     o.Notify(this, theEvent);
                 }
@@ -891,9 +939,21 @@ namespace Intel.SELRITIA.Tuning
 
                     LoggingManager.Post(AlertType.Warning, "TuningManager::Propose", string.Format("Error after Proposal -- ('{0}', \"{1}\"", knobName, knobError));
 
-                    if (_ObserverDictionary.ContainsKey(knobName))
+                    List<IObserver> observers = null;
+                    lock (_ObserverDictionary)
                     {
-                        foreach (IObserver observer in _ObserverDictionary[knobName])
+                        if (_ObserverDictionary.ContainsKey(knobName))
+                        {
+                            lock (_ObserverDictionary[knobName])
+                            {
+                                observers = _ObserverDictionary[knobName].ToList();
+                            }
+                        }
+                    }
+
+                    if (observers != null)
+                    {
+                        foreach (IObserver observer in observers)
                         {
                             try
                             {
@@ -923,9 +983,21 @@ namespace Intel.SELRITIA.Tuning
 
                 LoggingManager.Post(AlertType.Warning, "TuningManager::Propose", string.Format("Knob '{0}' has changed to '{1}'", knobName, selected.ID.Normalized));
 
-                if (_ObserverDictionary.ContainsKey(knobName))
+                List<IObserver> observers = null;
+                lock (_ObserverDictionary)
                 {
-                    foreach (IObserver observer in _ObserverDictionary[knobName])
+                    if (_ObserverDictionary.ContainsKey(knobName))
+                    {
+                        lock (_ObserverDictionary[knobName])
+                        {
+                            observers = _ObserverDictionary[knobName].ToList();
+                        }
+                    }
+                }
+
+                if (observers != null)
+                {
+                    foreach (IObserver observer in observers)
                     {
                         try
                         {
@@ -1014,9 +1086,17 @@ namespace Intel.SELRITIA.Tuning
 
             foreach (string key in keyList)
             {
-                lock (_ObserverDictionary[key])
+                lock (_ObserverDictionary)
                 {
-                    observerList = _ObserverDictionary[key].ToList();
+                    if (_ObserverDictionary.ContainsKey(key) == false)
+                    {
+                        continue;
+                    }
+
+                    lock (_ObserverDictionary[key])
+                    {
+                        observerList = _ObserverDictionary[key].ToList();
+                    }
                 }
 
                 IKnob knob;
