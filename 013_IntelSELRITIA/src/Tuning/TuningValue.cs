@@ -106,9 +106,11 @@ namespace Intel.SELRITIA.Tuning
             _IsEnabled = _Knob.Control.Enabled;
             _IsRebootRequired = _Knob.Control.RebootRequired;
             _IsSettable = _Knob.Control.Settable;
-            // This dereferences Values.Active without a null check. A knob with no active value
-            // throws here, before InitializeMetadata can test for null.
-            _NormalizedValue = _Knob.Values.Active.ID.Normalized;
+            // A knob with no active value keeps the default normalized value.
+            if( _Knob.Values.Active != null )
+            {
+                _NormalizedValue = _Knob.Values.Active.ID.Normalized;
+            }
 
             InitializeMetadata();
         }
