@@ -41,7 +41,7 @@ namespace Intel.SELRITIA.ServiceFactory
                     PerfTuneChannel ptc = new PerfTuneChannel();
                     _Service = ptc.Connect();
 
-                    _Tuning = _Service.Tuning;
+                    _Tuning = (_Service != null) ? _Service.Tuning : null;
 
                     if ((_Service != null) && (_Service.InitializationErrors != null) && (_Tuning !=null) 
                         && (_Service.InitializationErrors.Count > 0))
@@ -75,8 +75,8 @@ namespace Intel.SELRITIA.ServiceFactory
                     }
                     // Stays false while any initialization error is reported, so every later
                     // Connect call opens a new channel and repeats the watchdog check.
-                    _IsConnected = _Service.Initialized && (_Service.InitializationErrors.Count == 0);
-                    if (!_Service.Initialized && (_Service.InitializationErrors != null) && (_Service.InitializationErrors.Contains("UnsupportedPlatform")))
+                    _IsConnected = (_Service != null) && _Service.Initialized && ((_Service.InitializationErrors == null) || (_Service.InitializationErrors.Count == 0));
+                    if ((_Service != null) && !_Service.Initialized && (_Service.InitializationErrors != null) && (_Service.InitializationErrors.Contains("UnsupportedPlatform")))
                     {
                         srvInitErrors = SrvInitErrors.UnsupportedPlatform;
                         // Thrown while still holding the lock; srvInitErrors is already set, since
