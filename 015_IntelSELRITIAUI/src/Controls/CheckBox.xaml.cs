@@ -331,7 +331,11 @@ namespace Intel.SELRITIA.UI.Controls
                         // or one supported value the box is always checked. Example: list {0,1},
                         // result 0 gives unchecked.
                         this._IsChecked = this.ValueList.Count <= 1 || (result != this.ValueList[0].Value);
+                        this.chkCheckBox.Unchecked -= this.CheckBox_CheckChanged;
+                        this.chkCheckBox.Checked -= this.CheckBox_CheckChanged;
                         this.chkCheckBox.IsChecked = this._IsChecked;
+                        this.chkCheckBox.Unchecked += this.CheckBox_CheckChanged;
+                        this.chkCheckBox.Checked += this.CheckBox_CheckChanged;
                     }
                     catch (Exception e)
                     {
