@@ -80,7 +80,7 @@ namespace Intel.SELRITIA.UI.Controls
         private void ComboBox_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // skip this block if we are in design mode
-            if (DesignerProperties.GetIsInDesignMode(this) || _TuningManager == null || !this.CategoryName.Equals("ProcessorPalette"))
+            if (DesignerProperties.GetIsInDesignMode(this) || _TuningManager == null || !"ProcessorPalette".Equals(this.CategoryName))
                 return;
 
             // the reporting value is used while visible, the default value otherwise
@@ -102,7 +102,10 @@ namespace Intel.SELRITIA.UI.Controls
                 if ((item.Tag as ITuningValue).Value == compareValue)
                 {
                     _SelectedItem = (item.Tag as ITuningValue);
+                    bool instantApply = this.InstantApply;
+                    this.InstantApply = false;
                     lock (_Mutex) { cbComboBox.SelectedItem = item; }
+                    this.InstantApply = instantApply;
                     break;
                 }
             }
