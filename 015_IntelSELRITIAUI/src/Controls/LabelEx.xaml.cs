@@ -111,9 +111,9 @@ namespace Intel.SELRITIA.UI.Controls
 
 		private void BindControl(IList<IValue> valueList)
 		{
-            // The seed is 1. Multiply works as intended, but Add gives 1 plus the sum. For
-            // example, values 2 and 3 give 6 with Add and 6 with Multiply.
-            var calculation = (double)1;
+            // The seed is 0 for Add and 1 for Multiply. For example, values 2 and 3 give 5
+            // with Add and 6 with Multiply.
+            var calculation = this.Calculate == Operators.Add ? (double)0 : (double)1;
 
 			if (this.Calculate == Operators.None)
 			{
