@@ -32,20 +32,21 @@ namespace Intel.SELRITIA.UI.Controls
                         // dropped.
                         if ((m_dMinValue >= value) && (value >= m_dMaxValue))
                         {
+                            double dOldValue = m_dValue;
                             m_dValue = value;
                             UpdateTextBlock();
-                            // Both old and new arguments hold the new value, because m_dValue is
-                            // assigned before the args are built.
-                            OnValueChanged(new RoutedPropertyChangedEventArgs<double>(m_dValue, value));
+                            // The old argument holds the value from before the change.
+                            OnValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldValue, value));
                         }
                     }
                     else
                     {
                         if ((m_dMinValue <= value) && (value <= m_dMaxValue))
                         {
+                            double dOldValue = m_dValue;
                             m_dValue = value;
                             UpdateTextBlock();
-                            OnValueChanged(new RoutedPropertyChangedEventArgs<double>(m_dValue, value));
+                            OnValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldValue, value));
                         }
                     }
                 }
@@ -75,22 +76,30 @@ namespace Intel.SELRITIA.UI.Controls
                         // leaves the bound unchanged.
                         if (value >= m_dMaxValue)
                         {
+                            double dOldMin = m_dMinValue;
+                            double dOldValue = m_dValue;
                             m_dMinValue = value;
-                            // Changing either bound resets Value to Minimum without raising
-                            // ValueChanged.
+                            // Changing either bound resets Value to Minimum and raises
+                            // ValueChanged when Value moves.
                             m_dValue = m_dMinValue;
                             UpdateTextBlock();
-                            OnMinValueChanged(new RoutedPropertyChangedEventArgs<double>(m_dMinValue, value));
+                            OnMinValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldMin, value));
+                            if (dOldValue != m_dValue)
+                                OnValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldValue, m_dValue));
                         }
                     }
                     else
                     {
                         if (value <= m_dMaxValue)
                         {
+                            double dOldMin = m_dMinValue;
+                            double dOldValue = m_dValue;
                             m_dMinValue = value;
                             m_dValue = m_dMinValue;
                             UpdateTextBlock();
-                            OnMinValueChanged(new RoutedPropertyChangedEventArgs<double>(m_dMinValue, value));
+                            OnMinValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldMin, value));
+                            if (dOldValue != m_dValue)
+                                OnValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldValue, m_dValue));
                         }
                     }
 				}
@@ -111,21 +120,28 @@ namespace Intel.SELRITIA.UI.Controls
                         // raised.
                         if (m_dMinValue >= value)
                         {
-
+                            double dOldMax = m_dMaxValue;
+                            double dOldValue = m_dValue;
                             m_dMaxValue = value;
                             m_dValue = m_dMinValue;
                             UpdateTextBlock();
-                            OnMaxValueChanged(new RoutedPropertyChangedEventArgs<double>(m_dMaxValue, value));
+                            OnMaxValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldMax, value));
+                            if (dOldValue != m_dValue)
+                                OnValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldValue, m_dValue));
                         }
                     }
                     else
                     {
                         if (m_dMinValue <= value)
                         {
+                            double dOldMax = m_dMaxValue;
+                            double dOldValue = m_dValue;
                             m_dMaxValue = value;
                             m_dValue = m_dMinValue;
                             UpdateTextBlock();
-                            OnMaxValueChanged(new RoutedPropertyChangedEventArgs<double>(m_dMaxValue, value));
+                            OnMaxValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldMax, value));
+                            if (dOldValue != m_dValue)
+                                OnValueChanged(new RoutedPropertyChangedEventArgs<double>(dOldValue, m_dValue));
                         }
                     }
 				}
