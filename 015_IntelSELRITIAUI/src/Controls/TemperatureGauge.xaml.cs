@@ -339,9 +339,9 @@ namespace Intel.SELRITIA.UI.Controls
             TemperatureUnit newTemperature = Preferences.Preferences.TemperatureUnit;
             try
             {
-                // Only unsigned whole digits are matched. A decimal label such as 40.5°C leaves
-                // ".5°C" as the units, which then match neither conversion branch.
-                const string regexPattern = @"(\d+)(\D+)";
+                // Only unsigned digits, with an optional decimal part, are matched. A decimal
+                // label such as 40.5°C yields 40.5 and "°C" as the units.
+                const string regexPattern = @"(\d+(?:[.,]\d+)?)(\D+)";
                 // If nothing has been shown yet, Content may be null, and the exception is logged
                 // below.
                 var m = Regex.Match(CenterTempValueLabel.Content.ToString(), regexPattern);
