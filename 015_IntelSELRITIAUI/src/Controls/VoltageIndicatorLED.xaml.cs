@@ -227,8 +227,8 @@ namespace Intel.SELRITIA.UI.Controls
             }
 
             // update the yellow light if within a 'warning' zone
-            if ((currentValue >= highWarning && currentValue <= highDanger) || 
-                (currentValue >= lowDanger && currentValue <= lowWarning))
+            if ((currentValue >= highWarning && currentValue < highDanger) || 
+                (currentValue > lowDanger && currentValue <= lowWarning))
             {
                 if (this.DisableLowIndicators == true && currentValue <= lowWarning)
                     btnVoltageIndicator.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
