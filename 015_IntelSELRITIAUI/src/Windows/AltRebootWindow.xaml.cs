@@ -118,8 +118,15 @@ namespace Intel.SELRITIA.UI.Windows
             // Cancel rather than Exit & Discard.
             if (objEventArgs.SystemKey == Key.F4 && Keyboard.Modifiers == ModifierKeys.Alt)
             {
-                m_bCancelReboot = true;
-                Close();
+                if (CancelButton.IsEnabled)
+                {
+                    m_bCancelReboot = true;
+                    Close();
+                }
+                else
+                {
+                    objEventArgs.Handled = true;
+                }
             }
         }
     }
