@@ -336,6 +336,7 @@ namespace Intel.SELRITIA.UI.Windows
 		/// <param name="status">The status.</param>
 		private void WriteAutoTuneLog(IAutoTuneStatus status)
 		{
+			StreamWriter sw = null;
 			try
 			{
 				StringBuilder sb = new StringBuilder();
@@ -346,7 +347,6 @@ namespace Intel.SELRITIA.UI.Windows
 
 				if (null != status.Log)
 				{
-					StreamWriter sw = null;
 					// The first write creates the file with a configuration header, and later
 					// writes append. The file is opened unshared and written through, one write
 					// per update.
@@ -396,6 +396,20 @@ namespace Intel.SELRITIA.UI.Windows
 			catch (Exception ex)
 			{
 				LoggingManager.Post(AlertType.Error, "Exception during auto tuning logging", ex);
+			}
+			finally
+			{
+				if (null != sw)
+				{
+					try
+					{
+						sw.Close();
+					}
+					catch (IOException)
+					{
+						// The file handle is released even when this last flush fails.
+					}
+				}
 			}
 		}
 

@@ -200,8 +200,7 @@ namespace Intel.SELRITIA.UI.Windows
 
                     if (autoTuneDictionary == null) {
                         LoggingManager.Post(AlertType.Error, "AutoTuneSummaryWindow.BuildAutoTuneLogs", "Issue with getting knobs from TuningManager.");
-                        // This early return leaves the writer open, and the file keeps its
-                        // FileShare.None lock until the writer is finalized.
+                        // The writer is closed in the finally block below.
                         return;
                     }
 
@@ -230,6 +229,17 @@ namespace Intel.SELRITIA.UI.Windows
             catch (Exception ex)
             {
                 LoggingManager.Post(AlertType.Exception, "Exception during BuildAutoTuneLogs", ex);
+            }
+            finally
+            {
+                try
+                {
+                    sw.Close();
+                }
+                catch (IOException)
+                {
+                    // The file handle is released even when this last flush fails.
+                }
             }
         }
 
