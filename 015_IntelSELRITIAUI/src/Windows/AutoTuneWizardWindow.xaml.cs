@@ -105,9 +105,9 @@ namespace Intel.SELRITIA.UI.Windows
             _AutoTuneScript.TuningTimeList.ToList().ForEach(tuneTime =>
                 {
                     var objComboBoxItem = new ComboBoxItem();
-                    // The low bound uses the Hours component and the high bound uses whole
-                    // TotalHours. For example, 1h30m to 26h05m shows as "01:30 - 26:05".
-                    objComboBoxItem.Content = string.Format("{0:00}:{1:00} - {2:00}:{3:00}", tuneTime.LowEstimate.Hours, tuneTime.LowEstimate.Minutes, (int)tuneTime.HighEstimate.TotalHours, tuneTime.HighEstimate.Minutes);
+                    // Both bounds use whole TotalHours. For example, 1h30m to 26h05m shows as
+                    // "01:30 - 26:05".
+                    objComboBoxItem.Content = string.Format("{0:00}:{1:00} - {2:00}:{3:00}", (int)tuneTime.LowEstimate.TotalHours, tuneTime.LowEstimate.Minutes, (int)tuneTime.HighEstimate.TotalHours, tuneTime.HighEstimate.Minutes);
                     objComboBoxItem.Tag = tuneTime;
                     ddTimeframe.Items.Add(objComboBoxItem);
                     // Preselects the timeframe whose ID equals the running script ID. Setting the
