@@ -289,9 +289,10 @@ namespace Intel.SELRITIA.UI.Windows
                 if (_StressTestingStatus != null)
                 {
                     // Close on an already closed window is caught by the surrounding handler; the
-                    // field is cleared only if Close does not throw.
-                    _StressTestingStatus.Close();
+                    // field is cleared first so another run can start either way.
+                    StressTestingWindow closedWindow = _StressTestingStatus;
                     _StressTestingStatus = null;
+                    closedWindow.Close();
                 }
             }
             catch (Exception error)
