@@ -68,7 +68,8 @@ namespace Intel.SELRITIA.UI.Windows.Palettes
 		{
 			// The argument is a path or URI to a XAML file. The loaded root element becomes the
 			// entire window content.
-			XmlTextReader xReader = new XmlTextReader(s);
+			using (XmlTextReader xReader = new XmlTextReader(s))
+			{
 			// DTDs are prohibited and the resolver is null, so the markup cannot pull in external
 			// entities or resources.
 			xReader.DtdProcessing = DtdProcessing.Prohibit;
@@ -76,6 +77,7 @@ namespace Intel.SELRITIA.UI.Windows.Palettes
 			// XamlReader.Load throws on malformed markup. The exception is not caught here and
 			// passes to the caller of the constructor.
 			this.Content = XamlReader.Load(xReader);
+			}
 		}
 		#endregion
 		#endregion
