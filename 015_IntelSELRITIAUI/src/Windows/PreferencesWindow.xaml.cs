@@ -188,6 +188,7 @@ namespace Intel.SELRITIA.UI.Windows
             catch (Exception exception)
             {
                 LoggingManager.Post(AlertType.Error, PreferenceResources.Error, exception);
+                new ErrorWindow(PreferenceResources.Error, exception) { Owner = this }.ShowDialog();
             }
         }
 
@@ -404,12 +405,18 @@ namespace Intel.SELRITIA.UI.Windows
 
         protected override void OnClosing(CancelEventArgs e)
         {
-            base.OnClosing(e);
-
-
-            // Runs after the base handling, so the apply or discard prompt appears every time the
+            // Runs before the base handling, so the apply or discard prompt appears every time the
             // window closes, whether by X, Cancel or any other path.
             CheckForPendingChanges();            
+
+
+            base.OnClosing(e);
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            Settings.Default.SettingChanging -= Default_SettingChanging;
+            base.OnClosed(e);
         }
         #endregion
 
