@@ -92,12 +92,14 @@ namespace Intel.SELRITIA.UI.Windows
 			}
 			catch (Exception exc)
 			{
-				// Any failure, including a missing tuning manager, is only logged. The application
-				// still shuts down on the next line.
+				// Any failure, including a missing tuning manager, is logged and shown to the user.
+				// The application keeps running so the user can restart manually.
 				LoggingManager.Post(AlertType.Error, "Reboot exception thrown", exc);
+				new ErrorWindow("The computer could not be restarted. Please restart it manually.", exc) { Owner = this }.ShowDialog();
+				return;
 			}
 
-			// Shutdown runs whether or not Reboot succeeded.
+			// Shutdown runs only after Reboot succeeded.
 			Application.Current.Shutdown();
 		}
 
