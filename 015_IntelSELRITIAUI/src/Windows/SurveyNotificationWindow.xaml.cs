@@ -58,8 +58,8 @@ namespace Intel.SELRITIA.UI.Windows
 
             // Show current preference...THIS IS DIFF THAN OTHER WINDOWS (check and not hide)
             this.chkSurveyDisabled.IsChecked = !Intel.SELRITIA.Preferences.Preferences.SurveyNotificationsEnabled;
-            // Static event subscription that is never removed, so Settings.Default keeps this
-            // window reachable after it closes.
+            // Static event subscription, removed again in OnClosed so Settings.Default does not
+            // keep this window reachable after it closes.
             Settings.Default.SettingChanging += new SettingChangingEventHandler(Default_SettingChanging);
         }
 
@@ -85,15 +85,14 @@ namespace Intel.SELRITIA.UI.Windows
 
             try
             {
-                // The window is closed before the browser starts, so a failing Process.Start still
-                // leaves the dialog gone. The version is then not recorded and the preference is
-                // not saved, because the exception skips those lines.
-                this.Close();
-                Process.Start(m_Url);
+                // The version and preference are saved before the browser starts, so a failing
+                // Process.Start does not lose them.
                 Intel.SELRITIA.Preferences.Preferences.PreviousSurveyVersion = m_Version;
                 // NOTE the workflow is explicitly inverse for this dialog
                 Intel.SELRITIA.Preferences.Preferences.SurveyNotificationsEnabled = !this.chkSurveyDisabled.IsChecked.Value;
                 Intel.SELRITIA.Preferences.Preferences.SavePreferences();
+                this.Close();
+                Process.Start(m_Url);
             }
             catch (Exception ex)
             {
@@ -113,8 +112,7 @@ namespace Intel.SELRITIA.UI.Windows
         }
 
         /// <summary>
-        /// Fires for every setting change, including the reset made in btnTakeSurveyNow_Click,
-        /// which queues a second Close on a window that is already closing.
+        /// Fires for every setting change while the window is open.
         /// </summary>
         private void Default_SettingChanging(object sender, SettingChangingEventArgs e)
         {
@@ -172,6 +170,7 @@ namespace Intel.SELRITIA.UI.Windows
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            Settings.Default.SettingChanging -= new SettingChangingEventHandler(Default_SettingChanging);
 
             if (this.Owner != null)
             {
