@@ -194,6 +194,8 @@ namespace Intel.SELRITIA.Net
             }
             catch (Exception eX)
             {
+                WebException webEx = eX as WebException;
+                if (webEx != null && webEx.Response != null) webEx.Response.Close();
                 LoggingManager.Post(AlertType.Exception, "Validating Proxy", eX);
                 return false;
             }
@@ -226,9 +228,11 @@ namespace Intel.SELRITIA.Net
         private static string GetDefaultProxyUrl(string strDestinationUrl)
         {
             IWebProxy objDefaultProxy = WebRequest.DefaultWebProxy;
-            // When no proxy applies to the destination, the returned Uri is the destination
-            // itself, so the "proxy" built from it points at the target host.
-            return objDefaultProxy.GetProxy(new Uri(strDestinationUrl)).ToString();
+            // When no proxy applies to the destination, null is returned so that no proxy is used.
+            Uri destination = new Uri(strDestinationUrl);
+            Uri proxyUri = objDefaultProxy.GetProxy(destination);
+            if (proxyUri == null || proxyUri == destination) return null;
+            return proxyUri.ToString();
         }
 
 
