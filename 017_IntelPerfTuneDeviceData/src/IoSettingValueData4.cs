@@ -678,11 +678,16 @@ namespace Intel.PerfTune.DeviceData
         #region System.Object overrides
 
         /// <summary>
-        /// Based on the list object rather than its contents.
+        /// Based on the entries in order, so equal objects hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return hwValueEntries.GetHashCode();
+            int hash = 0;
+            foreach (IoDataEntry<T> entry in hwValueEntries)
+            {
+                hash = unchecked(hash * 31 + ((object)entry == null ? 0 : entry.GetHashCode()));
+            }
+            return hash;
         }
 
         /// <summary>
