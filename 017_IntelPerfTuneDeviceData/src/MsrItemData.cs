@@ -154,9 +154,9 @@ namespace Intel.PerfTune.DeviceData
                         isMatchFound = true;
                         foreach (var valueEntry in m_Settings[j].GenericSettingHardwareData.hwValueEntries)
                         {
-                            // Unlike the auto-mode check, entries here are paired with values by
-                            // position, so the n-th entry is compared against the n-th value read.
-                            bool isMatchPartial = valueEntry.CheckMatch(hwValues[addressIndex]);
+                            // As in the auto-mode check, each entry is compared against the value
+                            // read from the address it refers to.
+                            bool isMatchPartial = valueEntry.CheckMatch(hwValues[valueEntry.addressEnum]);
                             if (isMatchPartial == false)
                             {
                                 isMatchFound = false;
