@@ -596,14 +596,13 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// initSettings must actually be a List of entries, or the cast throws
-        /// InvalidCastException. The list is shared with the caller, not copied, and it replaces
-        /// the empty list created by this().
+        /// A List is shared with the caller, not copied; any other ICollection is copied into a
+        /// new List. Either replaces the empty list created by this().
         /// </summary>
         public IoSettingsInitData(ICollection<IoDataEntry<T>> initSettings)
             : this()
         {
-            hwValueEntries = (List<IoDataEntry<T>>)initSettings;
+            hwValueEntries = (initSettings as List<IoDataEntry<T>>) ?? (initSettings != null ? new List<IoDataEntry<T>>(initSettings) : null);
         }
 
         // Convenience method to allow initializing multiple values

@@ -43,11 +43,11 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// Calls Equals on a, so a null left operand throws NullReferenceException.
+        /// Handles null operands, then calls Equals on a.
         /// </summary>
         public static bool operator ==(SmbusBlockSetting a, SmbusBlockSetting b)
         {
-            return a.Equals(b);
+            return Equals(a, b);
         }
 
         public static bool operator !=(SmbusBlockSetting a, SmbusBlockSetting b)
@@ -96,11 +96,11 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// As with the block setting, a null left operand throws.
+        /// As with the block setting, null operands are handled before calling Equals.
         /// </summary>
         public static bool operator ==(SmbusSetting<T> a, SmbusSetting<T> b)
         {
-            return a.Equals(b);
+            return Equals(a, b);
         }
 
         public static bool operator !=(SmbusSetting<T> a, SmbusSetting<T> b)
@@ -120,13 +120,13 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// The cast requires a List; any other ICollection throws InvalidCastException. The list is
-        /// stored, not copied, so later changes by the caller show up here.
+        /// A List is stored, not copied, so later changes by the caller show up here; any other
+        /// ICollection is copied into a new List.
         /// </summary>
         public SmbusBlockSettingsInitData(ICollection<SmbusBlockSetting> initSettings)
             : this()
         {
-            settings = (List<SmbusBlockSetting>)initSettings;
+            settings = (initSettings as List<SmbusBlockSetting>) ?? (initSettings != null ? new List<SmbusBlockSetting>(initSettings) : null);
         }
 
         /// <summary>
@@ -223,12 +223,20 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// Hashes the list instance, not its contents, so two objects that compare equal can hash
-        /// differently. m_SmbusCommand is hashed but not compared in Equals.
+        /// Hashes the settings in order, matching Equals; m_SmbusCommand is not hashed, as Equals
+        /// does not compare it.
         /// </summary>
         public override int GetHashCode()
         {
-            return settings.GetHashCode() ^ m_SmbusCommand.GetHashCode();
+            unchecked
+            {
+                int hash = settings.Count;
+                foreach (var s in settings)
+                {
+                    hash = hash * 31 + (s == null ? 0 : s.GetHashCode());
+                }
+                return hash;
+            }
         }
 
         /// <summary>
@@ -258,12 +266,12 @@ namespace Intel.PerfTune.DeviceData
 
         public static bool operator ==(SmbusBlockSettingsInitData a, SmbusBlockSettingsInitData b)
         {
-            return a.Equals(b);
+            return Equals(a, b);
         }
 
         public static bool operator !=(SmbusBlockSettingsInitData a, SmbusBlockSettingsInitData b)
         {
-            return !a.Equals(b);
+            return !Equals(a, b);
         }
     }
 
@@ -277,12 +285,12 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// Same cast and shared-list rules as the block variant's constructor.
+        /// Same shared-list and copy rules as the block variant's constructor.
         /// </summary>
         public SmbusSettingsInitData(ICollection<SmbusSetting<T>> initSettings)
             : this()
         {
-            settings = (List<SmbusSetting<T>>)initSettings;
+            settings = (initSettings as List<SmbusSetting<T>>) ?? (initSettings != null ? new List<SmbusSetting<T>>(initSettings) : null);
         }
 
         public List<byte> SmbusCommand
@@ -324,17 +332,16 @@ namespace Intel.PerfTune.DeviceData
         }
 
         /// <summary>
-        /// No Equals override exists, so this is reference equality, and a null left operand
-        /// throws.
+        /// No Equals override exists, so this is reference equality; null operands are handled.
         /// </summary>
         public static bool operator ==(SmbusSettingsInitData<T> a, SmbusSettingsInitData<T> b)
         {
-            return a.Equals(b);
+            return Equals(a, b);
         }
 
         public static bool operator !=(SmbusSettingsInitData<T> a, SmbusSettingsInitData<T> b)
         {
-            return !a.Equals(b);
+            return !Equals(a, b);
         }
 
     }
