@@ -814,10 +814,10 @@ namespace Intel.PerfTune.DeviceData.Thermals
                 nmin = rangeData.NominalMin;
                 nmax = rangeData.NominalMax;
                 whigh = rangeData.HighWarningThreshold;
+                wlow = rmin;
             }
-
             // Set bottom = top - threshold for warning or critical
-            if (target > 0)
+            else if (target > 0)
             {
                 if (id == ItemId.PROC1_VOLTAGE_MONITOR ||
                     id == ItemId.PROC2_VOLTAGE_MONITOR ||
