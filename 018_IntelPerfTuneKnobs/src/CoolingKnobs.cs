@@ -231,9 +231,9 @@ namespace Intel.PerfTune.Knobs
                 // For each zone write the new fans
                 foreach (var zone in zoneFanController.Zones)
                 {
-                    // Contains is a substring test, so a path that is part of a longer path
-                    // already listed is treated as present and skipped.
-                    if (!zone.Data.Configuration.Properties["FanControllers"].Contains(zoneFanController.FanController.Data.Configuration.Category.Path))
+                    // The list is split on commas so only an exact path already listed is
+                    // treated as present and skipped.
+                    if (!zone.Data.Configuration.Properties["FanControllers"].Split(',').Contains(zoneFanController.FanController.Data.Configuration.Category.Path))
                     {
                         var props = zone.Data.Configuration.Properties;
                         props["FanControllers"] = props["FanControllers"] + zoneFanController.FanController.Data.Configuration.Category.Path + ",";
