@@ -18,7 +18,8 @@ namespace Intel.PerfTune.Knobs
             : base(config)
         {
             // new knobs may have these
-            this.Data.Configuration.Properties.Add("Zones", String.Empty);
+            if (!this.Data.Configuration.Properties.ContainsKey("Zones"))
+                this.Data.Configuration.Properties.Add("Zones", String.Empty);
         }
     }
 }

@@ -17,7 +17,8 @@ namespace Intel.PerfTune.Knobs
             : base(config)
         {
             // new knobs may have these
-            this.Data.Configuration.Properties.Add("Fans", String.Empty);
+            if (!this.Data.Configuration.Properties.ContainsKey("Fans"))
+                this.Data.Configuration.Properties.Add("Fans", String.Empty);
         }
     }
 }

@@ -14,7 +14,8 @@ namespace Intel.PerfTune.Knobs
             : base(config)
         {
             // new knobs may have these
-            this.Data.Configuration.Properties.Add("FanControllers", String.Empty);
+            if (!this.Data.Configuration.Properties.ContainsKey("FanControllers"))
+                this.Data.Configuration.Properties.Add("FanControllers", String.Empty);
         }
     }
 }
