@@ -211,12 +211,13 @@ namespace Intel.PerfTune.Knobs
             }
             else
             {
-                // A failed send is only logged; execution falls through and still records Proposed
-                // as Committed or Active.
+                // A failed send is logged and thrown, so Proposed is not recorded as Committed or
+                // Active.
                 LoggerBase<Instrumentation.Core.Logger>.TraceError("Failed to send activation command");
+                throw new ApplicationException("Failed to send activation command");
             }
 
-            // Reached on success or on a failed send; timeouts and response errors throw before
+            // Reached only on success; failed sends, timeouts and response errors throw before
             // this point, leaving Proposed set.
             if (commit)
             {
@@ -253,8 +254,8 @@ namespace Intel.PerfTune.Knobs
 
             ErrorTypes myStatus = status;  // start with whatever status is returned
 
-            // A non-NONE status from the device sets no ActivationError, so Activate treats it as
-            // success once the event fires.
+            // A non-NONE status from the device sets ActivationError, so Activate throws it once
+            // the event fires.
             if (myStatus == ErrorTypes.NoError)
             {
                 // Determine whether the ReturnValue in the VD Response is a cast-able bool
@@ -300,6 +301,11 @@ namespace Intel.PerfTune.Knobs
                         }
                     }
                 }
+            }
+            else
+            {
+                ActivationError = new VirtualDeviceException(
+                    LogTools.Format(truth + ": status={0} for event_id={1} item_id={2}", myStatus, IdOfEvent, IdOfItem));
             }
 
             // signal activation event
