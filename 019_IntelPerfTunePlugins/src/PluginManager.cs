@@ -360,11 +360,14 @@ namespace Intel.PerfTune.Plugins
         {
             // All VDCP monitors share the single m_VdcpMonitorImpl, so m_Monitors holds the same
             // instance under many IDs.
-            var m = m_VdcpMonitorImpl.AddInitializedMonitor(itemId, initset);
-            m_MonitorInfo.Add(itemId, m);
-            // Add throws on a repeated monitor ID; the caller catches it and still marks the item
-            // initialized.
-            m_Monitors.Add(m.ID, m_VdcpMonitorImpl);
+            lock (m_KnobLock)
+            {
+                var m = m_VdcpMonitorImpl.AddInitializedMonitor(itemId, initset);
+                m_MonitorInfo.Add(itemId, m);
+                // Add throws on a repeated monitor ID; the caller catches it and still marks the item
+                // initialized.
+                m_Monitors.Add(m.ID, m_VdcpMonitorImpl);
+            }
 
             LoggerBase<Logger>.Trace("Created monitor for ItemId {0}", itemId);
         }
