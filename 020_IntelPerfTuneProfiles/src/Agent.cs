@@ -140,7 +140,7 @@ namespace Intel.PerfTune.Profiles
 
         void OnManagedProfileChanged(Object sender, ProfileChangedEventArgs e)
         {
-            // A null ID is only logged, and AppliedProfile is not changed here.
+            // A null ID clears AppliedProfile, which restores the original tuning state.
             if (e.NewProfileID != null)
             {
                 IProfile p;
@@ -164,6 +164,7 @@ namespace Intel.PerfTune.Profiles
             else
             {
                 Logger.TraceWarn("Removing Applied Profile");
+                AppliedProfile = null;
             }
         }
         #region IDisposable Members

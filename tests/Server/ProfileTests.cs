@@ -183,6 +183,9 @@ namespace Intel.SELRITIA.Tests.Server
                 mode = PowerModeInfo.AC;
                 powerModeChanged(null, new PowerModeChangeEventArgs(PowerModeInfo.DC, PowerModeInfo.AC));
                 Assert.Equal(new ProfileID[] { null }, changes);
+                Assert.Equal(2, proposed.Count);
+                Assert.NotSame(battery, proposed[1]);
+                Assert.Null(agent.AppliedProfile);
                 agent.Dispose();
             }
         }
