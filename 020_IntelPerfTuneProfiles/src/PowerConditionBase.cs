@@ -123,7 +123,7 @@ namespace Intel.PerfTune.Profiles
         /// </summary>
         protected virtual void Dispose(Boolean explicitDisposing)
         {
-            if (explicitDisposing)
+            if (explicitDisposing && PowerManager != null)
             {
                 PowerManager.BatteryStateChanged -= powerManager_BatteryStateChanged;
                 PowerManager.PowerModeChanged -= powerManager_PowerModeChanged;
