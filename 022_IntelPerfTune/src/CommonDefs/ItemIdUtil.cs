@@ -476,7 +476,7 @@ namespace Intel.PerfTune.CommonDefs
                     sb.AppendFormat(Resources.ItemId_xx_TEMPERATURE_MONITOR, Resources.Component_CPU_CORE3);
                     break;
                 case ItemId.CPU_CORE4_TEMPERATURE_MONITOR:
-                    sb.AppendFormat(Resources.ItemId_xx_TEMPERATURE_MONITOR, Resources.Component_CPU_CORE);
+                    sb.AppendFormat(Resources.ItemId_xx_TEMPERATURE_MONITOR, Resources.Component_CPU_CORE4);
                     break;
                 case ItemId.CPU_DIE_TEMPERATURE_MONITOR:
                     sb.AppendFormat(Resources.ItemId_xx_TEMPERATURE_MONITOR, Resources.Component_CPU_DIE);

@@ -94,6 +94,12 @@ namespace Intel.PerfTune.ServerUtilities.Properties {
             }
         }
         
+        internal static string Component_CPU_CORE4 {
+            get {
+                return ResourceManager.GetString("Component_CPU_CORE4", resourceCulture);
+            }
+        }
+        
         internal static string Component_CPU_DIE {
             get {
                 return ResourceManager.GetString("Component_CPU_DIE", resourceCulture);
