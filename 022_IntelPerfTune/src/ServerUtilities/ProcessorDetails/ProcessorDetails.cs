@@ -219,7 +219,7 @@ namespace Intel.PerfTune.ServerUtilities.ProcessorDetails
         /// <summary>
         /// CpuInfo.EAX Processor Type mask (250 returns 0x0000)
         /// </summary>
-        private static readonly uint m_ProcessorTypeMask = 0x4000;
+        private static readonly uint m_ProcessorTypeMask = 0x3000;
 
         /// <summary>
         /// CpuInfo.EAX Processor Type shift (12-Bits shift)
@@ -905,8 +905,8 @@ namespace Intel.PerfTune.ServerUtilities.ProcessorDetails
             {
                 _InitializeProcessorDetails();
 
-                // The mask keeps only bit 14, and the shift of 12 places it at bit 2. The result
-                // is therefore 0 or 4.
+                // The mask keeps bits 12 and 13, and the shift of 12 places them at bits 0 and 1.
+                // The result is therefore 0 to 3.
                 return (byte)((m_CpuInfoValue & m_ProcessorTypeMask) >> m_ProcessorTypeShift);
             }
         }
