@@ -241,9 +241,15 @@ namespace Intel.PerfTune.ServerUtilities.XMP
                 }
             }
 
-            // Profile is compared without a null check, so both entries are expected to carry a
-            // profile value.
-            if (!((IEquatable<Utilities.IValueTypePair>)v1.Profile).Equals(v2.Profile))
+            // Profile may be absent too. A missing profile counts as equal only when both sides
+            // lack one.
+            if ((v1.Profile == null) != (v2.Profile == null))
+            {
+                identical = false;
+                return identical;
+            }
+
+            if (v1.Profile != null && !((IEquatable<Utilities.IValueTypePair>)v1.Profile).Equals(v2.Profile))
             {
                 identical = false;
                 return identical;
