@@ -49,7 +49,7 @@ namespace Intel.PerfTune.SysInfo
                 lock (theLock)
                 {
                     retVal = (from c in componentList
-                              where !string.IsNullOrEmpty(c.Value.Display)
+                              where c.Value != null && !string.IsNullOrEmpty(c.Value.Display)
                               select c).
                         ToList();
                 }
@@ -110,7 +110,7 @@ namespace Intel.PerfTune.SysInfo
                                    into classLookups
                                  from item in CreateClassComponents(classLookups.Key.LookupType, classLookups.Key.Class, classLookups)
                                  orderby item.Category.Order ?? ulong.MaxValue, item.Category.Path,
-                                         item.Metadata.ContainsKey("Instance") ? item.Metadata["Instance"] : "0",
+                                         item.Metadata.ContainsKey("Instance") ? UInt64.Parse(item.Metadata["Instance"], NumberStyles.Integer, CultureInfo.InvariantCulture) : 0UL,
                                          item.Metadata.ContainsKey("DisplayOrder")
                                              ? UInt64.Parse(item.Metadata["DisplayOrder"].Split()[0], NumberStyles.Integer, CultureInfo.InvariantCulture)
                                              : ulong.MaxValue,
@@ -137,9 +137,8 @@ namespace Intel.PerfTune.SysInfo
                         // Each instance is paired with its zero-based position. The position is
                         // used to number names and metadata for the second and later instances.
                         var manobjects = mc.GetInstances().Cast<ManagementObject>().Select(mo => mo).Select((mo, i) => new { ManObj = mo, Index = i });
-                        // This query is deferred. It runs after the using block has disposed mc,
-                        // when the caller's ToList enumerates it.
-                        return from lookup in lookups
+                        // This query is run at once, while mc is still open.
+                        return (from lookup in lookups
                                let metadata = AddPerClassWmiMetadata(lookup.Metadata, mc, lookup.PropName)
                                let dispval = new WmiDisplayValue(mc.Properties[lookup.PropName])
                                from mo in manobjects
@@ -150,7 +149,7 @@ namespace Intel.PerfTune.SysInfo
                                    mo.Index == 0 ? lookup.Name : string.Format(CultureInfo.InvariantCulture, "{0}{1}", lookup.Name, mo.Index + 1),
                                    val2,
                                    lookup.Category,
-                                   instmeta);
+                                   instmeta)).ToList();
                     }
                 case "internal":
                     // The type name is matched without regard to case. An unknown type gives null,
