@@ -82,7 +82,7 @@ namespace Intel.PerfTune.Testing
                 if (disposing && m_TestProcess != null)
                 {
                     m_TestProcess.Dispose();
-                    m_Synch = null;
+                    m_TestProcess = null;
                 }
 
                 if (m_Synch != null)
