@@ -277,9 +277,10 @@ namespace Intel.PerfTune.Testing
                     // same keys.
                     if (this.m_AvailableTests.TryGetValue(status.Test, out availTest))
                     {
-                        // Checked by TestID. Since only one run per kind can exist, this shows
-                        // whether the run behind this user state is still in progress.
-                        if (this.m_RunningTests.ContainsKey(status.Test))
+                        // Checked by TestID and by identity, so a newer run of the same kind under
+                        // another user state is not taken for the run behind this user state.
+                        TestStatus running;
+                        if (this.m_RunningTests.TryGetValue(status.Test, out running) && object.ReferenceEquals(running, status))
                         {
                             Logger.Trace("Canceling test {0} with identifier {1}", ((TestID)availTest.TestData.ID).ToString(), userState);                       
                             availTest.Cancel();

@@ -65,6 +65,15 @@ namespace Intel.SELRITIA.Tests.Server
             Assert.False(done.Pass);
             Assert.Equal(TestState.Canceled, testing.GetTestStatus(status.UserState).State);
             Assert.Throws<InvalidOperationException>(() => testing.CancelAsync(status.UserState));
+
+            // The ended run's user state does not cancel a newer run of the same test.
+            completed.Reset();
+            Thread.Sleep(500);
+            testing.TestAsync(new TestID("MemoryStressTest"), "new", TimeSpan.FromMinutes(1), null);
+            Assert.Throws<InvalidOperationException>(() => testing.CancelAsync(status.UserState));
+            Assert.Equal(new[] { "new" }, testing.RunningTestInstances);
+            testing.CancelAsync("new");
+            Assert.True(completed.WaitOne(10000));
         }
     }
 }
