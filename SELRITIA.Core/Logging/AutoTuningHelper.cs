@@ -32,13 +32,13 @@ namespace Intel.SELRITIA.Logging
             {
                 using (TextReader txtReader = new StreamReader(fileName))
                 {
-                XmlSerializer objSerializer = new XmlSerializer(typeof(PreAutoTuneStage));
-                XmlReaderSettings objSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                    XmlSerializer objSerializer = new XmlSerializer(typeof(PreAutoTuneStage));
+                    XmlReaderSettings objSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
 
-                 // A parse failure falls through to return the empty object created above, so
-                 // callers always get a non-null result.
-                 values = (PreAutoTuneStage)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
-                txtReader.Close();
+                     // A parse failure falls through to return the empty object created above, so
+                     // callers always get a non-null result.
+                     values = (PreAutoTuneStage)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
+                    txtReader.Close();
                 }
             }
             catch (Exception ex)

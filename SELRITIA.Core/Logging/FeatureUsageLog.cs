@@ -156,12 +156,12 @@ namespace Intel.SELRITIA.Logging
                 {
                     using (TextReader txtReader = new StreamReader(strFileName))
                     {
-                    XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
-                    XmlReaderSettings objSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-                    s_objFeatureStaticLog = (FeatureUsageLog)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
-                    // The reader is disposed even if deserializing throws, so the file handle is
-                    // released.
-                    txtReader.Close();
+                        XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
+                        XmlReaderSettings objSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                        s_objFeatureStaticLog = (FeatureUsageLog)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
+                        // The reader is disposed even if deserializing throws, so the file handle is
+                        // released.
+                        txtReader.Close();
                     }
                 }
                 catch(Exception ex)
@@ -214,9 +214,9 @@ namespace Intel.SELRITIA.Logging
                 // serialization can leave it incomplete.
                 using (TextWriter txtWriter = new StreamWriter(strFileName))
                 {
-                XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
-                objSerializer.Serialize(txtWriter, s_objFeatureStaticLog);
-                txtWriter.Close();
+                    XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
+                    objSerializer.Serialize(txtWriter, s_objFeatureStaticLog);
+                    txtWriter.Close();
                 }
             }
             catch (Exception ex)

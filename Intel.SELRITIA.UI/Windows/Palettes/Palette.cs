@@ -70,13 +70,13 @@ namespace Intel.SELRITIA.UI.Windows.Palettes
 			// entire window content.
 			using (XmlTextReader xReader = new XmlTextReader(s))
 			{
-			// DTDs are prohibited and the resolver is null, so the markup cannot pull in external
-			// entities or resources.
-			xReader.DtdProcessing = DtdProcessing.Prohibit;
-			xReader.XmlResolver = null;
-			// XamlReader.Load throws on malformed markup. The exception is not caught here and
-			// passes to the caller of the constructor.
-			this.Content = XamlReader.Load(xReader);
+				// DTDs are prohibited and the resolver is null, so the markup cannot pull in external
+				// entities or resources.
+				xReader.DtdProcessing = DtdProcessing.Prohibit;
+				xReader.XmlResolver = null;
+				// XamlReader.Load throws on malformed markup. The exception is not caught here and
+				// passes to the caller of the constructor.
+				this.Content = XamlReader.Load(xReader);
 			}
 		}
 		#endregion
