@@ -57,7 +57,7 @@ namespace Intel.PerfTune.DeviceData
         public override List<IHardwareCommandMessage> GetReadMessage(HardwareCommandResponse hwResponse,
             object exceptionContext)
         {
-            var sizzle = new List<IHardwareCommandMessage>();
+            var reads = new List<IHardwareCommandMessage>();
 
             if ((ItemId.RESERVED_MONITOR_FAN_SPEED_START <= IdOfItem) && (IdOfItem <= ItemId.RESERVED_MONITOR_FAN_SPEED_END))
             {
@@ -70,13 +70,13 @@ namespace Intel.PerfTune.DeviceData
 
                 // Each fan has two consecutive tach registers starting at Fan1TachLower. With
                 // usage 2, the lower byte is at offset 4 and the upper byte at offset 5.
-                sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                     (byte) ((byte) HecetaSmbusRegisters.Fan1TachLower + ((byte) (usage*2))),
                     hwResponse, exceptionContext));
 
                 // The upper byte is read second, because the decoder takes the high byte from
                 // array index 1.
-                sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                     (byte)((byte)HecetaSmbusRegisters.Fan1TachLower + ((byte)((usage * 2) + 1))),
                     hwResponse, exceptionContext));
             }
@@ -92,13 +92,13 @@ namespace Intel.PerfTune.DeviceData
                 // of 0, fall back to the fixed register.
                 if (daZone < (byte)HecetaSmbusZoneRegisters.MAXIMUM_NUMBER_OF_ZONES_SUPPORTED)
                 {
-                    sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                    reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                         (byte) ((byte) HecetaSmbusRegisters.RemoteZone1Temp + daZone), hwResponse,
                         exceptionContext));
                 }
                 else
                 {
-                    sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                    reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                         0x33, hwResponse,
                         exceptionContext));
                 }
@@ -110,23 +110,23 @@ namespace Intel.PerfTune.DeviceData
                 switch (IdOfItem)
                 {
                     case ItemId.POS_12_VOLT_RAIL_MONITOR:
-                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                        reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x24, hwResponse, exceptionContext));
                             break;
                     case ItemId.POS_5_VOLT_RAIL_MONITOR:
-                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                        reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x23, hwResponse, exceptionContext));
                             break;
                     case ItemId.POS_3_3_VOLT_RAIL_MONITOR:
-                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                        reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x22, hwResponse, exceptionContext));
                             break;
                     case ItemId.PROC1_VOLTAGE_MONITOR:
-                        sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                        reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                             0x21, hwResponse, exceptionContext));
                             break;
                     case ItemId.MCH_VOLTAGE_MONITOR:
-                            sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                            reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                                 0x20, hwResponse, exceptionContext));
                             break;
                     case ItemId.UNCORE_VOLTAGE_MONITOR:
@@ -134,7 +134,7 @@ namespace Intel.PerfTune.DeviceData
                             // vendors throw instead of reading it.
                             if(HecetaInfo.TheHecetaVendor == HecetaInfo.HecetaVendor.ONSEMI)
                             {
-                                sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                                reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                                     0x1E, hwResponse, exceptionContext)); 
                             }
                             else
@@ -144,7 +144,7 @@ namespace Intel.PerfTune.DeviceData
                             break;
                     // This reads the same register as MCH_VOLTAGE_MONITOR.
                     case ItemId.IOH_VOLTAGE_MONITOR:
-                            sizzle.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
+                            reads.Add(new SmbusByteReadCommandMessage(HecetaInfo.TheHecetaSmbusAddress,
                                 0x20, hwResponse, exceptionContext));
                             break;
                     default:
@@ -156,7 +156,7 @@ namespace Intel.PerfTune.DeviceData
                 throw new Exception("Unhandled ItemId: " + IdOfItem);
             }
 
-            return sizzle;
+            return reads;
         }
 
         public override T GetValueFromData(object hardwareData)
