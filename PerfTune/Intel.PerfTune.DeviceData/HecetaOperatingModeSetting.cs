@@ -195,8 +195,7 @@ namespace Intel.PerfTune.DeviceData
 
         public override object Clone()
         {
-            var daNewModeSetting = new HecetaOperatingModeSetting(IdOfItem, IsValueWritable, IsRebootRequired);
-            return daNewModeSetting;
+            return new HecetaOperatingModeSetting(IdOfItem, IsValueWritable, IsRebootRequired);
         }
 
         #endregion

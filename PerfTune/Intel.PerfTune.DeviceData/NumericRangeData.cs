@@ -212,8 +212,7 @@ namespace Intel.PerfTune.DeviceData
         public override List<IHardwareCommandMessage> GetInitializationMessage(HardwareCommandResponse hwResponse,
             object exceptionContext)
         {
-            List<IHardwareCommandMessage> ret = new List<IHardwareCommandMessage>();
-            return ret;
+            return new List<IHardwareCommandMessage>();
         }
 
         public override float Value

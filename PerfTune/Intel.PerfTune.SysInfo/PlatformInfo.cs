@@ -310,8 +310,7 @@ namespace Intel.PerfTune.SysInfo
         {
             // Only the wait handle is released. The init thread and WMI objects hold no disposable
             // state here.
-            var temp = startThreadEvent;
-            temp.Dispose();
+            startThreadEvent.Dispose();
         }
         
         public void Dispose()
