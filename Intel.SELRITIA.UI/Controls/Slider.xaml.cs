@@ -211,8 +211,8 @@ namespace Intel.SELRITIA.UI.Controls
                 if (valueList != null
                     && valueList.Count > 0)
                 {
-                    this.InnerSlider.Minimum = Convert.ToDouble(((IValue)valueList.GetMinValue()).Value);
-                    this.InnerSlider.Maximum = Convert.ToDouble(((IValue)valueList.GetMaxValue()).Value);
+                    this.InnerSlider.Minimum = Convert.ToDouble(valueList.GetMinValue().Value);
+                    this.InnerSlider.Maximum = Convert.ToDouble(valueList.GetMaxValue().Value);
                 }
 
                 // A pending proposal takes precedence over the applied value, so the thumb

@@ -111,7 +111,7 @@ namespace Intel.PerfTune.Knobs
                 {
                     // Only knobs that initialized are tracked for linking; a knob that failed is
                     // neither returned nor listed.
-                    CoolingKnobs.FanControllerManualKnobs.Add((FanControllerKnob)knob);
+                    CoolingKnobs.FanControllerManualKnobs.Add(knob);
                     return knob;
                 }
                 else
@@ -125,7 +125,7 @@ namespace Intel.PerfTune.Knobs
                 var knob = new FanControllerAutoDutyCycleKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedHecetaAutoFanControllerConfigSetting))
                 {
-                    CoolingKnobs.FanControllerAutoKnobs.Add((FanControllerAutoKnob)knob);
+                    CoolingKnobs.FanControllerAutoKnobs.Add(knob);
                     return knob;
                 }
                 else
@@ -141,7 +141,7 @@ namespace Intel.PerfTune.Knobs
                 {
                     // Auto-off knobs share the auto list with auto duty-cycle knobs, so both are
                     // matched to zones through their TempUsages.
-                    CoolingKnobs.FanControllerAutoKnobs.Add((FanControllerAutoKnob)knob);
+                    CoolingKnobs.FanControllerAutoKnobs.Add(knob);
                     return knob;
                 }
                 else
@@ -155,7 +155,7 @@ namespace Intel.PerfTune.Knobs
                 var knob = new ZoneMinTempKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedHecetaMinTempSetting))
                 {
-                    CoolingKnobs.ZoneKnobs.Add((ZoneKnob)knob);
+                    CoolingKnobs.ZoneKnobs.Add(knob);
                     return knob;
                 }
                 else
@@ -169,7 +169,7 @@ namespace Intel.PerfTune.Knobs
                 var knob = new ZoneTempRangeKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedHecetaTempRangeSetting))
                 {
-                    CoolingKnobs.ZoneKnobs.Add((ZoneKnob)knob);
+                    CoolingKnobs.ZoneKnobs.Add(knob);
                     return knob;
                 }
                 else
@@ -183,7 +183,7 @@ namespace Intel.PerfTune.Knobs
                 var knob = new ZoneAllOnKnob(config);
                 if (knob.Initialize(itemId, deferred as IInitializedAllOnTempSetting))
                 {
-                    CoolingKnobs.ZoneKnobs.Add((ZoneKnob)knob);
+                    CoolingKnobs.ZoneKnobs.Add(knob);
                     return knob;
                 }
                 else

@@ -162,7 +162,7 @@ namespace Intel.PerfTune.Monitoring
 
         public void Initialize()
         {
-            IPowerManager powerManager = (IPowerManager)IoC.Resolve<IPowerManager>();
+            IPowerManager powerManager = IoC.Resolve<IPowerManager>();
             // Subscribes on every call, so calling Initialize twice attaches the handler twice.
             powerManager.PowerEvent += OnPowerEvent;
 

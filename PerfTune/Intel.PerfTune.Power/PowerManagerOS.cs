@@ -40,19 +40,19 @@ namespace Intel.PerfTune.Power
             switch (oldCs)
             {
                 case BatteryChargeStatus.Charging | BatteryChargeStatus.High:
-                    this.BatteryState = (BatteryStateInfo)(BatteryStateInfo.Charging | BatteryStateInfo.High);
+                    this.BatteryState = BatteryStateInfo.Charging | BatteryStateInfo.High;
                     break;
                 case BatteryChargeStatus.High:
                     this.BatteryState = BatteryStateInfo.High;
                     break;
                 case BatteryChargeStatus.Charging | BatteryChargeStatus.Low:
-                    this.BatteryState = (BatteryStateInfo)(BatteryStateInfo.Charging | BatteryStateInfo.Low);
+                    this.BatteryState = BatteryStateInfo.Charging | BatteryStateInfo.Low;
                     break;
                 case BatteryChargeStatus.Low:
                     this.BatteryState = BatteryStateInfo.Low;
                     break;
                 case BatteryChargeStatus.Charging | BatteryChargeStatus.Critical:
-                    this.BatteryState = (BatteryStateInfo)(BatteryStateInfo.Charging | BatteryStateInfo.Critical);
+                    this.BatteryState = BatteryStateInfo.Charging | BatteryStateInfo.Critical;
                     break;
                 case BatteryChargeStatus.Critical:
                     this.BatteryState = BatteryStateInfo.Critical;

@@ -67,7 +67,7 @@ namespace Intel.PerfTune.Testing
 
             // Dictionary.Add throws if two tests report the same TestID.
             this.m_AvailableTests.Add(availableTest.TestData.ID, availableTest);
-            Logger.Trace("Test marked as available: {0}", ((TestID)availableTest.TestData.ID).ToString());
+            Logger.Trace("Test marked as available: {0}", availableTest.TestData.ID.ToString());
         }
 
         private string GenerateValidUserState()

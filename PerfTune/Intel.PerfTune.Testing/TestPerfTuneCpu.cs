@@ -38,7 +38,7 @@ namespace Intel.PerfTune.Testing
 
             this.m_TestData = new TestData();
             this.m_TestData.ID = new TestID(CPU_TEST_ID);
-            this.m_TestData.Category = (ICategory)mdm.GetMetadataCategory(CPU_TEST_CATEGORY_PATH);
+            this.m_TestData.Category = mdm.GetMetadataCategory(CPU_TEST_CATEGORY_PATH);
 
             this.m_TestData.Metadata = new Dictionary<string, string>();
             this.m_TestData.Metadata.Add("Name", mdm.L10nLookup("Testing.CpuStressTest.Name"));

@@ -41,7 +41,7 @@ namespace Intel.PerfTune.Testing
 
             this.m_TestData = new TestData();
             this.m_TestData.ID = new TestID(MEM_TEST_ID);
-            this.m_TestData.Category = (ICategory)mdm.GetMetadataCategory(MEM_TEST_CATEGORY_PATH);
+            this.m_TestData.Category = mdm.GetMetadataCategory(MEM_TEST_CATEGORY_PATH);
 
             this.m_TestData.Metadata = new Dictionary<string, string>();
             this.m_TestData.Metadata.Add("Name", mdm.L10nLookup("Testing.MemoryStressTest.Name"));

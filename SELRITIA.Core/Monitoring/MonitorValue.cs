@@ -48,7 +48,7 @@ namespace Intel.SELRITIA.Monitoring
 			value.Metadata.Add( "LowDanger", monitor.Thresholds[PerfTune.RemotingBoundary2.EnThreshold.LowDanger].ID.Normalized.ToString() );
 			value.Metadata.Add( "LowWarning", monitor.Thresholds[PerfTune.RemotingBoundary2.EnThreshold.LowWarning].ID.Normalized.ToString() );
 
-			return  value as MonitorValue;
+			return  value;
         }
 
         public override string ToString()

@@ -38,7 +38,7 @@ namespace Intel.SELRITIA.Updates {
 			set {
 				if(value == null)
 					return;
-				Item[] aItems = (Item[])value;
+				Item[] aItems = value;
 				m_ListConfig.Clear();
 				foreach(Item config in aItems)
 					m_ListConfig.Add(config);
