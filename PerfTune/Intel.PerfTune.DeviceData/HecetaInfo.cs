@@ -84,7 +84,7 @@ namespace Intel.PerfTune.DeviceData
                     // Keep up with the current value in our cache...
                     m_OrMaskForAndigilog[data_cache_idx] = or_mask;
                 }
-                register = (byte)(48 + data_cache_idx);
+                register = (byte)((byte)Fans.HecetaSmbusRegisters.Fan1AMCControlRegister + data_cache_idx);
             }
             else
                 if ((IdOfItem >= ItemId.RESERVED_ITEM_FANCONTROLLER_DC_MIN_START) &&

@@ -253,7 +253,7 @@ namespace Intel.PerfTune.DeviceData
                 fan_loc = (byte)(IdOfItem - ItemId.FANCONTROLLER_00_DC_MANUAL - 1); // 0, then 1, then 2 (index into array)
                 if (fan_loc >= 3)
                     throw new Exception("Invalid Fan Controller");
-                dest = (byte)(48 + fan_loc);
+                dest = (byte)((byte)Fans.HecetaSmbusRegisters.Fan1AMCControlRegister + fan_loc);
             }
             else if (IdOfItem >= ItemId.FANCONTROLLER_00_DC_MIN
                 && IdOfItem <= ItemId.FANCONTROLLER_03_DC_MIN)
