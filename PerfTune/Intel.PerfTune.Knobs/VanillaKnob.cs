@@ -250,7 +250,7 @@ namespace Intel.PerfTune.Knobs
             ErrorTypes status, object ReturnValue, List<Exception> ErrorInfo)
         {
             // Prefix for every error message built below.
-            const string truth = "Virtual Device Apply/Commit Response";
+            const string messagePrefix = "Virtual Device Apply/Commit Response";
 
             ErrorTypes myStatus = status;  // start with whatever status is returned
 
@@ -267,7 +267,7 @@ namespace Intel.PerfTune.Knobs
                     myStatus |= ErrorTypes.REQ_FUNCTIONALITY_ERROR;
 
                     ActivationError = new ArgumentException(
-                        LogTools.Format(truth + ": change of {0} failed for event_id={1}.",
+                        LogTools.Format(messagePrefix + ": change of {0} failed for event_id={1}.",
                             IdOfItem, IdOfEvent));
                 }
                 else
@@ -281,7 +281,7 @@ namespace Intel.PerfTune.Knobs
                         myStatus |= ErrorTypes.STANDARD_CAST_TO_NATIVE_FAILURE;
 
                         ActivationError = new VirtualDeviceException(
-                            LogTools.Format(truth + ": ReturnValue is non-null with type={0}. Expection (bool?). for event_id={1} item_id={2}",
+                            LogTools.Format(messagePrefix + ": ReturnValue is non-null with type={0}. Expection (bool?). for event_id={1} item_id={2}",
                                 ReturnValue.GetType().FullName, IdOfEvent, IdOfItem));
                     }
                     else
@@ -297,7 +297,7 @@ namespace Intel.PerfTune.Knobs
                             myStatus |= ErrorTypes.REQ_FUNCTIONALITY_ERROR;
 
                             ActivationError = new VirtualDeviceException(
-                                LogTools.Format(truth + ": ReturnValue.Value==false for event_id={0} item_id={1}", IdOfEvent, IdOfItem));
+                                LogTools.Format(messagePrefix + ": ReturnValue.Value==false for event_id={0} item_id={1}", IdOfEvent, IdOfItem));
                         }
                     }
                 }
@@ -305,7 +305,7 @@ namespace Intel.PerfTune.Knobs
             else
             {
                 ActivationError = new VirtualDeviceException(
-                    LogTools.Format(truth + ": status={0} for event_id={1} item_id={2}", myStatus, IdOfEvent, IdOfItem));
+                    LogTools.Format(messagePrefix + ": status={0} for event_id={1} item_id={2}", myStatus, IdOfEvent, IdOfItem));
             }
 
             // signal activation event
