@@ -136,7 +136,7 @@ namespace Intel.PerfTune.SysInfo
                         mc.Options.UseAmendedQualifiers = true;
                         // Each instance is paired with its zero-based position. The position is
                         // used to number names and metadata for the second and later instances.
-                        var manobjects = mc.GetInstances().Cast<ManagementObject>().Select(mo => mo).Select((mo, i) => new { ManObj = mo, Index = i });
+                        var manobjects = mc.GetInstances().Cast<ManagementObject>().Select((mo, i) => new { ManObj = mo, Index = i });
                         // This query is run at once, while mc is still open.
                         return (from lookup in lookups
                                let metadata = AddPerClassWmiMetadata(lookup.Metadata, mc, lookup.PropName)

@@ -282,7 +282,7 @@ namespace Intel.PerfTune.Testing
                         TestStatus running;
                         if (this.m_RunningTests.TryGetValue(status.Test, out running) && object.ReferenceEquals(running, status))
                         {
-                            Logger.Trace("Canceling test {0} with identifier {1}", ((TestID)availTest.TestData.ID).ToString(), userState);                       
+                            Logger.Trace("Canceling test {0} with identifier {1}", availTest.TestData.ID.ToString(), userState);                       
                             availTest.Cancel();
                         }
                         else
