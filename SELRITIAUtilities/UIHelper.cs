@@ -87,38 +87,38 @@ namespace Intel.SELRITIA.Utilities
 				pArc.Data = newGeomtery;
 
 				
-				double right = 0;
-				double bottom = 0;
-				double top = 0;
-				double left = (radius - (root_half * radius));
+				double leftMargin = 0;
+				double rightMargin = 0;
+				double topMargin = 0;
+				double bottomMargin = (radius - (root_half * radius));
 	#region Geometric Optimization
 			
 				// The margin branches below trim the arc's box differently in each angular band of
 				// the gauge.
 				if (percent > .5 && percent < 0.83334)
 				{
-					bottom = radius - radius*qy2;
+					rightMargin = radius - radius*qy2;
 				}
 				else if (percent <= .5)
 				{
 					if (percent > 0.333)
-						bottom = radius - arcRadiusSquared * qy2;
+						rightMargin = radius - arcRadiusSquared * qy2;
 					else
-						bottom = radius + arcRadiusSquared * root_half;
+						rightMargin = radius + arcRadiusSquared * root_half;
 
 					if (percent > 0.166)
-						top = radius - radius * qx2;
+						topMargin = radius - radius * qx2;
 					else
 					{
-						top = radius - arcRadiusSquared * qx2;
-						right = radius + radius * qy2;
+						topMargin = radius - arcRadiusSquared * qx2;
+						leftMargin = radius + radius * qy2;
 					}
 			
 				}
 				#endregion
 				// Thickness takes left, top, right, bottom, so these values are applied in that
 				// order.
-				pArc.Margin = new Thickness(right,top,bottom,left);
+				pArc.Margin = new Thickness(leftMargin,topMargin,rightMargin,bottomMargin);
 			}
 		}
 
