@@ -179,6 +179,27 @@ namespace Intel.SELRITIA.Monitoring
         #region Private Methods
 
         /// <summary>
+        /// A copy of a key's observer list, taken under the dictionary's and the list's locks so
+        /// that Notify runs without holding either; empty for a key dropped by UnsubscribeAll.
+        /// </summary>
+        private IList<IObserver> CopyObservers(string key)
+        {
+            lock (_ObserverDictionary)
+            {
+                IList<IObserver> observers;
+                if (_ObserverDictionary.TryGetValue(key, out observers) != true)
+                {
+                    return new List<IObserver>();
+                }
+
+                lock (observers)
+                {
+                    return observers.ToList();
+                }
+            }
+        }
+
+        /// <summary>
         /// Builds one "% Processor Time" counter per core plus a "_Total" counter. It also seeds
         /// every key with 0, so the first real reading that is not 0 is reported as a change.
         /// </summary>
@@ -292,13 +313,7 @@ namespace Intel.SELRITIA.Monitoring
                 {
                     if ((monitorValue != _MonitorValueDictionary[key].Value) && _ObserverDictionary.ContainsKey(key))
                     {
-                        IList<IObserver> observers;
-                        lock (_ObserverDictionary[key])
-                        {
-                            observers = _ObserverDictionary[key].ToList();
-                        }
-
-                        foreach (IObserver observer in observers)
+                        foreach (IObserver observer in CopyObservers(key))
                         {
                             Notify(observer, new MonitorValue(key, null, monitorValue));
                         }
@@ -519,23 +534,7 @@ namespace Intel.SELRITIA.Monitoring
                     if ((utilValArr[i] != -1) && (Convert.ToInt64(utilValArr[i]) != _MonitorValueDictionary[Convert.ToString(i)].Value))
                     {
                         // notify all observers
-                        IList<IObserver> observersList = new List<IObserver>();
-
-                        lock (_ObserverDictionary)
-                        {
-                            // A key dropped by UnsubscribeAll has no observers to notify.
-                            if (_ObserverDictionary.ContainsKey(Convert.ToString(i)))
-                            {
-                                lock (_ObserverDictionary[Convert.ToString(i)])
-                                {
-                                    // The observer list is copied under its lock, so Notify runs
-                                    // without holding it.
-                                    observersList = _ObserverDictionary[Convert.ToString(i)].ToList();
-                                }
-                            }
-                        }
-
-                        foreach (IObserver observer in observersList)
+                        foreach (IObserver observer in CopyObservers(Convert.ToString(i)))
                         {
                             Notify(observer, new MonitorValue(String.Empty, null, Convert.ToInt64(utilValArr[i])));
                         }

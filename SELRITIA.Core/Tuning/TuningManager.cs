@@ -767,14 +767,7 @@ namespace Intel.SELRITIA.Tuning
         {
             ITestStatus theEvent = new TestStatus(e);
             // Events are matched to observers by the test ID string used as the key in Start.
-            IList<ITestingObserver> observers = null;
-            lock (_TestingObserverLock)
-            {
-                if (_TestingObserverDictionary != null && _TestingObserverDictionary.ContainsKey(e.Test.ToString()))
-                {
-                    observers = _TestingObserverDictionary[e.Test.ToString()].ToList();
-                }
-            }
+            IList<ITestingObserver> observers = CopyTestingObservers(e.Test.ToString());
 
             if (observers != null)
             {
@@ -788,14 +781,7 @@ namespace Intel.SELRITIA.Tuning
         void Testing_TestProgressChanged(object sender, TestProgressChangedEventArgs e)
         {
             ITestStatus theEvent = new TestStatus(e);
-            IList<ITestingObserver> observers = null;
-            lock (_TestingObserverLock)
-            {
-                if (_TestingObserverDictionary != null && _TestingObserverDictionary.ContainsKey(e.Test.ToString()))
-                {
-                    observers = _TestingObserverDictionary[e.Test.ToString()].ToList();
-                }
-            }
+            IList<ITestingObserver> observers = CopyTestingObservers(e.Test.ToString());
 
             if (observers != null)
             {
@@ -806,6 +792,41 @@ namespace Intel.SELRITIA.Tuning
             }
         }
         #endregion
+
+        /// <summary>
+        /// A copy of a knob's observer list, taken under the dictionary's and the list's locks so
+        /// that observers are notified without holding either; null when the knob has none.
+        /// </summary>
+        private List<IObserver> CopyObservers(string knobName)
+        {
+            lock (_ObserverDictionary)
+            {
+                if (_ObserverDictionary.ContainsKey(knobName) == false)
+                {
+                    return null;
+                }
+
+                lock (_ObserverDictionary[knobName])
+                {
+                    return _ObserverDictionary[knobName].ToList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A copy of a test's observer list, taken under its lock; null when the test has none.
+        /// </summary>
+        private IList<ITestingObserver> CopyTestingObservers(string testID)
+        {
+            lock (_TestingObserverLock)
+            {
+                if (_TestingObserverDictionary != null && _TestingObserverDictionary.ContainsKey(testID))
+                {
+                    return _TestingObserverDictionary[testID].ToList();
+                }
+            }
+            return null;
+        }
 
         /// <summary>
         /// Event handlers are attached once, when the singleton is constructed. The observer
@@ -939,17 +960,7 @@ namespace Intel.SELRITIA.Tuning
 
                     LoggingManager.Post(AlertType.Warning, "TuningManager::Propose", string.Format("Error after Proposal -- ('{0}', \"{1}\"", knobName, knobError));
 
-                    List<IObserver> observers = null;
-                    lock (_ObserverDictionary)
-                    {
-                        if (_ObserverDictionary.ContainsKey(knobName))
-                        {
-                            lock (_ObserverDictionary[knobName])
-                            {
-                                observers = _ObserverDictionary[knobName].ToList();
-                            }
-                        }
-                    }
+                    List<IObserver> observers = CopyObservers(knobName);
 
                     if (observers != null)
                     {
@@ -983,17 +994,7 @@ namespace Intel.SELRITIA.Tuning
 
                 LoggingManager.Post(AlertType.Warning, "TuningManager::Propose", string.Format("Knob '{0}' has changed to '{1}'", knobName, selected.ID.Normalized));
 
-                List<IObserver> observers = null;
-                lock (_ObserverDictionary)
-                {
-                    if (_ObserverDictionary.ContainsKey(knobName))
-                    {
-                        lock (_ObserverDictionary[knobName])
-                        {
-                            observers = _ObserverDictionary[knobName].ToList();
-                        }
-                    }
-                }
+                List<IObserver> observers = CopyObservers(knobName);
 
                 if (observers != null)
                 {
@@ -1086,17 +1087,10 @@ namespace Intel.SELRITIA.Tuning
 
             foreach (string key in keyList)
             {
-                lock (_ObserverDictionary)
+                observerList = CopyObservers(key);
+                if (observerList == null)
                 {
-                    if (_ObserverDictionary.ContainsKey(key) == false)
-                    {
-                        continue;
-                    }
-
-                    lock (_ObserverDictionary[key])
-                    {
-                        observerList = _ObserverDictionary[key].ToList();
-                    }
+                    continue;
                 }
 
                 IKnob knob;
