@@ -53,14 +53,8 @@ namespace Intel.SELRITIA.Updates {
 		}
 
 		public Collection<RssItem> GetRssItems() {
-			if (m_objProductRssChannel == null || m_bUpdateChecking) {
-				if (m_bUpdateChecking) {
-					while (m_bUpdateChecking) {
-						Thread.Sleep(100);
-					}
-				} else {
-					return new Collection<RssItem>();
-				}
+			while (m_bUpdateChecking) {
+				Thread.Sleep(100);
 			}
 
 			if (m_objProductRssChannel == null) {
@@ -76,17 +70,11 @@ namespace Intel.SELRITIA.Updates {
 		public List<RssItem> GetRssItem(string strItemName, bool bPartialMatch) {
 			List<RssItem> oReturnItems = new List<RssItem>();
 
-			// check for null
-			if (m_objProductRssChannel == null || m_bUpdateChecking) {
-				if (m_bUpdateChecking) {
-					while (m_bUpdateChecking) {
-						Thread.Sleep(100);
-					}
-				} else {
-					return new List<RssItem>();
-				}
+			while (m_bUpdateChecking) {
+				Thread.Sleep(100);
 			}
 
+			// check for null
 			if (m_objProductRssChannel == null) {
 				return oReturnItems;
 			}
@@ -111,14 +99,8 @@ namespace Intel.SELRITIA.Updates {
 			return this.RssItemExists(strItemName, false);
 		}
 		public bool RssItemExists(string strItemName, bool bPartialMatch) {
-			if (m_objProductRssChannel == null || m_bUpdateChecking) {
-				if (m_bUpdateChecking) {
-					while (m_bUpdateChecking) {
-						Thread.Sleep(100);
-					}
-				} else {
-					return false;
-				}
+			while (m_bUpdateChecking) {
+				Thread.Sleep(100);
 			}
 
 			if (m_objProductRssChannel == null) {
