@@ -389,7 +389,6 @@ namespace Intel.SELRITIA.UI.Windows
 						}
 						sw.WriteLine("---------------------------------------------------");
 						sw.Flush();
-						sw.Close();
 					}
 				}
 			}

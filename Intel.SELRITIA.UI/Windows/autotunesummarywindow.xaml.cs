@@ -223,7 +223,6 @@ namespace Intel.SELRITIA.UI.Windows
                         );
                     });
                     sw.Flush();
-                    sw.Close();
                 }
             }
             catch (Exception ex)

@@ -38,7 +38,6 @@ namespace Intel.SELRITIA.Logging
                      // A parse failure falls through to return the empty object created above, so
                      // callers always get a non-null result.
                      values = (PreAutoTuneStage)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
-                    txtReader.Close();
                 }
             }
             catch (Exception ex)

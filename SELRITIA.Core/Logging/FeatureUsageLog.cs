@@ -154,14 +154,13 @@ namespace Intel.SELRITIA.Logging
             {
                 try
                 {
+                    // The reader is disposed even if deserializing throws, so the file handle is
+                    // released.
                     using (TextReader txtReader = new StreamReader(strFileName))
                     {
                         XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
                         XmlReaderSettings objSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
                         s_objFeatureStaticLog = (FeatureUsageLog)objSerializer.Deserialize(XmlReader.Create(txtReader, objSettings));
-                        // The reader is disposed even if deserializing throws, so the file handle is
-                        // released.
-                        txtReader.Close();
                     }
                 }
                 catch(Exception ex)
@@ -216,7 +215,6 @@ namespace Intel.SELRITIA.Logging
                 {
                     XmlSerializer objSerializer = new XmlSerializer(typeof(FeatureUsageLog));
                     objSerializer.Serialize(txtWriter, s_objFeatureStaticLog);
-                    txtWriter.Close();
                 }
             }
             catch (Exception ex)
