@@ -508,18 +508,7 @@ namespace Intel.SELRITIA.Tuning
                 }
             }
 
-            EventProxy<AutoTuneProgressChangedEventArgs> progressDelegate = new EventProxy<AutoTuneProgressChangedEventArgs>(Tuning_AutoTuneProgressChanged);
-
-            EventProxy<AutoTuneCompletedEventArgs> completedDelegate = new EventProxy<AutoTuneCompletedEventArgs>(Tuning_AutoTuneCompleted);
-
-            // The handlers are added to the service events only once. Auto-tune
-            // observers are notified through the observer list, not directly.
-            if (!_AutoTuneHandlersAttached)
-            {
-                _ServiceReference.Tuning.AutoTuneProgressChanged += progressDelegate.ServerDelegate;
-                _ServiceReference.Tuning.AutoTuneCompleted += completedDelegate.ServerDelegate;
-                _AutoTuneHandlersAttached = true;
-            }
+            AttachAutoTuneHandlers();
 
             _ServiceReference.Tuning.AutoTuneAsync(new AutoTuneID(scriptID), new TuningTimeID(durationID), new VoltageSpecID(voltageID), config);
         }
@@ -561,17 +550,27 @@ namespace Intel.SELRITIA.Tuning
 
             Subscribe(o);
 
+            AttachAutoTuneHandlers();
+        }
+
+        /// <summary>
+        /// Adds the handlers to the service's auto-tune events, only once. Auto-tune observers are
+        /// notified through the observer list, not directly.
+        /// </summary>
+        private void AttachAutoTuneHandlers()
+        {
+            if (_AutoTuneHandlersAttached)
+            {
+                return;
+            }
+
             EventProxy<AutoTuneProgressChangedEventArgs> progressDelegate = new EventProxy<AutoTuneProgressChangedEventArgs>(Tuning_AutoTuneProgressChanged);
 
             EventProxy<AutoTuneCompletedEventArgs> completedDelegate = new EventProxy<AutoTuneCompletedEventArgs>(Tuning_AutoTuneCompleted);
 
-            if (!_AutoTuneHandlersAttached)
-            {
-                _ServiceReference.Tuning.AutoTuneProgressChanged += progressDelegate.ServerDelegate;
-                _ServiceReference.Tuning.AutoTuneCompleted += completedDelegate.ServerDelegate;
-                _AutoTuneHandlersAttached = true;
-            }
-
+            _ServiceReference.Tuning.AutoTuneProgressChanged += progressDelegate.ServerDelegate;
+            _ServiceReference.Tuning.AutoTuneCompleted += completedDelegate.ServerDelegate;
+            _AutoTuneHandlersAttached = true;
         }
 
         public void Stop()
