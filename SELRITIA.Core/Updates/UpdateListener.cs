@@ -47,14 +47,20 @@ namespace Intel.SELRITIA.Updates
         public void Attach(IUpdate notifier)
         {
             notifier.Update += OnUpdate;
-            this.m_Items.Add(notifier);
+            lock (this.m_Items)
+            {
+                this.m_Items.Add(notifier);
+            }
         }
 
         public void DetachAll()
         {
             if (this.m_Items != null)
             {
-                this.m_Items.Clear();
+                lock (this.m_Items)
+                {
+                    this.m_Items.Clear();
+                }
             }
         }
 
@@ -82,29 +88,45 @@ namespace Intel.SELRITIA.Updates
         #region Worker Thread
 
         /// <summary>
-        /// Walks the shared list of sources with no lock. Calling Attach or DetachAll during a
-        /// check changes the collection while it is being enumerated, which makes the loop throw.
+        /// Walks a copy of the list of sources, taken under the list's lock, so Attach or
+        /// DetachAll during a check does not change the collection being enumerated.
         /// </summary>
         private void DoWork()
         {
             Intel.SELRITIA.Logging.LoggingManager.Post(AlertType.Information, "Update Listener", "Starting update check");
 
-            foreach (IUpdate notifier in this.m_Items)
+            List<IUpdate> items;
+            lock (this.m_Items)
             {
-                Intel.SELRITIA.Logging.LoggingManager.Post(AlertType.Information, "Update Listener", string.Format("Starting update check for {0}", notifier.GetType().Name));
-                if (notifier.UpdateEnabled)
-                {
-                    notifier.CheckForUpdate();
-                }
-                else
-                {
-                    Intel.SELRITIA.Logging.LoggingManager.Post(AlertType.Information, "Update Listener", string.Format("Cancelling update check for {0}, because notification is disabled", notifier.GetType().Name));
-                }
+                items = new List<IUpdate>(this.m_Items);
             }
 
-            // Not reset if a source throws, which would keep every later UpdateCheck from starting
-            // a new check.
-            this.m_IsChecking = false;
+            try
+            {
+                foreach (IUpdate notifier in items)
+                {
+                    Intel.SELRITIA.Logging.LoggingManager.Post(AlertType.Information, "Update Listener", string.Format("Starting update check for {0}", notifier.GetType().Name));
+                    if (notifier.UpdateEnabled)
+                    {
+                        notifier.CheckForUpdate();
+                    }
+                    else
+                    {
+                        Intel.SELRITIA.Logging.LoggingManager.Post(AlertType.Information, "Update Listener", string.Format("Cancelling update check for {0}, because notification is disabled", notifier.GetType().Name));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                // A source that throws ends this check; the error is logged, not left to end the
+                // process.
+                Intel.SELRITIA.Logging.LoggingManager.Post(AlertType.Warning, "Update Listener", ex);
+            }
+            finally
+            {
+                // Reset however the check ended, so a later UpdateCheck starts a new one.
+                this.m_IsChecking = false;
+            }
         }
 
         private void OnUpdate(IUpdate sender)

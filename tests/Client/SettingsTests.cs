@@ -68,6 +68,19 @@ namespace Intel.SELRITIA.Tests.Client
             MethodInfo check = typeof(SurveyUpdate).GetMethod("ProcessSurveyConfigFile", BindingFlags.NonPublic | BindingFlags.Instance);
             try
             {
+                // The start's update listener runs CheckForUpdate on its worker; the wininet.dll
+                // failure ends that check without ending the process, and the next check starts.
+                var listener = new UpdateListener();
+                listener.Attach(update);
+                FieldInfo worker = typeof(UpdateListener).GetField("m_ListenerThread", BindingFlags.NonPublic | BindingFlags.Instance);
+                listener.UpdateCheck();
+                var first = (Thread)worker.GetValue(listener);
+                Assert.True(first.Join(10000));
+                listener.UpdateCheck();
+                Assert.NotSame(first, worker.GetValue(listener));
+                Assert.True(((Thread)worker.GetValue(listener)).Join(10000));
+                Assert.Equal(0, reported);
+
                 check.Invoke(update, null);
                 Assert.Equal(1, reported);
                 Assert.Equal("http://127.0.0.1/survey", Settings.Default.SurveyAvailableUrl);
