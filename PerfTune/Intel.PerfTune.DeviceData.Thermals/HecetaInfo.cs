@@ -669,17 +669,17 @@ namespace Intel.PerfTune.DeviceData.Thermals
                     // delete the fan controller from the config
                     List<byte> keysToDelete = new List<byte>();
 
-                    foreach (byte key in this.MappingFanControllerToFans.Keys)
+                    // The keys are copied, since a controller's array is replaced inside the loop.
+                    foreach (byte key in new List<byte>(this.MappingFanControllerToFans.Keys))
                     {
                         byte[] val = this.MappingFanControllerToFans[key];
                         List<byte> newVals = new List<byte>();
 
                         foreach (byte v in val)
                         {
-                            // Each fan usage listed for a controller must already be in
-                            // MappingFanUsageToFanIndex. A usage that is not there makes the
-                            // indexer throw KeyNotFoundException.
-                            if (_IsFanPresent(MappingFanUsageToFanIndex[v]))
+                            // A fan usage that is not in MappingFanUsageToFanIndex (yet) is
+                            // dropped from the controller.
+                            if (MappingFanUsageToFanIndex.ContainsKey(v) && _IsFanPresent(MappingFanUsageToFanIndex[v]))
                             {
                                 newVals.Add(v);
                             }
@@ -792,7 +792,7 @@ namespace Intel.PerfTune.DeviceData.Thermals
                             byte registerAddressZoneTempRange;
 
                             // Zones 1 to 3 use evenly spaced registers. Zone 2, for example, uses
-                            // low/high 0x50/0x51, minimum temp 0x69, absolute temp 0x6C and range
+                            // low/high 0x50/0x51, minimum temp 0x68, absolute temp 0x6B and range
                             // 0x60. Zone 4 uses its own fixed addresses.
                             if (i < (byte)Constants.MaxHecetaZones)
                             {
@@ -802,9 +802,9 @@ namespace Intel.PerfTune.DeviceData.Thermals
                                 lowHighTempRegisterAddress =
                                     (byte)((byte)Constants.RegisterAddressZone1LowHighTemp + (byte)((i - 1) * 2));
                                 minTempRegisterAddress =
-                                    (byte)((byte)Constants.RegisterAddressZone1MinTemp + (byte)((i - 1) * 2));
+                                    (byte)((byte)Constants.RegisterAddressZone1MinTemp + (byte)(i - 1));
                                 absoluteTempRegisterAddress =
-                                    (byte)((byte)Constants.RegisterAddressZone1AbsTemp + (byte)((i - 1) * 2));
+                                    (byte)((byte)Constants.RegisterAddressZone1AbsTemp + (byte)(i - 1));
                                 registerAddressZoneTempRange = (byte)((byte)Constants.RegisterAddressZone1TempRange + (byte)(i - 1));
                             }
                             else
@@ -1375,9 +1375,17 @@ namespace Intel.PerfTune.DeviceData.Thermals
                 // branches.
                 BiosSettingDevice cpu_voltage;
                 TheBiosTables.GetBiosSettingDevice(BiosDeviceCpuVoltage, out cpu_voltage);
-                byte theIndex;
-                // ignore the offset...
-                cpu_voltage.GetSettingEntry(cpu_voltage.DefaultSetting, out dutyCycleRanged, out theIndex);
+                if (cpu_voltage != null)
+                {
+                    byte theIndex;
+                    // ignore the offset...
+                    cpu_voltage.GetSettingEntry(cpu_voltage.DefaultSetting, out dutyCycleRanged, out theIndex);
+                }
+                else
+                {
+                    // With no firmware device, 1.25V is assumed as the target.
+                    dutyCycleRanged = 1.25f;
+                }
 
                 Intel.Utilities.ExceptionHandling.Log(System.Diagnostics.EventLogEntryType.Information,
                                 "Target CPU Voltage = " + dutyCycleRanged.ToString(), null, null,

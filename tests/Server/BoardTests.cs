@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using Intel.PerfTune.CommonDefs;
 using Intel.PerfTune.Config;
 using Intel.PerfTune.DeviceData;
@@ -85,6 +86,7 @@ namespace Intel.SELRITIA.Tests.Server
             Assert.Equal(1500, Read(fan));             // tach count 0E10h
             Assert.Equal(0, Read(stoppedFan));         // tach FFFFh: not turning
             Assert.Equal(38f, Read(temperature));      // zone 3 register 27h
+            Assert.Equal(77f, ((IMonitor<float>)temperature).NormalMax);   // zone 3 limit 69h = 45 + range 32 (61h)
             Assert.Equal(1.2f, Read(cpuVoltage), 3);   // Vccp input 21h = 66h of 3 V
             Assert.Equal(1.11f, Read(ioh), 3);         // 2.5 V input 20h = 55h of 3.33 V (IOH: the BIOS has an IOH voltage)
             Assert.Equal(12.11f, Read(rail12), 2);     // 12 V input 24h = C1h of 16 V
@@ -165,24 +167,62 @@ namespace Intel.SELRITIA.Tests.Server
                 detection.GetThermalDataFanSpeed(ItemId.CPU_FAN_SPEED_MONITOR, out fan);
                 return new[] { Read(temperature), Read(voltage), Read(fan) };
             }
+
+            public float[] HecetaReadings()
+            {
+                var detection = new DeviceDetection(new PerfTuneConfig());
+                IItemData<float> cpuVoltage;
+                IItemData<ushort> fan;
+                detection.GetVoltageData(ItemId.PROC1_VOLTAGE_MONITOR, out cpuVoltage);
+                detection.GetThermalDataFanSpeed(ItemId.RESERVED_MONITOR_FAN_SPEED_START + 2, out fan);
+                return new[] { Read(cpuVoltage), ((IMonitor<float>)cpuVoltage).NormalMin, Read(fan) };
+            }
+        }
+
+        private static readonly string TestDir = Path.GetDirectoryName(new Uri(typeof(BoardTests).Assembly.CodeBase).LocalPath);
+
+        private static void OnBoard(string boardFile, Action<OtherBoard> test)
+        {
+            var domain = AppDomain.CreateDomain("other board", null, new AppDomainSetup { ApplicationBase = TestDir });
+            try
+            {
+                domain.SetData("Board.DataFile", boardFile);
+                test((OtherBoard)domain.CreateInstanceAndUnwrap(typeof(OtherBoard).Assembly.FullName, typeof(OtherBoard).FullName));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         [Fact]
         public void ABoardWithoutHecetaOrASupportedProcessor()
         {
-            string dir = Path.GetDirectoryName(new Uri(typeof(BoardTests).Assembly.CodeBase).LocalPath);
-            var domain = AppDomain.CreateDomain("other board", null, new AppDomainSetup { ApplicationBase = dir });
-            try
+            OnBoard(Path.Combine(TestDir, "Server", "other-board.xml"), other =>
             {
-                domain.SetData("Board.DataFile", Path.Combine(dir, "Server", "other-board.xml"));
-                var other = (OtherBoard)domain.CreateInstanceAndUnwrap(typeof(OtherBoard).Assembly.FullName, typeof(OtherBoard).FullName);
-
                 Assert.Equal("GetMinimumUncoreMultiplier method is not supported on non-Nehalem processors", other.UncoreMultiplierRefusal());
                 Assert.Equal(new[] { 47.5f, 11.9f, 2100f }, other.AcpiReadings());
+            });
+        }
+
+        [Fact]
+        public void HecetaStartsWhenTheFirmwareLacksTachometersOrTheCpuVoltageDevice()
+        {
+            // The stand-in board without tachometers 1 and 4 and without the CPU voltage setting device.
+            XDocument board = XDocument.Load(Path.Combine(TestDir, "board.xml"));
+            board.Descendants("tach").Where(t => (string)t.Attribute("n") == "1" || (string)t.Attribute("n") == "4").Remove();
+            board.Descendants("bios").Where(b => (string)b.Attribute("id") == "2").Remove();
+            string file = Path.GetTempFileName();
+            board.Save(file);
+            try
+            {
+                // Vccp 66h of 3 V; its normal range is taken from the assumed 1.25 V target
+                OnBoard(file, other => Assert.Equal(new[] { 1.2f, 1.25f * (1 - new PerfTuneConfig().ManualTune.DefaultVoltageWarningDynamicLowEndMargin), 1200f }, other.HecetaReadings()));
             }
             finally
             {
-                AppDomain.Unload(domain);
+                File.Delete(file);
+                File.Delete(file + ".nextboot");
             }
         }
     }
