@@ -212,7 +212,7 @@ namespace Intel.SELRITIA.UI.Windows
                     if (!string.IsNullOrEmpty(_CurrentTestId))
                     {
                         // A test starts only when there is no state yet or the last one passed.
-                        // After a failure the loop waits again without restarting that test.
+                        // A failure ends the run: Notify then wakes the loop to stop.
                         if (_TestState == null || _TestState.Status == TestStatusEnum.Passed)
                         {
                             _StartDateTime = DateTime.Now;
@@ -396,10 +396,11 @@ namespace Intel.SELRITIA.UI.Windows
                     break;
             }
 
-            // Fail, Cancel and Unknown all end the run from the user's side, so the button becomes
-            // Close.
+            // Fail, Cancel and Unknown all end the run, so the manager thread is stopped and the
+            // button becomes Close.
             if (_TestState.Status != TestStatusEnum.Running && _TestState.Status != TestStatusEnum.Passed)
             {
+                EnsureThreadClosed();
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, del, "Close");
             }
 

@@ -172,17 +172,18 @@ namespace Intel.SELRITIA.UI.Windows
             fileDescriptor.AppendFormat(Resource.AutoTuneLogFileName, autotuneSessionDateTime.ToString(Resource.AutoTuneLogFilenNameDateTimeFormat)); // add the current date and time to the log file names
 
             // The logs folder under the application base directory must already exist, or the
-            // FileStream constructor throws here, outside the try block.
+            // FileStream constructor throws; that is logged like a failed write.
             var objFilenamePath = AppDomain.CurrentDomain.BaseDirectory + @"logs\" + fileDescriptor;
             LoggingManager.Post(AlertType.Information, "Auto tune log directory", objFilenamePath);
             // Appending keeps earlier summaries of the same session in the file.
             var fileMode = File.Exists(objFilenamePath) ? FileMode.Append : FileMode.Create;
             // FileShare.None locks the file while writing, and WriteThrough skips OS write
             // caching.
-            StreamWriter sw = new StreamWriter(new FileStream(objFilenamePath, fileMode, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough));
-            LoggingManager.Post(AlertType.Information, "InitializeStreamWriter", "stream writer initialized at end.");
+            StreamWriter sw = null;
             try
             {
+                sw = new StreamWriter(new FileStream(objFilenamePath, fileMode, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough));
+                LoggingManager.Post(AlertType.Information, "InitializeStreamWriter", "stream writer initialized at end.");
                 if (sw != null)
                 {
                     sw.WriteLine("\n--------------------------------------------------------------------------------\n");
@@ -233,7 +234,10 @@ namespace Intel.SELRITIA.UI.Windows
             {
                 try
                 {
-                    sw.Close();
+                    if (sw != null)
+                    {
+                        sw.Close();
+                    }
                 }
                 catch (IOException)
                 {

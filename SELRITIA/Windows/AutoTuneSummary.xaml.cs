@@ -156,8 +156,8 @@ namespace Intel.SELRITIA.Windows
 
 		/// <summary>
 		/// Opens the log file for the current run, at most once per window. It returns early if a
-		/// writer already exists or if there is no tuning object. Errors from opening the file are
-		/// not caught here, and the load handler calls it outside its try block.
+		/// writer already exists or if there is no tuning object. An error from opening the file is
+		/// logged and leaves the writer null, so the window fills without a log.
 		/// </summary>
 		private void InitializeStreamWriter()
 		{
@@ -201,7 +201,14 @@ namespace Intel.SELRITIA.Windows
 			// FileShare.None makes other attempts to open the file fail while this writer is open.
 			// WriteThrough asks the OS to write each flushed block straight to disk rather than
 			// leave it in the cache.
-			m_objStreamWriter = new System.IO.StreamWriter( new System.IO.FileStream( strLogDirectory, logFileMode, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough ) );
+			try
+			{
+				m_objStreamWriter = new System.IO.StreamWriter( new System.IO.FileStream( strLogDirectory, logFileMode, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough ) );
+			}
+			catch( Exception objException )
+			{
+				LoggerProxy.LogException( "InitializeStreamWriter", objException );
+			}
 			LoggerProxy.LogDebugMessage( "InitializeStreamWriter", "stream writer initialized at end? " + (m_objStreamWriter != null).ToString() );
 		}
 
@@ -280,8 +287,8 @@ namespace Intel.SELRITIA.Windows
 		/// Fills the window and writes the log table in one pass. The order is: remove shortcut,
 		/// validate start state, open writer, write header, then add Processor, Bus and Memory
 		/// rows, then flush and close the writer. Any exception inside the try ends the pass,
-		/// leaving the rows added so far and skipping the rest of the pass, including the final
-		/// flush and close.
+		/// leaving the rows added so far and skipping the rest of the pass; the writer is still
+		/// flushed and closed.
 		/// </summary>
 		private void wndAutoTuneSummary_Loaded( object objSender, RoutedEventArgs objEventArgs )
 		{
@@ -630,18 +637,28 @@ namespace Intel.SELRITIA.Windows
 					spAutoTune.Children.Add( objResults );
 				}
 
-				// Ends the log for this run and releases the exclusive file handle. The field is
-				// not cleared, so a later InitializeStreamWriter call returns early without
-				// reopening the file.
-				if( null != m_objStreamWriter )
-				{
-					m_objStreamWriter.Flush();
-					m_objStreamWriter.Close();
-				}
 			}
 			catch (Exception objException)
 			{
 				LoggerProxy.LogException( "Exception during auto tuning logging", objException );
+			}
+			finally
+			{
+				// Ends the log for this run and releases the exclusive file handle, also after a
+				// failed setting read. The field is not cleared, so a later InitializeStreamWriter
+				// call returns early without reopening the file.
+				if( null != m_objStreamWriter )
+				{
+					try
+					{
+						m_objStreamWriter.Flush();
+						m_objStreamWriter.Close();
+					}
+					catch( IOException objException )
+					{
+						LoggerProxy.LogException( "Exception during auto tuning logging", objException );
+					}
+				}
 			}
 		}
 

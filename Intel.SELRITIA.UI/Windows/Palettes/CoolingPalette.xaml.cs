@@ -229,12 +229,12 @@ namespace Intel.SELRITIA.UI.Windows.Palettes
         }
 
         /// <summary>
-        /// Unlike the overload above, this keeps _IsBindingFinished true, so a changed selection
-        /// during rebind re-enters the Checked handlers. It also assumes the palette is loaded,
-        /// since _TuningManager is cleared on unload.
+        /// Clears the flag as the overload above does, so the rebinding does not fire the Checked
+        /// handlers. It assumes the palette is loaded, since _TuningManager is cleared on unload.
         /// </summary>
         public void Notify(IObservable o, IList<IValue> valueList)
         {
+            _IsBindingFinished = false;
             IList<ITuningValue> tvList = _TuningManager.GetSupportedValues(KnobName);
             Bind(o.GetValue(KnobName), tvList);
         }
