@@ -314,14 +314,16 @@ namespace Intel.PerfTune.VirtualDevices
                         break;
                     case ItemId.MAX_TURBO_SPEED_MONITOR:
                         {
-                            // Reads cores 4 and 5 unconditionally. If they were not registered as
-                            // dependencies, the lookup throws KeyNotFoundException and the result
-                            // becomes 0.
+                            // Cores 4 and 5 are read only when they were registered as
+                            // dependencies, as InitializeDerivedItems does when both are present.
                             float MAX_RATIO = (float)Math.Max((float)inputList[ItemId.TURBO_MODE_ONE_CORE_MAX_RATIO], (float)inputList[ItemId.TURBO_MODE_TWO_CORE_MAX_RATIO]);
                             MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_THREE_CORE_MAX_RATIO]);
                             MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_FOUR_CORE_MAX_RATIO]);
-                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO]);
-                            MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO]);
+                            if (m_ItemPresenceDictionary[ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO] && m_ItemPresenceDictionary[ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO])
+                            {
+                                MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_FIVE_CORE_MAX_RATIO]);
+                                MAX_RATIO = (float)Math.Max((float)MAX_RATIO, (float)inputList[ItemId.TURBO_MODE_SIX_CORE_MAX_RATIO]);
+                            }
                             HOST_CLOCK_FREQUENCY = (float)inputList[ItemId.HOST_CLOCK_FREQUENCY];
 
                             returnValue = (float)MAX_RATIO * HOST_CLOCK_FREQUENCY;
@@ -354,14 +356,14 @@ namespace Intel.PerfTune.VirtualDevices
                                 returnValue = MEMORY_FREQUENCY * MAX_NON_TURBO_RATIO;
                                 SB.AppendFormat("{0} = MEMORY_FREQUENCY({1}) * HOST_CLOCK_FREQUENCY({2}) / REFERENCE_FREQUENCY({3})", returnValue, MEMORY_FREQUENCY, HOST_CLOCK_FREQUENCY, REFERENCE_FREQUENCY);
                             }
-                            else if (m_ItemPresenceDictionary[ItemId.MEMORY_MULTIPLIER] && m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY])
+                            else if (!m_ItemPresenceDictionary[ItemId.MEMORY_FREQUENCY] && m_ItemPresenceDictionary[ItemId.MEMORY_MULTIPLIER] && m_ItemPresenceDictionary[ItemId.HOST_CLOCK_FREQUENCY])
                             {
                                 MEMORY_MULTIPLIER = (float)inputList[ItemId.MEMORY_MULTIPLIER];
                                 HOST_CLOCK_FREQUENCY = (float)inputList[ItemId.HOST_CLOCK_FREQUENCY];
                                 returnValue = QPI_CLOCK = HOST_CLOCK_FREQUENCY * MEMORY_MULTIPLIER;
                                 SB.AppendFormat("{0} = HOST_CLOCK_FREQUENCY({1}) * MEMORY_MULTIPLIER({2})", returnValue, HOST_CLOCK_FREQUENCY, MEMORY_MULTIPLIER);
                             }
-                            else if (m_ItemPresenceDictionary[ItemId.MEMORY_MULTIPLIER])
+                            else if (!m_ItemPresenceDictionary[ItemId.MEMORY_FREQUENCY] && m_ItemPresenceDictionary[ItemId.MEMORY_MULTIPLIER])
                             {
                                 // Fixed host clock used when no measured host clock is available.
                                 // Example: multiplier 12 gives about 1600.
@@ -372,8 +374,8 @@ namespace Intel.PerfTune.VirtualDevices
                             }
                             else
                             {
-                                // Reached only if no branch matched at registration, in which case
-                                // this lookup fails and the catch returns 0.
+                                // The memory frequency as read, when the host or reference clock
+                                // is missing.
                                 returnValue = (float)inputList[ItemId.MEMORY_FREQUENCY];
                                 SB.AppendFormat("{0}", returnValue);
                             }

@@ -177,6 +177,11 @@ namespace Intel.SELRITIA.Tests.Server
                 detection.GetThermalDataFanSpeed(ItemId.RESERVED_MONITOR_FAN_SPEED_START + 2, out fan);
                 return new[] { Read(cpuVoltage), ((IMonitor<float>)cpuVoltage).NormalMin, Read(fan) };
             }
+
+            public object Derived(ItemId monitor)
+            {
+                return VirtualDeviceTests.Read(monitor);
+            }
         }
 
         private static readonly string TestDir = Path.GetDirectoryName(new Uri(typeof(BoardTests).Assembly.CodeBase).LocalPath);
@@ -195,6 +200,24 @@ namespace Intel.SELRITIA.Tests.Server
             }
         }
 
+        /// <summary>Runs the test on the stand-in board as changed by change.</summary>
+        internal static void OnChangedBoard(Action<XDocument> change, Action<OtherBoard> test)
+        {
+            XDocument board = XDocument.Load(Path.Combine(TestDir, "board.xml"));
+            change(board);
+            string file = Path.GetTempFileName();
+            board.Save(file);
+            try
+            {
+                OnBoard(file, test);
+            }
+            finally
+            {
+                File.Delete(file);
+                File.Delete(file + ".nextboot");
+            }
+        }
+
         [Fact]
         public void ABoardWithoutHecetaOrASupportedProcessor()
         {
@@ -209,21 +232,13 @@ namespace Intel.SELRITIA.Tests.Server
         public void HecetaStartsWhenTheFirmwareLacksTachometersOrTheCpuVoltageDevice()
         {
             // The stand-in board without tachometers 1 and 4 and without the CPU voltage setting device.
-            XDocument board = XDocument.Load(Path.Combine(TestDir, "board.xml"));
-            board.Descendants("tach").Where(t => (string)t.Attribute("n") == "1" || (string)t.Attribute("n") == "4").Remove();
-            board.Descendants("bios").Where(b => (string)b.Attribute("id") == "2").Remove();
-            string file = Path.GetTempFileName();
-            board.Save(file);
-            try
+            OnChangedBoard(board =>
             {
-                // Vccp 66h of 3 V; its normal range is taken from the assumed 1.25 V target
-                OnBoard(file, other => Assert.Equal(new[] { 1.2f, 1.25f * (1 - new PerfTuneConfig().ManualTune.DefaultVoltageWarningDynamicLowEndMargin), 1200f }, other.HecetaReadings()));
-            }
-            finally
-            {
-                File.Delete(file);
-                File.Delete(file + ".nextboot");
-            }
+                board.Descendants("tach").Where(t => (string)t.Attribute("n") == "1" || (string)t.Attribute("n") == "4").Remove();
+                board.Descendants("bios").Where(b => (string)b.Attribute("id") == "2").Remove();
+            },
+            // Vccp 66h of 3 V; its normal range is taken from the assumed 1.25 V target
+            other => Assert.Equal(new[] { 1.2f, 1.25f * (1 - new PerfTuneConfig().ManualTune.DefaultVoltageWarningDynamicLowEndMargin), 1200f }, other.HecetaReadings()));
         }
     }
 }

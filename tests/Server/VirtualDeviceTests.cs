@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Xml.Linq;
 using Intel.PerfTune.CommonDefs;
 using Intel.PerfTune.Config;
 using Intel.PerfTune.DeviceData;
@@ -37,7 +38,7 @@ namespace Intel.SELRITIA.Tests.Server
             return answer;
         }
 
-        private static object Read(ItemId item)
+        internal static object Read(ItemId item)
         {
             var answer = Send(r => new VirtualDeviceReadCommand(item, r));
             Assert.Equal(ErrorTypes.NoError, answer.Item1);
@@ -101,6 +102,17 @@ namespace Intel.SELRITIA.Tests.Server
             Assert.Equal(host * 4, Read(ItemId.SYSTEM_BUS_SPEED_MONITOR));
             Assert.Equal((float)Math.Round(host * 0.75f, 1), (float)Read(ItemId.PCI_FREQUENCY_MONITOR), 1);
             Assert.Contains(ItemId.SYSTEM_BUS_SPEED_MONITOR, Vdcp.Value.GetItemsDerivedFrom(ItemId.HOST_CLOCK_FREQUENCY));
+
+            // A processor with turbo ratios for one to four cores only (BIOS settings 29 to 32).
+            BoardTests.OnChangedBoard(board =>
+            {
+                for (int id = 30; id <= 32; id++)
+                {
+                    board.Root.Add(new XElement("bios", new XAttribute("id", id), new XAttribute("default", 0), new XAttribute("atBoot", 0),
+                        new XElement("entry", new XAttribute("value", 51 - id), new XAttribute("type", 0))));
+                }
+            },
+            other => Assert.Equal(22 * 133.33f, Convert.ToSingle(other.Derived(ItemId.MAX_TURBO_SPEED_MONITOR)), 1));
         }
     }
 }
