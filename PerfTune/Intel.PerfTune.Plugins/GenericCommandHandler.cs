@@ -112,9 +112,8 @@ namespace Intel.PerfTune.Plugins
                 // add to instance dictionaries
                 lock(m_Lock)
                 {
-                    // Dictionary.Add throws on a duplicate key. Each item and each parameter may
-                    // be mapped only once per instance, and once across all instances in the
-                    // static maps.
+                    // Dictionary.Add throws on a duplicate key: each item and each parameter may
+                    // be mapped only once per instance.
                     m_ItemParameterList.Add(item_id, parameter);
                     m_ParameterItemList.Add(parameter, item_id);
                     m_InitializedSettings.Add(item_id, setting);
@@ -124,10 +123,10 @@ namespace Intel.PerfTune.Plugins
                 lock(TheLock)
                 {
                     // These static maps are shared by every handler in the process and guarded by
-                    // TheLock, not m_Lock.
-                    TheItemParameterList.Add(item_id, parameter);
-                    TheParameterItemList.Add(parameter, item_id);
-                    TheInitializedSettings.Add(item_id, setting);
+                    // TheLock, not m_Lock. A later handler's mapping replaces an earlier one.
+                    _AddMapping("TheItemParameterList", TheItemParameterList, item_id, parameter);
+                    _AddMapping("TheParameterItemList", TheParameterItemList, parameter, item_id);
+                    _AddMapping("TheInitializedSettings", TheInitializedSettings, item_id, setting);
                 }
 
                 success = true;

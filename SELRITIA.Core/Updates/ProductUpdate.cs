@@ -12,7 +12,7 @@ namespace Intel.SELRITIA.Updates {
 	using System.Collections.ObjectModel;
 
 	public class ProductUpdate {
-		private const string MAINFEEDDIRECTORY = "http://feeds.downloadcenter.example/rss/directory.ashx?lang=eng";
+		private const string MAINFEEDDIRECTORY = "https://feeds.downloadcenter.example/rss/directory.ashx?lang=eng";
 		// Variables
 		private string m_strProductName;
 		private string m_strCurrentVersion;
